@@ -1,0 +1,509 @@
+using System;
+using System.IO;
+using ikvm.runtime;
+using System.Runtime.CompilerServices;
+using System.Collections;
+using System.Linq;
+using org.json.simple;
+using org.xml.sax;
+using org.w3c.dom;
+
+public partial class CQConnectorInterface : java.lang.Object
+{
+    /// <summary>
+    /// Fills root's attributes from one repository node's JSON and adds one child element per
+    /// nested JSONObject. nested is true when the caller is parseJson itself, and then the child is
+    /// not attached here. The return value tells the caller whether root should be kept, which is
+    /// false when only DAM files are shown and this node is outside the DAM folders.
+    /// </summary>
+    bool parseJson(string cmsSession, JSONObject jsonObject, org.w3c.dom.Element root, Document document, string parentNodePath, string userId, string nodeType, bool isFile, bool nested) {
+        bool flag0 = true;
+        int num = (isFile ? 1 : 0);
+        int num2 = (nested ? 1 : 0);
+        try
+        {
+            org.w3c.dom.Element element = null;
+            string str = null;
+            int num3 = 0;
+            int num4 = 0;
+            if (!(root != null))
+            {
+                return false;
+            }
+            // Keys are visited in HashMap order, so the order of child elements depends on
+            // findNodeToInsertBefore, not on the JSON.
+            java.util.Set set = ((java.util.HashMap)jsonObject).keySet();
+            java.util.Iterator iterator = set.iterator();
+            while (iterator.hasNext())
+            {
+                object obj2;
+                object obj = iterator.next();
+                if (((java.util.HashMap)jsonObject).get(obj) is JSONArray)
+                {
+                    // Array entries are handed to getArray with root as their parent, so
+                    // JSONObjects inside an array fill root's attributes directly.
+                    getArray(cmsSession, java.lang.Object.instancehelper_toString(obj), ((java.util.HashMap)jsonObject).get(obj), root, document, parentNodePath, userId, nodeType, num != 0);
+                }
+                else if (((java.util.HashMap)jsonObject).get(obj) is JSONObject)
+                {
+                    string str3 = java.lang.Object.instancehelper_toString(obj);
+                    // The JCR_CONTENT child is never turned into its own node.
+                    if (java.lang.String.instancehelper_equals(str3, JCR_CONTENT))
+                    {
+                        continue;
+                    }
+                    string str4;
+                    // This avoids a double slash under the root path. For example, "/" plus
+                    // "content" gives "/content", while "/a" plus "b" gives "/a/b".
+                    if (java.lang.String.instancehelper_equals(parentNodePath, "/"))
+                    {
+                        str4 = parentNodePath + str3;
+                    }
+                    else
+                    {
+                        str4 = parentNodePath + "/" + str3;
+                    }
+                    element = document.createElement("node");
+                    element.setAttribute("name", str3);
+                    element.setAttribute("serverpath", str4);
+                    JSONObject obj4 = (JSONObject)((java.util.HashMap)jsonObject).get(obj);
+                    // An empty child object means the listing was not deep enough. The child's own
+                    // ".0.json" is fetched, and on any failure the empty object is kept and the
+                    // error is logged.
+                    if (((java.util.HashMap)obj4).isEmpty())
+                    {
+                        try
+                        {
+                            string str5 = MyHttpClient.GetMetaDataInfoAsString(cmsSession, str4 + ".0.json");
+                            CQConnectorUtil.WriteStringToLog("parse json GetMetaDataInfoAsString result " + str5);
+                            org.json.simple.parser.JSONParser parser = new org.json.simple.parser.JSONParser();
+                            if ((str5 != null) && (!java.lang.String.instancehelper_isEmpty(str5)))
+                            {
+                                obj2 = parser.parse(str5);
+                                obj4 = (JSONObject)obj2;
+                            }
+                        }
+                        catch (java.lang.Exception exception)
+                        {
+                            java.lang.Exception exception2 = exception;
+                            CQConnectorUtil.WriteStackToLog(exception2);
+                            SetErrorMessage("(" + java.lang.Throwable.instancehelper_getMessage(exception2) + ")");
+                        }
+                    }
+                    // The recursive call fills element's attributes. Because nested is passed as
+                    // true, element is attached to root here only when this call is not itself
+                    // nested and the child was not filtered out.
+                    if (((bool)parseJson(cmsSession, obj4, element, document, str4, userId, nodeType, num != 0, true)) && (num2 == 0))
+                    {
+                        // A null result appends at the end, and that happens whenever sorting is
+                        // off or no existing sibling sorts after this name.
+                        var node2 = this.findNodeToInsertBefore(root, str3);
+                        if (node2 == null)
+                        {
+                            root.appendChild(element);
+                        }
+                        else
+                        {
+                            root.insertBefore(element, node2);
+                        }
+                    }
+                    continue;
+                }
+                else
+                {
+                    string str6 = java.lang.Object.instancehelper_toString(obj);
+                    if (java.lang.String.instancehelper_equals(str6, "jcr:primaryType"))
+                    {
+                        // The node type read here overrides the nodeType argument for the checks
+                        // further down.
+                        nodeType = java.lang.Object.instancehelper_toString(((java.util.HashMap)jsonObject).get(obj));
+                    }
+                    else if (java.lang.String.instancehelper_equals(str6, "jcr:isCheckedOut"))
+                    {
+                        // Only the exact string "true" counts as checked out.
+                        if (java.lang.String.instancehelper_equals(java.lang.Object.instancehelper_toString(((java.util.HashMap)jsonObject).get(obj)), "true"))
+                        {
+                            num3 = 1;
+                        }
+                    }
+                    else if (java.lang.String.instancehelper_equals(str6, "jcr:lockOwner"))
+                    {
+                        str = java.lang.Object.instancehelper_toString(((java.util.HashMap)jsonObject).get(obj));
+                    }
+                }
+            }
+            string str7 = CQConnectorUtil.EMPTYSTRING;
+            string str8 = CQConnectorUtil.EMPTYSTRING;
+            // When the custom package is present, the server's owner and status are checked for
+            // parentNodePath. A locked status overrides the lock owner found in the JSON. The
+            // split result is used only when it has exactly two parts, neither is NULLSTRING, and
+            // the owner is not empty.
+            if (CQIsCustomPackageInstalled(cmsSession))
+            {
+                string ownerAndFileStatus = MyHttpClient.GetOwnerAndFileStatus(cmsSession, parentNodePath);
+                string[] strArray = java.lang.String.instancehelper_split(ownerAndFileStatus, CQConnectorUtil.OWNERSTATUSSEPARATOR);
+                if ((strArray != null) && (strArray.Length == 2) && (!java.lang.String.instancehelper_equals(strArray[0], CQConnectorUtil.NULLSTRING)) && (!java.lang.String.instancehelper_equals(strArray[1], CQConnectorUtil.NULLSTRING)) && (!java.lang.String.instancehelper_equals(strArray[0], CQConnectorUtil.EMPTYSTRING)) && (strArray[0] != null) && (strArray[1] != null))
+                {
+                    str8 = strArray[0];
+                    str7 = strArray[1];
+                    if (java.lang.String.instancehelper_equals(str7, CQConnectorUtil.FILELOCKEDSTRING))
+                    {
+                        num3 = 1;
+                        str = str8;
+                    }
+                }
+            }
+            // For a DAM asset, a lock owner alone decides the checked-out state, and
+            // jcr:isCheckedOut is ignored. With no owner, the asset is reported as not checked
+            // out.
+            if (IsNodeDamAsset(nodeType))
+            {
+                if (str != null)
+                {
+                    if (java.lang.String.instancehelper_equals(str, userId))
+                    {
+                        num4 = 1;
+                    }
+                    num3 = 1;
+                }
+                else
+                {
+                    num3 = 0;
+                }
+            }
+            else if ((num3 == 1) && (str != null) && (java.lang.String.instancehelper_equals(str, userId)))
+            {
+                num4 = 1;
+            }
+            // isFile is only ever set here, never cleared. A file node therefore stays a file even
+            // if its own type is not a file type.
+            if (this.IsValidFileNodeType(nodeType))
+            {
+                num = 1;
+            }
+            if (num3 != 0)
+            {
+                root.setAttribute("ischeckedout", "True");
+            }
+            else
+            {
+                root.setAttribute("ischeckedout", "False");
+            }
+            if (num == 0)
+            {
+                root.setAttribute("iscontainer", "True");
+            }
+            else
+            {
+                root.setAttribute("iscontainer", "False");
+            }
+            if (num == 1)
+            {
+                root.setAttribute("type", "File");
+            }
+            else if ((nodeType != null) && ((java.lang.String.instancehelper_equals(nodeType, "rep:AuthorizableFolder")) || (java.lang.String.instancehelper_equals(nodeType, NT_FOLDER)) || (java.lang.String.instancehelper_equals(nodeType, SLING_FOLDER)) || (java.lang.String.instancehelper_equals(nodeType, SLING_ORDERED_FOLDER))))
+            {
+                root.setAttribute("type", "Folder");
+            }
+            else
+            {
+                root.setAttribute("type", "General");
+            }
+            if (num == 1)
+            {
+                // The file type is the text after the last dot in the path. For "/a/b.txt" it is
+                // "txt". With no dot, lastIndexOf gives -1, so the whole path is used.
+                int num5 = java.lang.String.instancehelper_lastIndexOf(parentNodePath, ".");
+                string str10 = java.lang.String.instancehelper_substring(parentNodePath, num5 + 1, java.lang.String.instancehelper_length(parentNodePath));
+                root.setAttribute("filetype", str10);
+            }
+            else
+            {
+                root.setAttribute("filetype", "General");
+            }
+            if (num4 != 0)
+            {
+                root.setAttribute("isCheckedOutByCurrentUser", "True");
+            }
+            else
+            {
+                root.setAttribute("isCheckedOutByCurrentUser", "False");
+            }
+            // Dependents are looked up only for files that the current user has checked out,
+            // because that is the only case in which the download-dependents menu can show.
+            if (((num != 0) && (num3 != 0)) && (num4 != 0))
+            {
+                CQNode node3 = new CQNode(cmsSession, null, parentNodePath, userId);
+                if ((node3.getFmDependents() != null) && (node3.getFmDependents().size() > 0))
+                {
+                    root.setAttribute("showDownloadDepMenu", "True");
+                }
+                else
+                {
+                    root.setAttribute("showDownloadDepMenu", "False");
+                }
+            }
+            else
+            {
+                root.setAttribute("showDownloadDepMenu", "False");
+            }
+            return (((!showDamFileOnly() || isDamFolder(parentNodePath, nodeType, num != 0))) ? 1 : 0) != 0;
+        }
+        catch (DOMException throwable)
+        {
+            DOMException exception3 = throwable;
+            CQConnectorUtil.WriteStringToLog(java.lang.Throwable.instancehelper_getMessage(exception3));
+        }
+        // This point is reached only after a DOMException, so such an error reports true and the
+        // node is kept.
+        return flag0;
+    }
+
+    /// <summary>
+    /// Recurses into each JSONObject element of the array. For "jcr:mixinTypes", a MIX_VERSIONABLE
+    /// entry marks the element with version "Latest". Any exception is logged and the rest of the
+    /// array is skipped.
+    /// </summary>
+    void getArray(string cmsSession, string propName, object object2, org.w3c.dom.Element element, Document document, string parentNodePath, string userId, string nodeType, bool isFile) {
+        bool flag = true;
+        int num = isFile ? 1 : 0;
+        try
+        {
+            JSONArray array = (JSONArray)object2;
+            for (int i = 0; i < ((java.util.ArrayList)array).size(); i++)
+            {
+                if (((java.util.ArrayList)array).get(i) is JSONObject)
+                {
+                    parseJson(cmsSession, (JSONObject)((java.util.ArrayList)array).get(i), element, document, parentNodePath, userId, nodeType, num != 0, false);
+                }
+                else if (java.lang.String.instancehelper_equals(propName, "jcr:mixinTypes") && java.lang.String.instancehelper_equals(java.lang.Object.instancehelper_toString(((java.util.ArrayList)array).get(i)), MIX_VERSIONABLE) == flag)
+                {
+                    element.setAttribute("version", "Latest");
+                }
+            }
+        }
+        catch (java.lang.Exception throwable)
+        {
+            var exception = throwable;
+            CQConnectorUtil.WriteStackToLog(exception);
+        }
+    }
+
+    /// <summary>
+    /// Returns the first "node" descendant whose name sorts after str, ignoring case, or null when
+    /// sorting is off. getElementsByTagName searches all descendants, not only direct children.
+    /// </summary>
+    org.w3c.dom.Element findNodeToInsertBefore(org.w3c.dom.Element element, string str) {
+        try {
+            if (!m_SortChildren) {
+                return null;
+            }
+            org.w3c.dom.NodeList elementsByTagName = element.getElementsByTagName("node");
+            for (int i = 0; i < elementsByTagName.getLength(); ++i) {
+                org.w3c.dom.Element obj = (org.w3c.dom.Element)elementsByTagName.item(i);
+                string nodeValue = obj.getAttributes().getNamedItem("name").getNodeValue();
+                if (java.lang.String.instancehelper_compareToIgnoreCase(nodeValue, str) > 0) {
+                    return obj;
+                }
+            }
+        } catch (java.lang.Exception throwable) {
+            CQConnectorUtil.WriteStackToLog(throwable);
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// The result is cached per session, so the server is asked only once for each session. A later
+    /// change on the server is not seen for a session that has already been checked.
+    /// </summary>
+    public static bool CQIsCustomPackageInstalled(string cmsSession)
+    {
+        java.util.HashMap sessionCustomPackageInstalledMap = CQConnectorUtil.m_sessionCustomPackageInstalledMap;
+        if (sessionCustomPackageInstalledMap.containsKey(cmsSession))
+        {
+            return ((java.lang.Boolean)sessionCustomPackageInstalledMap.get(cmsSession)).booleanValue();
+        }
+        int num = MyHttpClient.IsCustomPackageInstalled(cmsSession) ? 1 : 0;
+        sessionCustomPackageInstalledMap.put(cmsSession, java.lang.Boolean.valueOf(num != 0));
+        return num != 0;
+    }
+
+    /// <summary>
+    /// A node counts as a DAM asset only when the repository is CQ and the type equals DAM_ASSET
+    /// exactly.
+    /// </summary>
+    public static bool IsNodeDamAsset(string nodeType) {
+        bool flag = true;
+        int num;
+        try {
+            if ((m_RepositoryIsCQ == flag) && ((nodeType != null) && java.lang.String.instancehelper_equals(nodeType, DAM_ASSET) == flag)) {
+                num = 1;
+            } else {
+                return false;
+            }
+        } catch (java.lang.Exception throwable) {
+            var exception2 = throwable;
+            CQConnectorUtil.WriteStackToLog(getStackTrace(exception2));
+            return false;
+        }
+        return num != 0;
+    }
+
+    /// <summary>
+    /// In a CQ repository, DAM_ASSET counts as a file as well as NT_FILE. Otherwise only NT_FILE
+    /// does. A null type is never a file.
+    /// </summary>
+    bool IsValidFileNodeType(string nodeType) {
+        bool flag = true;
+        try
+        {
+            if ((m_RepositoryIsCQ == flag) && (nodeType != null))
+            {
+                return (java.lang.String.instancehelper_equals(nodeType, NT_FILE) == flag) || (java.lang.String.instancehelper_equals(nodeType, DAM_ASSET) == flag);
+            }
+            return (nodeType != null) && (java.lang.String.instancehelper_equals(nodeType, NT_FILE) == flag);
+        }
+        catch (java.lang.Exception throwable)
+        {
+            var exception3 = throwable;
+            CQConnectorUtil.WriteStackToLog(getStackTrace(exception3));
+        }
+        return false;
+    }
+
+    bool showDamFileOnly() {
+        return m_ShowDamFilesOnly;
+    }
+
+    /// <summary>
+    /// A node passes when it is a file or one of the folder types and its path overlaps some entry
+    /// of m_DamFolders, in either direction, by substring. When m_DamFolders is null or empty,
+    /// every file or folder passes. A null type never passes.
+    /// </summary>
+    bool isDamFolder(string nodePath, string nodeType, bool isFile) {
+        int num = isFile ? 1 : 0;
+        int num2 = 1;
+        try
+        {
+            int num3;
+            int num4;
+            if ((nodeType == null) || (!java.lang.String.instancehelper_equals(nodeType, SLING_FOLDER) && !java.lang.String.instancehelper_equals(nodeType, SLING_ORDERED_FOLDER) && !java.lang.String.instancehelper_equals(nodeType, NT_FOLDER) && (num == 0)))
+            {
+                num2 = 0;
+            }
+            if (((num2 == 1) && (m_DamFolders != null)) && (m_DamFolders.Length > 0))
+            {
+                num3 = 0;
+                num4 = 0;
+                while (num4 < m_DamFolders.Length)
+                {
+                    string str = java.lang.String.instancehelper_trim(m_DamFolders[num4]);
+                    // The match is a plain substring test, not a prefix test. For example, the
+                    // entry "/dam" matches "/x/dam/y", and the path "/content" matches the entry
+                    // "/content/dam".
+                    if ((java.lang.String.instancehelper_length(str) <= java.lang.String.instancehelper_length(nodePath)) && (nodePath.Contains(str)))
+                    {
+                        num3 = 1;
+                    }
+                    else if ((java.lang.String.instancehelper_length(str) > java.lang.String.instancehelper_length(nodePath)) && (str.Contains(nodePath)))
+                    {
+                        num3 = 1;
+                    }
+                    num4++;
+                }
+                if (num3 == 0)
+                {
+                    num2 = 0;
+                }
+            }
+        }
+        catch (java.lang.Exception throwable)
+        {
+            var exception2 = throwable;
+            CQConnectorUtil.WriteStackToLog(getStackTrace(exception2));
+        }
+        return num2 != 0;
+    }
+
+    /// <summary>
+    /// Loops until the name of a file that does not exist yet comes up. The name is built from the
+    /// GMT time with spaces and colons removed, plus the milliseconds. The loop spins until the
+    /// clock moves on when a name is already taken.
+    /// </summary>
+    string generateUniqueXmlFileName(string directory) {
+        int num = 0;
+        string path = "";
+        while (num == 0)
+        {
+            long milliseconds = java.lang.System.currentTimeMillis();
+            string gmtString = new java.util.Date().toGMTString();
+            gmtString = gmtString.Replace(" ", "");
+            gmtString = gmtString.Replace(":", "");
+            path = directory + "\\" + gmtString + "_" + milliseconds + ".xml";
+            CQConnectorUtil.WriteStringToLog(path);
+            if (!new java.io.File(path).exists())
+            {
+                num = 1;
+            }
+        }
+        return path;
+    }
+
+    /// <summary>
+    /// With updateFileName, only the part before the last dot is checked. The check is enforced
+    /// only when m_iAllowedChar has bit 2 set and bit 1 clear. Under that rule, ASCII letters,
+    /// digits and the characters in m_allowedChars are allowed. If m_allowedChars is null or empty,
+    /// any other character fails.
+    /// </summary>
+    static bool checkIfNodeNameIsValid(string name, bool updateFileName) {
+        int num = updateFileName ? 1 : 0;
+        string str;
+        if ((num == 1) && name.Contains("."))
+        {
+            str = java.lang.String.instancehelper_substring(name, 0, java.lang.String.instancehelper_lastIndexOf(name, "."));
+        }
+        else
+        {
+            str = name;
+        }
+        string str2 = str;
+        if ((m_iAllowedChar > 1) && ((m_iAllowedChar & 1) != 1))
+        {
+            if ((m_iAllowedChar & 2) == 2)
+            {
+                for (int i = 0; i < java.lang.String.instancehelper_length(str2); i++)
+                {
+                    int num3 = java.lang.String.instancehelper_charAt(str2, i);
+                    if (((num3 < 97) || (num3 > 122)) && ((num3 < 65) || (num3 > 90)) && ((num3 < 48) || (num3 > 57)))
+                    {
+                        if ((m_allowedChars != null) && !java.lang.String.instancehelper_isEmpty(m_allowedChars))
+                        {
+                            int num4 = 0;
+                            for (int j = 0; j < java.lang.String.instancehelper_length(m_allowedChars); j++)
+                            {
+                                if (num3 == java.lang.String.instancehelper_charAt(m_allowedChars, j))
+                                {
+                                    num4 = 1;
+                                    break;
+                                }
+                            }
+                            if (num4 == 0)
+                            {
+                                return false;
+                            }
+                        }
+                        else
+                        {
+                            return false;
+                        }
+                    }
+                }
+            }
+        }
+        return true;
+    }
+
+    static void nodeInternalError() {
+        m_executor.InternalError();
+    }
+}

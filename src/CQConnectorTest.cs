@@ -1,0 +1,44 @@
+using IKVM.Attributes;
+using IKVM.Runtime;
+using System;
+using System.Runtime.CompilerServices;
+
+public class CQConnectorTest : java.lang.Object
+{
+	[LineNumberTable(2)]
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	public CQConnectorTest()
+	{
+	}
+
+	[LineNumberTable(new byte[]
+	{
+		159, 140, 130, 191, 17, 231, 69, 252, 69, 100,
+		99, 223, 19, 3, 99, 146
+	})]
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	public static void main(string[] args)
+	{
+		string[] array;
+		try
+		{
+			array = new string[] { "aemserver", "http://cq-host.example:4502/crx/server", "admin", "YOUR_PASSWORD", "crx.default" };
+			CQConnectorInterface cQConnectorInterface = new CQConnectorInterface();
+			bool flag = cQConnectorInterface.CreateCRXSession(array[0], array[1], array[2], array[3], array[4], "");
+			bool flag2 = flag;
+			if (flag2)
+			{
+				MyHttpClient.PutNodeContentAEM(array[0], "/content/dam/kmiller/testFMPS.fm", "C:\\Users\\jdoe\\Documents\\aemserver\\content\\dam\\kmiller\\testFMPS.fm", false, "1");
+			}
+		}
+		catch (System.Exception ex)
+		{
+			java.lang.Exception exception = ByteCodeHelper.MapException<java.lang.Exception>(ex, ByteCodeHelper.MapFlags.None);
+			if (exception == null)
+			{
+				throw;
+			}
+			java.lang.System.@out.println(java.util.Arrays.toString(exception.getStackTrace()));
+		}
+	}
+}

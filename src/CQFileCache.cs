@@ -1,0 +1,102 @@
+using System;
+using IKVM.Attributes;
+
+/// <summary>
+/// Cached state of one file taken from the content management system. Session, path and the
+/// dependency flag are fixed at construction; only the read-only and visited flags can change
+/// later.
+/// </summary>
+public class CQFileCache : java.lang.Object
+{
+	private String cmsSession;
+	
+	private String filePath;
+	
+	private bool readOnly;
+	
+	private bool visited;
+	
+	private bool deps;
+
+	[LineNumberTable((ushort)43)]
+	public virtual bool isVisited()
+	{
+		return visited;
+	}
+
+	[LineNumberTable(new byte[]
+	{
+		159,
+		140,
+		129,
+		70,
+		105,
+		104,
+		104,
+		104,
+		104,
+		104
+	})]
+	public CQFileCache(String cmsSession, String filePath, bool readOnly, bool deps)
+	{
+		this.cmsSession = cmsSession;
+		this.filePath = filePath;
+		this.readOnly = readOnly;
+		this.deps = deps;
+		// A new entry always starts unvisited, so the first traversal treats it as not yet seen.
+		this.setVisited(false);
+	}
+
+	[LineNumberTable((ushort)27)]
+	public virtual String getFilePath()
+	{
+		return this.filePath;
+	}
+
+	[LineNumberTable((ushort)31)]
+	public virtual bool isReadOnly()
+	{
+		return readOnly;
+	}
+
+	[LineNumberTable(new byte[]
+	{
+		159,
+		133,
+		161,
+		67,
+		104
+	})]
+	public virtual void setVisited(bool visited)
+	{
+		// The bool passes through an int and back unchanged; true stays true, false stays false.
+		int num = visited ? 1 : 0;
+		this.visited = (num != 0);
+	}
+
+	[LineNumberTable((ushort)19)]
+	public virtual bool withDeps()
+	{
+		return deps;
+	}
+
+	[LineNumberTable((ushort)23)]
+	public virtual String getCmsSession()
+	{
+		return this.cmsSession;
+	}
+
+	[LineNumberTable(new byte[]
+	{
+		159,
+		134,
+		161,
+		67,
+		104
+	})]
+	public virtual void setReadOnly(bool value)
+	{
+		int num = value ? 1 : 0;
+		this.readOnly = (num != 0);
+	}
+}
