@@ -15,6 +15,19 @@ public partial class CQConnectorInterface
         int num = toMove ? 1 : 0;
         try
         {
+            // The server copies or moves the node (with its subtree) to destPath.
+            java.util.concurrent.ConcurrentHashMap operation = new java.util.concurrent.ConcurrentHashMap();
+            java.util.ArrayList operationName = new java.util.ArrayList();
+            operationName.add(toMove ? "move" : "copy");
+            java.util.ArrayList destination = new java.util.ArrayList();
+            destination.add(destPath);
+            operation.put(":operation", operationName);
+            operation.put(":dest", destination);
+            if (!MyHttpClient.UpdateProperties(cmsSession, srcPath, operation))
+            {
+                SetErrorMessage(new StringBuilder().append(srcPath).append(" can't be copied to ").append(destPath).toString());
+                return false;
+            }
             // The move branch returns true right after logging, so it never reaches the copy path
             // or its session-save logging below.
             if (num == 1)

@@ -7,31 +7,31 @@ using java.util.concurrent.atomic;
 /// </summary>
 public partial class CQConnectorInterface : java.lang.Object
 {
-    private static readonly string FM_DEPENDENTS = "fmDependents";
+    public static readonly string FM_DEPENDENTS = "fmDependents";
     private static readonly string CONTENT_METADATA_JSON = "/jcr:content/metadata.infinity.json";
     private static readonly string NT_FILE = "nt:file";
-    private static readonly string NT_FOLDER = "nt:folder";
-    private static readonly string NT_UNSTRUCTURED = "nt:unstructured";
+    public static readonly string NT_FOLDER = "nt:folder";
+    public static readonly string NT_UNSTRUCTURED = "nt:unstructured";
     private static readonly string NT_VERSIONHISTORY = "nt:versionHistory";
-    private static readonly string SLING_ORDERED_FOLDER = "sling:OrderedFolder";
-    private static readonly string SLING_FOLDER = "sling:Folder";
-    private static readonly string MIX_VERSIONABLE = "mix:versionable";
-    private static readonly string MIX_LOCKABLE = "mix:lockable";
-    private static readonly string DAM_ASSET = "dam:Asset";
+    public static readonly string SLING_ORDERED_FOLDER = "sling:OrderedFolder";
+    public static readonly string SLING_FOLDER = "sling:Folder";
+    public static readonly string MIX_VERSIONABLE = "mix:versionable";
+    public static readonly string MIX_LOCKABLE = "mix:lockable";
+    public static readonly string DAM_ASSET = "dam:Asset";
     private static readonly string JCR_CONTENT = "jcr:content";
-    private static readonly string JCR_CREATED = "jcr:created";
-    private static readonly string JCR_LASTMODIFIED = "jcr:lastModified";
-    private static readonly string JCR_PRIMARY_TYPE = "jcr:primaryType";
+    public static readonly string JCR_CREATED = "jcr:created";
+    public static readonly string JCR_LASTMODIFIED = "jcr:lastModified";
+    public static readonly string JCR_PRIMARY_TYPE = "jcr:primaryType";
     private static readonly string COMMON_EVERYONE_FOLDER = "/home/groups/e/everyone";
     private static readonly string USER_AREA_FOLDER = "/home/users/";
     private static readonly string COMMON_PREFERENCE_FILE = "preferences";
-    private static readonly string SLING_REOURCE_TYPE = "sling:resourceType";
+    public static readonly string SLING_REOURCE_TYPE = "sling:resourceType";
     private static readonly string JCR_VERSION_STORAGE = "/jcr:system/jcr:versionStorage";
-    private static readonly string JCR_VERSION_HISTORY = "jcr:versionHistory";
-    private static readonly string JCR_BASE_VERSION = "jcr:baseVersion";
+    public static readonly string JCR_VERSION_HISTORY = "jcr:versionHistory";
+    public static readonly string JCR_BASE_VERSION = "jcr:baseVersion";
     private static readonly string JCR_VERSION_LABELS = "jcr:versionLabels";
     private static readonly string JCR_VERSION_ROOT = "jcr:rootVersion";
-    private static readonly string JCR_UUID = "jcr:uuid";
+    public static readonly string JCR_UUID = "jcr:uuid";
     /// <summary>
     /// Mutable static state is shared by every instance and every session.
     /// </summary>
@@ -51,7 +51,7 @@ public partial class CQConnectorInterface : java.lang.Object
     /// <summary>
     /// Thread count intended for the parallel delete, upload and version-label tasks.
     /// </summary>
-    internal static readonly int MYTHREADS = 40;
+    public static int MYTHREADS = 40;
     private static readonly CQExecutorService m_executor = new CQExecutorService();
     internal static string m_uploadMainNodePath = null;
     /// <summary>
@@ -71,6 +71,7 @@ public partial class CQConnectorInterface : java.lang.Object
     /// <returns>true if the unlock was successful</returns>
     public virtual bool UnlockNode(string cmsSession, string nodePath)
     {
+        m_currentDir = CQConnectorUtil.getWorkingApplicationDir(cmsSession);
         try
         {
             var userID = MyHttpClient.GetUserID(cmsSession);

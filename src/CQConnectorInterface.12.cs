@@ -4,12 +4,12 @@ using System;
 
 public partial class CQConnectorInterface : java.lang.Object
 {
-    internal partial class g : CQTask
+    internal partial class UploadSingleNodeTask : CQTask
     {
         /// <summary>
         /// Runs the upload of a single node under parentNode, using the path parentNode/nodeName.
         /// </summary>
-        internal g(string session, CQNode parentNode, string nodeName, string localFilePath, string[] dependency, bool isMainNode, string baseFilePath) : base("CQUploadTask")
+        internal UploadSingleNodeTask(string session, CQNode parentNode, string nodeName, string localFilePath, string[] dependency, bool isMainNode, string baseFilePath) : base("CQUploadTask")
         {
             this.session = session;
             this.parentNode = parentNode;
@@ -26,7 +26,7 @@ public partial class CQConnectorInterface : java.lang.Object
             {
                 // The node path is always built with '/' as the separator between parent path and
                 // node name.
-                CQConnectorInterface.s(this.session, this.parentNode, new java.lang.StringBuilder().append(this.parentNode.getPath()).append("/").append(this.nodeName).toString(), this.nodeName, this.localFilePath, this.dependency, this.isMainNode, this.baseFilePath);
+                CQConnectorInterface.executeUploadTask(this.session, this.parentNode, new java.lang.StringBuilder().append(this.parentNode.getPath()).append("/").append(this.nodeName).toString(), this.nodeName, this.localFilePath, this.dependency, this.isMainNode, this.baseFilePath);
             }
             catch (Exception ex)
             {
@@ -79,11 +79,11 @@ public partial class CQConnectorInterface : java.lang.Object
             {
                 // Keeps parentPath up to and including its last '/'. For "/a/b/file.x" that is
                 // "/a/b/". With no '/', the prefix is empty.
-                string childPath = CQConnectorInterface.v(this.parentPath.Substring(0, this.parentPath.LastIndexOf('/') + 1), this.dependent);
+                string childPath = CQConnectorInterface.relativizeNodePath(this.parentPath.Substring(0, this.parentPath.LastIndexOf('/') + 1), this.dependent);
                 CQConnectorUtil.WriteStringToLog("  {getDependencyData} Get Child Path", childPath);
-                if (!CQConnectorInterface.w(this.owner, childPath))
+                if (!this.owner.fileAlreadyProcessed(childPath))
                 {
-                    CQNode childNode = new CQNode(this.cmsSession, (CQUser)null, childPath, this.parentNode.getUserID());
+                    CQNode childNode = new CQNode(this.cmsSession, (javax.jcr.Node)null, childPath, this.parentNode.getUserID());
                     org.w3c.dom.Element element = this.document.createElement("node");
                     // The element name is the last path segment. The raw dependent string is used
                     // only when the path has no '/'.
@@ -95,7 +95,7 @@ public partial class CQConnectorInterface : java.lang.Object
                     {
                         element.setAttribute("name", this.dependent);
                     }
-                    // Nodes that do not exist on the server get the value of x() as their server
+                    // Nodes that do not exist on the server get the missing-file message as their server
                     // path instead of childPath.
                     if (childNode.exists())
                     {
@@ -103,7 +103,7 @@ public partial class CQConnectorInterface : java.lang.Object
                     }
                     else
                     {
-                        element.setAttribute("serverpath", CQConnectorInterface.x());
+                        element.setAttribute("serverpath", CQConnectorInterface.m_missingFileMessage);
                     }
                     // Both branches record the creation time. Only the version attribute differs:
                     // "Latest" or empty.
@@ -156,10 +156,10 @@ public partial class CQConnectorInterface : java.lang.Object
                     this.dependencyElements.add((object)element);
                     CQConnectorUtil.WriteStringToLog("  {getDependencyData} Add Elems", childPath, true);
                     // Recursion into the child's own dependencies happens only when requested, and
-                    // only when the w() check above was false.
+                    // only when the fileAlreadyProcessed check above was false.
                     if (this.recursive)
                     {
-                        CQConnectorInterface.y(this.owner, childNode, this.cmsSession, this.document, this.recursive, this.dependencyElements);
+                        this.owner.getDependencyData(childNode, this.cmsSession, this.document, this.recursive, this.dependencyElements);
                     }
                 }
             }
@@ -178,7 +178,7 @@ public partial class CQConnectorInterface : java.lang.Object
     /// Uploads one file from a dependency tree. Its repository folder is placed relative to the
     /// main file's folder, mirroring the local layout.
     /// </summary>
-    internal class i : CQTask
+    internal class UploadFileTask : CQTask
     {
         private CQFileNode fileNode;
 
@@ -198,7 +198,7 @@ public partial class CQConnectorInterface : java.lang.Object
 
         internal CQConnectorInterface owner;
 
-        internal i(CQConnectorInterface owner, CQFileNode fileNode, string parentPath, string mainFilePath, string baseFilePath, ConcurrentHashSet checkedPaths, string cmsSession, CQNode parentNode, string userId) : base("FileUploadWrapperTask")
+        internal UploadFileTask(CQConnectorInterface owner, CQFileNode fileNode, string parentPath, string mainFilePath, string baseFilePath, ConcurrentHashSet checkedPaths, string cmsSession, CQNode parentNode, string userId) : base("FileUploadWrapperTask")
         {
             this.owner = owner;
             this.parentPath = parentPath;
@@ -293,7 +293,7 @@ public partial class CQConnectorInterface : java.lang.Object
                 }
                 // The existing parentNode is reused when the folder is unchanged. Otherwise a node
                 // is built for the derived folder.
-                CQNode targetNode = !targetPath.Equals(this.parentPath) ? new CQNode(this.cmsSession, (CQUser)null, targetPath, this.userId) : this.parentNode;
+                CQNode targetNode = !targetPath.Equals(this.parentPath) ? new CQNode(this.cmsSession, (javax.jcr.Node)null, targetPath, this.userId) : this.parentNode;
                 string fileName = localPath.Substring(localPath.LastIndexOf('\\') + 1);
                 string[] dependents = (string[])this.fileNode.getDependents().toArray(new string[this.fileNode.getDependents().size()]);
                 string dependentsText = java.util.Arrays.toString((object[])dependents);
@@ -302,7 +302,7 @@ public partial class CQConnectorInterface : java.lang.Object
                 localPath = java.net.URLDecoder.decode(localPath, "UTF-8");
                 string currentNodePath = new java.lang.StringBuilder().append(targetNode.getPath()).append("/").append(fileName).toString();
                 CQConnectorUtil.WriteStringToLog(new java.lang.StringBuilder().append("currentNodePathInCQ: ").append(currentNodePath).toString());
-                CQNode currentNode = new CQNode(this.cmsSession, (CQUser)null, currentNodePath, targetNode.getUserID());
+                CQNode currentNode = new CQNode(this.cmsSession, (javax.jcr.Node)null, currentNodePath, targetNode.getUserID());
                 // A file that another user has checked out is not overwritten. It is reported with
                 // the locked message instead.
                 if (currentNode.exists() && currentNode.isCheckedOut() && !currentNode.isCheckedOutByCurrentUser())
@@ -317,7 +317,7 @@ public partial class CQConnectorInterface : java.lang.Object
                 // succeeded.
                 if (uploaded && isMainFile)
                 {
-                    CQConnectorInterface.r(currentNode.getPath());
+                    CQConnectorInterface.m_uploadMainNodePath = currentNode.getPath();
                 }
             }
             catch (Exception ex)
@@ -369,11 +369,11 @@ public partial class CQConnectorInterface : java.lang.Object
         public override void RunInternal()
         {
             // The node is built without a user object. userId alone identifies the owner.
-            CQNode node = new CQNode(this.cmsSession, (CQUser)null, this.nodePath, this.userId);
-            bool cancelled = CQConnectorInterface.q(this.owner, this.cmsSession, node, this.nodePath, this.userId, this.revertAllFile, this.revertUnchangedFile, this.tokens, this.ignoreLockTokens);
+            CQNode node = new CQNode(this.cmsSession, (javax.jcr.Node)null, this.nodePath, this.userId);
+            bool cancelled = this.owner.allNodeCancelCheckout(this.cmsSession, node, this.nodePath, this.userId, this.revertAllFile, this.revertUnchangedFile, this.tokens, this.ignoreLockTokens);
             if (cancelled)
             {
-                CQConnectorInterface.p().SetTaskStatus(true);
+                CQConnectorInterface.m_executor.SetTaskStatus(true);
             }
         }
     }
@@ -415,7 +415,7 @@ public partial class CQConnectorInterface : java.lang.Object
                 // Repository paths use '/', so local-style backslashes are converted before the
                 // node lookup.
                 this.nodePath = this.nodePath.Replace('\\', '/');
-                CQNode node = new CQNode(this.cmsSession, (CQUser)null, this.nodePath, this.userId);
+                CQNode node = new CQNode(this.cmsSession, (javax.jcr.Node)null, this.nodePath, this.userId);
                 // A path that does not exist is reported as missing, and nothing is downloaded.
                 if (!node.exists())
                 {
@@ -423,11 +423,11 @@ public partial class CQConnectorInterface : java.lang.Object
                     return;
                 }
                 CQConnectorUtil.WriteStringToLog("{NodeCheckout} Download file(s)", this.nodePath);
-                string result = CQConnectorInterface.n(this.owner, this.cmsSession, node, this.nodePath, this.curDirIsViewOnly, this.userId, this.checkoutWithDependents, this.ignoreLockTokens);
+                string result = this.owner.checkoutFiles(this.cmsSession, node, this.nodePath, this.curDirIsViewOnly, this.userId, this.checkoutWithDependents, this.ignoreLockTokens);
                 // The task counts as successful only when a non-empty result string came back.
                 if (result != null && result.Length != 0)
                 {
-                    CQConnectorInterface.p().SetTaskStatus(true);
+                    CQConnectorInterface.m_executor.SetTaskStatus(true);
                 }
                 CQConnectorUtil.WriteStringToLog("{NodeCheckout} Download file(s)", this.nodePath, true);
             }

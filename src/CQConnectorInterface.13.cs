@@ -6,7 +6,7 @@ using java.util;
 
 public partial class CQConnectorInterface : java.lang.Object
 {
-	internal partial class CQCheckoutTask : CQConnectorInterface.CQTask
+	internal partial class CQCheckoutTask : CQTask
 	{
 		[LineNumberTable(new byte[]
 		{
@@ -30,7 +30,7 @@ public partial class CQConnectorInterface : java.lang.Object
 						CQConnectorInterface.AddToMissingFile("File is already checked out by other user: " + path);
 						return;
 					}
-					bool flag3 = !this.bo.DownloadNode(this.cmsSession, this.node, path, this.isNodeDamAsset, this.node.getUserID(), this.filePath, this.ignoreLockTokens);
+					bool flag3 = !this.bo.NodeTryCheckout(this.cmsSession, this.node, path, this.isNodeDamAsset, this.node.getUserID(), this.filePath, this.ignoreLockTokens);
 					if (flag3)
 					{
 						return;
@@ -64,7 +64,7 @@ public partial class CQConnectorInterface : java.lang.Object
 						else
 						{
 							CQNode node = new CQNode(this.cmsSession, null, path2, userID);
-							this.bo.DownloadNodeAndDependents(this.cmsSession, node, path2, this.curDirIsViewOnly, userID, this.checkoutWithDependents, this.ignoreLockTokens);
+							this.bo.checkoutFiles(this.cmsSession, node, path2, this.curDirIsViewOnly, userID, this.checkoutWithDependents, this.ignoreLockTokens);
 						}
 					}
 				}
@@ -83,7 +83,7 @@ public partial class CQConnectorInterface : java.lang.Object
 	}
 
 	[InnerClass(null, Modifiers.Private | Modifiers.Static)]
-	internal class CQDownloadTask : CQConnectorInterface.CQTask
+	internal class CQDownloadTask : CQTask
 	{
 		[LineNumberTable(new byte[]
 		{

@@ -86,6 +86,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
         this.clearCountMap();
         global::CQConnectorInterface.m_newNodePathSet.clear();
         global::CQConnectorInterface.m_propertyMap.clear();
+        global::CQConnectorInterface.m_executor.SetTaskStatus(false);
         // The reentrant maps, the missing-file list and the task messages are cleared only when
         // asked to. Everything else is always reset, including the node tokens and the upload main
         // path.
@@ -608,6 +609,6 @@ public partial class CQConnectorInterface : global::java.lang.Object
         // Prerun is called on the caller's thread before the task is handed to the shared
         // executor, so anything it does happens before the task can start running.
         task.Prerun();
-        global::CQConnectorInterface.m_executor.execute((object)task);
+        global::CQConnectorInterface.m_executor.execute(task);
     }
 }

@@ -111,7 +111,7 @@ public partial class CQConnectorInterface
 		while (iterator.hasNext())
 		{
 			string text = (string)iterator.next();
-			ExecuteTask(new VersionLabelTask(this, text, cmsSession, versionLabel, ignoreLockTokens));
+			ExecuteTask(new AddVersionLabelTask(this, text, cmsSession, versionLabel, ignoreLockTokens));
 		}
 		exitExecutor();
 	}

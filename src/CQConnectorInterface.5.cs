@@ -175,11 +175,11 @@ public partial class CQConnectorInterface : java.lang.Object
     /// <returns></returns>
     private static string lockNode(string cmsSession, string nodePath, string userId, bool IsLockMenuEnabled, bool ignoreLockTokens)
     {
-        //Disable lock/unlock menu || ignoreLockTokens is process where we are ignoring lock token 
-        //Hence we will not get lock token and we won't use it
-        if (!IsLockMenuEnabled || ignoreLockTokens) return null;
+        //Disable lock/unlock menu: no lock is taken here
+        if (!IsLockMenuEnabled) return null;
 
-        // Goes to the four-argument overload, which takes the actual lock.
+        // Goes to the four-argument overload, which takes the actual lock; when ignoreLockTokens
+        // is set it locks without a token.
         return (lockNode(cmsSession, nodePath, userId, ignoreLockTokens));
     }
 

@@ -143,7 +143,7 @@ public partial class CQConnectorInterface : java.lang.Object
 			m_prefix = 1;
 			readSection(doc, "Business", m_SearchTagBusinessMap, queryString, index);
 			readSection(doc, "Industry", m_SearchTagIndustryMap, queryString, index);
-			readSection(doc, "LifeStyle", m_SearchTagLifeStyleMap, queryString, index);
+			readSection(doc, "Lifestyle", m_SearchTagLifeStyleMap, queryString, index);
 			readSection(doc, "Nature", m_SearchTagNatureMap, queryString, index);
 			readSection(doc, "Vectors", m_SearchTagVectorsMap, queryString, index);
 			readOtherSection(doc, "OtherTags", m_SearchTagOtherMap, queryString, index);
@@ -378,7 +378,12 @@ public partial class CQConnectorInterface : java.lang.Object
 			// needs a new lookup.
 			m_rep = null;
 			m_SortChildren = false;
-			m_SessionUserPrefNodeMap.put(text, MyHttpClient.GetPreferenceNodePath(text, userName));
+			// A user whose home is not found keeps no entry; userPrefNode then tries the sharded paths.
+			string preferenceNodePath = MyHttpClient.GetPreferenceNodePath(text, userName);
+			if (preferenceNodePath != null)
+			{
+				m_SessionUserPrefNodeMap.put(text, preferenceNodePath);
+			}
 			return true;
 		}
 		catch (System.Exception x)

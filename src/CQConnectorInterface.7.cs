@@ -43,7 +43,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 			}
 			global::java.lang.Exception exception = mapped;
 			CQConnectorUtil.WriteStackToLog(exception);
-			this.SetErrorMessage(global::java.lang.Throwable.instancehelper_getMessage(exception));
+			SetErrorMessage(global::java.lang.Throwable.instancehelper_getMessage(exception));
 		}
 		return null;
 	}
@@ -119,7 +119,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 			global::java.lang.Exception exception = mapped;
 			CQConnectorUtil.WriteStackToLog(exception);
 			// The message is wrapped in parentheses here, unlike the other operations.
-			this.SetErrorMessage("(" + global::java.lang.Throwable.instancehelper_getMessage(exception) + ")");
+			SetErrorMessage("(" + global::java.lang.Throwable.instancehelper_getMessage(exception) + ")");
 		}
 		return null;
 	}
@@ -145,7 +145,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 			}
 			global::java.lang.Exception exception = mapped;
 			CQConnectorUtil.WriteStackToLog(exception, "!!! COULD NOT LOGOUT GRACEFULLY !!!");
-			this.SetErrorMessage(global::java.lang.Throwable.instancehelper_getMessage(exception));
+			SetErrorMessage(global::java.lang.Throwable.instancehelper_getMessage(exception));
 		}
 	}
 
@@ -161,10 +161,10 @@ public partial class CQConnectorInterface : global::java.lang.Object
 		this.ClearOperationState();
 		try
 		{
-			if (!this.checkIfNodeNameIsValid(folderName, false))
+			if (!checkIfNodeNameIsValid(folderName, false))
 			{
 				CQConnectorUtil.WriteStringToLog("{CRXAddFolder}: Name invallid");
-				this.nodeInternalError();
+				nodeInternalError();
 				return null;
 			}
 			string userID = MyHttpClient.GetUserID(cmsSession);
@@ -186,13 +186,13 @@ public partial class CQConnectorInterface : global::java.lang.Object
 					if (existAsError != 0)
 					{
 						CQConnectorUtil.WriteStringToLog("{CRXAddFolder}: folder already exists");
-						this.SetErrorMessage("Folder already exists");
+						SetErrorMessage("Folder already exists");
 						return null;
 					}
 					CQConnectorUtil.WriteStringToLog("{CRXAddFolder}: return value" + folderNode.getPath());
 					return folderNode.getPath();
 				}
-				string folderNodePath = this.addFolderName(cmsSession, parentNode, folderName, existAsError != 0);
+				string folderNodePath = addFolderName(cmsSession, parentNode, folderName, existAsError != 0);
 				CQConnectorUtil.WriteStringToLog("{CRXAddFolder}: folderNodePath" + folderNodePath);
 				if (folderNodePath != null)
 				{
@@ -209,7 +209,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 			}
 			global::java.lang.Exception exception = mapped;
 			CQConnectorUtil.WriteStackToLog(exception, nodePath);
-			this.SetErrorMessage(global::java.lang.Throwable.instancehelper_getMessage(exception));
+			SetErrorMessage(global::java.lang.Throwable.instancehelper_getMessage(exception));
 		}
 		return null;
 	}
@@ -253,7 +253,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 				CQConnectorUtil.WriteStringToLog("{Upload}: Update Properties");
 				this.updateProperties(cmsSession, nodePath, CQConnectorInterface.m_propertyMap);
 				CQConnectorUtil.WriteStringToLog("{Upload} printing property map");
-				this.printStringPropertyMap(CQConnectorInterface.m_propertyMap);
+				printStringPropertyMap(CQConnectorInterface.m_propertyMap);
 				// A null main node path means nothing was recorded as uploaded, and the method
 				// returns null without an error message.
 				if (CQConnectorInterface.m_uploadMainNodePath != null)
@@ -270,7 +270,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 			{
 				global::java.lang.Exception exception = mapped;
 				CQConnectorUtil.WriteStackToLog(exception, nodePath);
-				this.SetErrorMessage(global::java.lang.Throwable.instancehelper_getMessage(exception));
+				SetErrorMessage(global::java.lang.Throwable.instancehelper_getMessage(exception));
 				return null;
 			}
 			throw;
@@ -292,7 +292,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 		{
 			global::java.util.List list = CQXmlParser.parseFolderXML(xmlFileName);
 			CQConnectorUtil.WriteStringToLog("{CRXUploadFolder} dependency list");
-			this.printStringOfFolderDependency(list);
+			printStringOfFolderDependency(list);
 			CQConnectorUtil.WriteStringToLog("{CRXUploadFolder} init executor");
 			this.initExecutor();
 			global::java.util.Iterator iterator = list.iterator();
@@ -324,7 +324,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 			this.exitExecutor();
 			CQConnectorUtil.WriteStringToLog("{CRXUploadFolder}: Update Properties");
 			this.updateProperties(cmsSession, pathCopy, CQConnectorInterface.m_propertyMap);
-			this.printStringPropertyMap(CQConnectorInterface.m_propertyMap);
+			printStringPropertyMap(CQConnectorInterface.m_propertyMap);
 			if (CQConnectorInterface.m_uploadMainNodePath != null)
 			{
 				return CQConnectorInterface.m_uploadMainNodePath;
@@ -337,7 +337,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 			{
 				global::java.lang.Exception exception = mapped;
 				CQConnectorUtil.WriteStackToLog(exception, pathCopy);
-				this.SetErrorMessage(global::java.lang.Throwable.instancehelper_getMessage(exception));
+				SetErrorMessage(global::java.lang.Throwable.instancehelper_getMessage(exception));
 				return null;
 			}
 			throw;
@@ -412,7 +412,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 			}
 			global::java.lang.Exception exception = mapped;
 			CQConnectorUtil.WriteStackToLog(exception, nodePath);
-			this.SetErrorMessage(global::java.lang.Throwable.instancehelper_getMessage(exception));
+			SetErrorMessage(global::java.lang.Throwable.instancehelper_getMessage(exception));
 		}
 		if (downloadedPath != null && new global::java.io.File(downloadedPath).exists())
 		{
@@ -471,7 +471,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 			}
 			global::java.lang.Exception exception = mapped;
 			CQConnectorUtil.WriteStackToLog(exception, nodePath);
-			this.SetErrorMessage(global::java.lang.Throwable.instancehelper_getMessage(exception));
+			SetErrorMessage(global::java.lang.Throwable.instancehelper_getMessage(exception));
 		}
 		// This runs even after an exception. If the requested node is listed as missing by the
 		// shared executor, the checkout is treated as failed and null is returned.

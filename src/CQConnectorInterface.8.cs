@@ -355,7 +355,7 @@ public partial class CQConnectorInterface : java.lang.Object
 				Iterator iter = m_nodePathMap.iterator();
 				while (iter.hasNext()) {
 					string path = (string) iter.next();
-					ExecuteTask(new DeleteRelativeNodeTask(this, path, cmsSession, cmsNodePath, returnVal));
+					ExecuteTask(new DeleteNodeTask(this, path, cmsSession, cmsNodePath, returnVal));
 				}
 
 				exitExecutor();

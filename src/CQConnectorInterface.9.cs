@@ -478,7 +478,7 @@ public partial class CQConnectorInterface : java.lang.Object
 		 * */
         public static Object CRXGetNode(String cmsSession, String cmsObjectPath)
         {
-            return null;
+            return new CQNode(cmsSession, null, cmsObjectPath, MyHttpClient.GetUserID(cmsSession));
         }
 
 

@@ -3,31 +3,6 @@ using System;
 public partial class CQConnectorInterface : global::java.lang.Object
 {
 	#region Fields
-	public static string FM_DEPENDENTS;
-	private static string CONTENT_METADATA_JSON;
-	private static string NT_FILE;
-	public static string NT_FOLDER;
-	public static string NT_UNSTRUCTURED;
-	public static string NT_VERSIONHISTORY;
-	public static string SLING_ORDERED_FOLDER;
-	public static string SLING_FOLDER;
-	public static string MIX_VERSIONABLE;
-	public static string MIX_LOCKABLE;
-	public static string DAM_ASSET;
-	public static string JCR_CONTENT;
-	public static string JCR_CREATED;
-	public static string JCR_LASTMODIFIED;
-	public static string JCR_PRIMARY_TYPE;
-	private static string COMMON_EVERYONE_FOLDER;
-	private static string USER_AREA_FOLDER;
-	private static string COMMON_PREFERENCE_FILE;
-	public static string SLING_REOURCE_TYPE;
-	public static string JCR_VERSION_STORAGE;
-	public static string JCR_VERSION_HISTORY;
-	public static string JCR_BASE_VERSION;
-	public static string JCR_VERSION_LABELS;
-	public static string JCR_VERSION_ROOT;
-	public static string JCR_UUID;
 	private static global::javax.jcr.Repository m_rep;
 	private static string m_server;
 	private global::java.io.File m_currentDir;
@@ -40,26 +15,6 @@ public partial class CQConnectorInterface : global::java.lang.Object
 	private static string[] m_DamFolders;
 	private static int m_iAllowedChar;
 	private static string m_allowedChars;
-	private static int m_prefix;
-	internal static global::java.util.HashMap m_SearchFileTypeFmDocumentsMap;
-	internal static global::java.util.HashMap m_SearchFileTypeImagesMap;
-	internal static global::java.util.HashMap m_SearchFileTypeMultimediaMap;
-	internal static global::java.util.HashMap m_SearchFileTypeDocumentsMap;
-	internal static global::java.util.HashMap m_SearchFileTypeOthersMap;
-	internal static global::java.util.HashMap m_SearchTagBusinessMap;
-	internal static global::java.util.HashMap m_SearchTagIndustryMap;
-	internal static global::java.util.HashMap m_SearchTagLifeStyleMap;
-	internal static global::java.util.HashMap m_SearchTagNatureMap;
-	internal static global::java.util.HashMap m_SearchTagVectorsMap;
-	internal static global::java.util.HashMap m_SearchTagOtherMap;
-	private static global::java.util.concurrent.ConcurrentHashMap m_SessionUserPrefNodeMap;
-	public static int MYTHREADS;
-	private static CQExecutorService m_executor;
-	private static string m_uploadMainNodePath;
-	private static ConcurrentHashSet m_nodePathMap;
-	private static ConcurrentHashSet m_newNodePathSet;
-	private static global::java.util.Map m_markNodePathMap;
-	public static global::java.util.concurrent.ConcurrentHashMap m_propertyMap;
 	#endregion
 	/// <summary>
 	/// Records a file for the missing-file report. The entry is parsed as a URI, so a file: URI is
@@ -162,7 +117,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 				}
 			}
 			// The upload runs on the executor. Errors raised inside the task are not caught here.
-			ExecuteTask(new CQConnectorInterface.g(session, node, nodeName, localFilePath, dependency, flag != 0, baseFilePath));
+			ExecuteTask(new CQConnectorInterface.UploadSingleNodeTask(session, node, nodeName, localFilePath, dependency, flag != 0, baseFilePath));
 		}
 		catch (global::System.Exception _x)
 		{
@@ -262,7 +217,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 			{
 				enableLocking(cmsSession, nodePath);
 			}
-			string text = lockNode(cmsSession, nodePath, userId, CQConnectorUtil.IsLockUnLockMenuDisabled(), flag != 0);
+			string text = lockNode(cmsSession, nodePath, userId, !CQConnectorUtil.IsLockUnLockMenuDisabled(), flag != 0);
 			if (null != text)
 			{
 				// The token is stored only when lock tokens are in use, because later WebDAV calls
@@ -431,7 +386,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 				string text2 = relativizeNodePath(global::java.lang.String.instancehelper_substring(path, 0, global::java.lang.String.instancehelper_lastIndexOf(path, "/") + 1), text);
 				if (null != text2)
 				{
-					ExecuteTask(new CQConnectorInterface.e(this, text2, cmsSession, cmsNode, flag != 0, status));
+					ExecuteTask(new CQConnectorInterface.DeleteDependentTask(this, text2, cmsSession, cmsNode, flag != 0, status));
 				}
 			}
 		}

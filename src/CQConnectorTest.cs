@@ -11,6 +11,11 @@ public class CQConnectorTest : java.lang.Object
 	{
 	}
 
+	public static void Main(string[] args)
+	{
+		main(args);
+	}
+
 	[LineNumberTable(new byte[]
 	{
 		159, 140, 130, 191, 17, 231, 69, 252, 69, 100,
@@ -22,13 +27,18 @@ public class CQConnectorTest : java.lang.Object
 		string[] array;
 		try
 		{
-			array = new string[] { "aemserver", "http://cq-host.example:4502/crx/server", "admin", "YOUR_PASSWORD", "crx.default" };
+			array = new string[] { "aemserver", "http://cq-host.example:4502/crx/server", "admin", "YOUR_PASSWORD", "crx.default", "/content/dam/kmiller/testFMPS.fm", "C:\\Users\\jdoe\\Documents\\aemserver\\content\\dam\\kmiller\\testFMPS.fm" };
+			int[] argSlots = new int[] { 1, 2, 3, 5, 6 };
+			for (int i = 0; i < args.Length && i < argSlots.Length; i++)
+			{
+				array[argSlots[i]] = args[i];
+			}
 			CQConnectorInterface cQConnectorInterface = new CQConnectorInterface();
 			bool flag = cQConnectorInterface.CreateCRXSession(array[0], array[1], array[2], array[3], array[4], "");
 			bool flag2 = flag;
 			if (flag2)
 			{
-				MyHttpClient.PutNodeContentAEM(array[0], "/content/dam/kmiller/testFMPS.fm", "C:\\Users\\jdoe\\Documents\\aemserver\\content\\dam\\kmiller\\testFMPS.fm", false, "1");
+				MyHttpClient.PutNodeContentAEM(array[0], array[5], array[6], false, "1");
 			}
 		}
 		catch (System.Exception ex)

@@ -60,8 +60,8 @@ public class CheckinOrUploadTask : CQTask
                 // A null parent path ends the task with nothing uploaded and nothing recorded.
                 if (parentPath != null)
                 {
-                    node.setComment(versionLabel);
                     CQNode parentNode = new CQNode(cmsSession, null, parentPath, userId);
+                    parentNode.setComment(versionLabel);
                     string fileName = relativeFilePath.Substring(relativeFilePath.LastIndexOf('/') + 1);
                     CQConnectorUtil.WriteStringToLog("  {uploadAllNodesContent} upload single file", original_localFilePath);CQConnectorInterface.uploadSingleNode(cmsSession, parentNode, original_localFilePath, fileName, null, userId, false, null);
                     CQConnectorUtil.WriteStringToLog("  {uploadAllNodesContent} upload single file", original_localFilePath, true);

@@ -67,7 +67,7 @@ public partial class MyHttpClient : global::java.lang.Object
         {
           Gson gson = new Gson();
           str = EntityUtils.toString(entity, "UTF-8");
-          java.lang.reflect.Type type = new MyHttpClient.j().getType();
+          java.lang.reflect.Type type = new MyHttpClient.StringListTypeToken().getType();
           obj = (object) gson.fromJson(str, type);
           if (obj == null)
             obj = (object) new ArrayList();
@@ -126,7 +126,7 @@ public partial class MyHttpClient : global::java.lang.Object
         {
           Gson gson = new Gson();
           string json = EntityUtils.toString(entity, "UTF-8");
-          java.lang.reflect.Type type = new MyHttpClient.k().getType();
+          java.lang.reflect.Type type = new MyHttpClient.LongListTypeToken().getType();
           obj = (object) gson.fromJson(json, type);
           // The response must be a JSON array whose first element Gson reads as a Long. An empty
           // array or another element type throws, and the method then returns 0.

@@ -15,13 +15,13 @@ using org.json.simple.parser;
 
 public partial class MyHttpClient : java.lang.Object
 {
-	public static string _METADATA_;
-	static int MAX_PROPS;
+	public static string _METADATA_ = "metadata.json";
+	static int MAX_PROPS = 100;
 	const string LOCK_TOKEN_HEADER = "Lock-Token";
 
-	static ConcurrentHashMap m_SessionHttpClientMap; // String -> HttpRequestInfo
+	static ConcurrentHashMap m_SessionHttpClientMap = new ConcurrentHashMap(); // String -> HttpRequestInfo
 
-	static string m_proxyType;
+	static string m_proxyType = "";
 	static string m_proxyServer;
 	static int m_proxyPort;
 

@@ -8,8 +8,6 @@ using java.util;
 using java.util.regex;
 using org.apache.commons.io;
 
-namespace CQConnector
-{
     public class CQConnectorUtil : java.lang.Object
     {
         private static string userAreaDir = java.lang.System.getenv("APPDATA") + "\\Adobe\\FrameMaker\\CQ";
@@ -455,4 +453,3 @@ namespace CQConnector
             }
         }
     }
-}

@@ -11,8 +11,6 @@ using org.w3c.dom;
 
 #nullable disable
 
-namespace OBRANOConnector.CQConnector;
-
 public partial class CQConnectorInterface : Object
 {
     /// <summary>
@@ -97,16 +95,16 @@ public partial class CQConnectorInterface : Object
         CQConnectorInterface.m_newNodePathSet.add(objectNodePath);
         CQConnectorUtil.WriteStringToLog($"UNMARKED ENTRIES: new size is: {CQConnectorInterface.m_newNodePathSet.size()}", objectNodePath);
         int isDamAsset = (node.isDamAsset() ? 1 : 0);
-        string localPath = downloadContent2(cmsSession, node, objectNodePath, useCheckoutDir: false, viewOnly != 0);
+        string localPath = downloadContent2(cmsSession, node, objectNodePath, isReadOnly: false, viewOnly != 0);
         // The task runs after the download has finished, so it works on content already on disk.
-        CQCheckoutTask task = new CQCheckoutTask(this, cmsSession, node, isDamAsset != 0, localPath, viewOnly != 0, readOnly: true, withDependents != 0, lockTokens != 0);
+        CQCheckoutTask task = new CQCheckoutTask(this, cmsSession, node, isDamAsset != 0, localPath, viewOnly != 0, true, withDependents != 0, lockTokens != 0);
         ExecuteTask(task);
         return localPath;
     }
 
     private void ClearOperationState()
     {
-        ClearOperationState(resetSHA1: true);
+        ClearOperationState(true);
     }
 
     /// <summary>
@@ -121,7 +119,7 @@ public partial class CQConnectorInterface : Object
             CQConnectorUtil.WriteStringToLog("  {RepositoryIsCQ} Get NodeTypeManager");
             CQNode cQNode = new CQNode(session, null, "/", null);
             CQConnectorInterface.m_RepositoryIsCQ = cQNode.supportDam();
-            CQConnectorUtil.WriteStringToLog("  {RepositoryIsCQ} Get NodeTypeManager", closeLog: true);
+            CQConnectorUtil.WriteStringToLog("  {RepositoryIsCQ} Get NodeTypeManager", true);
         }
         catch (Exception ex)
         {
@@ -137,7 +135,7 @@ public partial class CQConnectorInterface : Object
         try
         {
             CQConnectorUtil.WriteStringToLog("{SessionRefresh}");
-            CQConnectorUtil.WriteStringToLog("{SessionRefresh}", closeLog: true);
+            CQConnectorUtil.WriteStringToLog("{SessionRefresh}", true);
             return true;
         }
         catch (Exception ex)
@@ -276,10 +274,10 @@ public partial class CQConnectorInterface : Object
             CQConnectorUtil.WriteStringToLog("  {executeQuery} Get Node Content");
             if (!MyHttpClient.GetNodeContent(cmsSession, $"/bin/querybuilder.json?{queryBuilder.ToString()}", resultFile))
             {
-                CQConnectorUtil.WriteStringToLog("  {executeQuery} Get Node Content", closeLog: true);
+                CQConnectorUtil.WriteStringToLog("  {executeQuery} Get Node Content", true);
                 return null;
             }
-            CQConnectorUtil.WriteStringToLog("  {executeQuery} Get Node Content", closeLog: true);
+            CQConnectorUtil.WriteStringToLog("  {executeQuery} Get Node Content", true);
             return resultFile;
         }
         catch (Exception ex)
@@ -330,10 +328,10 @@ public partial class CQConnectorInterface : Object
                 Element nodeElement = null;
                 CQConnectorUtil.WriteStringToLog("  {createSearchResult} Get Path", nodePath);
                 string path = cQNode.getPath();
-                CQConnectorUtil.WriteStringToLog("  {createSearchResult} Get Path", nodePath, closeLog: true);
+                CQConnectorUtil.WriteStringToLog("  {createSearchResult} Get Path", nodePath, true);
                 CQConnectorUtil.WriteStringToLog("  {createSearchResult} Get Name", nodePath);
                 string name = cQNode.getName();
-                CQConnectorUtil.WriteStringToLog("  {createSearchResult} Get Name", nodePath, closeLog: true);
+                CQConnectorUtil.WriteStringToLog("  {createSearchResult} Get Name", nodePath, true);
                 nodeElement = document.createElement("node");
                 nodeElement.setAttribute("name", name);
                 nodeElement.setAttribute("serverpath", path);
@@ -343,7 +341,7 @@ public partial class CQConnectorInterface : Object
                     // Versionable nodes are always shown as "latest" with no lookup of the base
                     // version, and isLatestVersion below is always "True".
                     nodeElement.setAttribute("version", "latest");
-                    CQConnectorUtil.WriteStringToLog("  {createSearchResult} Get Base Version", nodePath, closeLog: true);
+                    CQConnectorUtil.WriteStringToLog("  {createSearchResult} Get Base Version", nodePath, true);
                 }
                 else
                 {
@@ -351,7 +349,7 @@ public partial class CQConnectorInterface : Object
                 }
                 CQConnectorUtil.WriteStringToLog("  {createSearchResult} Get jcr:created", nodePath);
                 nodeElement.setAttribute("createdon", cQNode.getCreated());
-                CQConnectorUtil.WriteStringToLog("  {createSearchResult} Get jcr:created", nodePath, closeLog: true);
+                CQConnectorUtil.WriteStringToLog("  {createSearchResult} Get jcr:created", nodePath, true);
                 if (cQNode.isCheckedOut())
                 {
                     nodeElement.setAttribute("ischeckedout", "True");

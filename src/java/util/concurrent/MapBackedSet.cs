@@ -5,8 +5,6 @@ using System.Security;
 using IKVM.Attributes;
 using IKVM.Runtime;
 
-namespace java.util.concurrent
-{
 	/// <summary>
 	/// A Set view over a map whose keys are the elements, with Boolean.TRUE as a placeholder value.
 	/// Thread safety and iteration behavior come from whichever map is supplied.
@@ -111,4 +109,3 @@ namespace java.util.concurrent
 
 		private const long serialVersionUID = -8347878570391674042L;
 	}
-}

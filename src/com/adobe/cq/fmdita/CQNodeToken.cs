@@ -3,8 +3,6 @@ using System.Runtime.CompilerServices;
 using IKVM.Attributes;
 using IKVM.Runtime;
 
-namespace com.adobe.cq.fmdita
-{
 	/// <summary>
 	/// Describes one locked repository node. The lock token and user id are fixed at construction,
 	/// and the local file path is set only by the second constructor. The modification time stays
@@ -117,4 +115,3 @@ namespace com.adobe.cq.fmdita
 		[Signature("LConcurrentHashSet<LCQNodeToken;>;")]
 		private static ConcurrentHashSet m_lockTokenList;
 	}
-}

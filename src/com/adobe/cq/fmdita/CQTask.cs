@@ -3,8 +3,6 @@ using System.Runtime.CompilerServices;
 using IKVM.Attributes;
 using IKVM.Runtime;
 
-namespace com.adobe.cq.fmdita
-{
 	/// <summary>
 	/// Base for background jobs that log how many tasks are active. Subclasses put their work in
 	/// RunInternal; run adds the logging and the count adjustment around it.
@@ -78,4 +76,3 @@ namespace com.adobe.cq.fmdita
 		/// </summary>
 		public static global::java.util.concurrent.atomic.AtomicInteger concurrentTasks;
 	}
-}

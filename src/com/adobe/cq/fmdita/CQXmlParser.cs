@@ -3,8 +3,6 @@ using System.Runtime.CompilerServices;
 using IKVM.Attributes;
 using IKVM.Runtime;
 
-namespace com.adobe.cq.fmdita
-{
 	public class CQXmlParser : global::java.lang.Object
 	{
 		[Signature("(Ljava/lang/String;)Ljava/util/ArrayList<LCQFileNode;>;")]
@@ -43,7 +41,7 @@ namespace com.adobe.cq.fmdita
 						// is not a text node, or which has no children, throws here, and the whole
 						// parse ends with a partial list.
 						string text = global::java.lang.String.instancehelper_trim(node.getFirstChild().getNodeValue());
-						global::com.adobe.cq.fmdita.CQConnectorUtil.WriteStringToLog("XML PARSE: New node", text);
+						global::CQConnectorUtil.WriteStringToLog("XML PARSE: New node", text);
 						global::java.util.ArrayList arrayList2 = new global::java.util.ArrayList();
 						global::org.w3c.dom.Node node2 = node.getFirstChild();
 						// Every element child is taken as a dependency path, whatever its tag
@@ -66,17 +64,17 @@ namespace com.adobe.cq.fmdita
 								// into forward slashes. Absolute ones are logged and dropped.
 								if (!file2.isAbsolute())
 								{
-									global::com.adobe.cq.fmdita.CQConnectorUtil.WriteStringToLog("XML PARSE: Dependent added", text2);
+									global::CQConnectorUtil.WriteStringToLog("XML PARSE: Dependent added", text2);
 									arrayList2.add(global::java.lang.String.instancehelper_replace(text2, '\\', '/'));
 								}
 								else
 								{
-									global::com.adobe.cq.fmdita.CQConnectorUtil.WriteStringToLog("XML PARSE: Dependent not added", text2);
+									global::CQConnectorUtil.WriteStringToLog("XML PARSE: Dependent not added", text2);
 								}
 							}
 							node2 = node2.getNextSibling();
 						}
-						arrayList.add(new global::com.adobe.cq.fmdita.CQFileNode(text, arrayList2));
+						arrayList.add(new global::CQFileNode(text, arrayList2));
 						num++;
 					}
 				}
@@ -89,7 +87,7 @@ namespace com.adobe.cq.fmdita
 					{
 						throw;
 					}
-					global::com.adobe.cq.fmdita.CQConnectorUtil.WriteStackToLog(ex2, xmlFile);
+					global::CQConnectorUtil.WriteStackToLog(ex2, xmlFile);
 				}
 			}
 			return arrayList;
@@ -148,7 +146,7 @@ namespace com.adobe.cq.fmdita
 							arrayList2 = new global::java.util.ArrayList();
 						}
 						string text2 = global::java.lang.String.instancehelper_trim(node.getFirstChild().getNodeValue());
-						global::com.adobe.cq.fmdita.CQConnectorUtil.WriteStringToLog("XML PARSE: New node", text2);
+						global::CQConnectorUtil.WriteStringToLog("XML PARSE: New node", text2);
 						global::java.util.ArrayList arrayList3 = new global::java.util.ArrayList();
 						global::org.w3c.dom.Node node2 = node.getFirstChild();
 						while (node2 != null)
@@ -163,17 +161,17 @@ namespace com.adobe.cq.fmdita
 								global::java.io.File file2 = new global::java.io.File(text3);
 								if (!file2.isAbsolute())
 								{
-									global::com.adobe.cq.fmdita.CQConnectorUtil.WriteStringToLog("XML PARSE: Dependent added", text3);
+									global::CQConnectorUtil.WriteStringToLog("XML PARSE: Dependent added", text3);
 									arrayList3.add(global::java.lang.String.instancehelper_replace(text3, '\\', '/'));
 								}
 								else
 								{
-									global::com.adobe.cq.fmdita.CQConnectorUtil.WriteStringToLog("XML PARSE: Dependent not added", text3);
+									global::CQConnectorUtil.WriteStringToLog("XML PARSE: Dependent not added", text3);
 								}
 							}
 							node2 = node2.getNextSibling();
 						}
-						arrayList2.add(new global::com.adobe.cq.fmdita.CQFileNode(text2, arrayList3));
+						arrayList2.add(new global::CQFileNode(text2, arrayList3));
 						num++;
 					}
 					// Stores the last group, which no later target closes.
@@ -190,7 +188,7 @@ namespace com.adobe.cq.fmdita
 					{
 						throw;
 					}
-					global::com.adobe.cq.fmdita.CQConnectorUtil.WriteStackToLog(ex2, xmlFile);
+					global::CQConnectorUtil.WriteStackToLog(ex2, xmlFile);
 				}
 			}
 			return arrayList;
@@ -239,4 +237,3 @@ namespace com.adobe.cq.fmdita
 		{
 		}
 	}
-}
