@@ -25,7 +25,6 @@ namespace java.lang
 				case bool b: return b ? "true" : "false";
 				case char c: return c.ToString();
 				case double d: return Double.toString(d);
-				case float f: return Double.toString(f);
 				case global::System.IFormattable n: return n.ToString(null, global::System.Globalization.CultureInfo.InvariantCulture);
 				default: return o.ToString();
 			}
@@ -60,17 +59,16 @@ namespace java.lang
 		{
 			try
 			{
-				var text = new global::System.Text.StringBuilder();
 				string prefix = "";
 				for (int depth = 0; x != null && depth < 20; depth++)
 				{
-					text.Append(prefix).Append(Describe(x)).Append('\n');
-					foreach (StackTraceElement e in StackTraceElement.Of(x is Throwable t && t.mappedFrom != null ? t.mappedFrom : x))
-						text.Append("\tat ").Append(e.toString()).Append('\n');
-					x = x is Throwable u && u.mappedFrom != null ? u.mappedFrom.InnerException : x.InnerException;
+					s.println(prefix + Describe(x));
+					var original = x is Throwable t && t.mappedFrom != null ? t.mappedFrom : x;
+					foreach (StackTraceElement e in StackTraceElement.Of(original))
+						s.println("\tat " + e.toString());
+					x = original.InnerException;
 					prefix = "Caused by: ";
 				}
-				s.write(text.ToString());
 			}
 			catch (global::System.Exception)
 			{
