@@ -23,7 +23,7 @@ namespace com.google.gson
 			{
 				document = JsonDocument.Parse(json);
 			}
-			catch (JsonException e)
+			catch (System.Exception e) when (e is JsonException || e is System.ArgumentException)
 			{
 				throw new JsonSyntaxException(e.Message);
 			}

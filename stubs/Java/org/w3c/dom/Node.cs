@@ -84,12 +84,10 @@ namespace org.w3c.dom
 					else
 						Xml.InsertBefore(newChild.Xml, refChild.Xml);
 				}
-				catch (System.ArgumentException)
+				catch (System.Exception e) when (e is System.ArgumentException || e is System.InvalidOperationException)
 				{
-					throw new DOMException(DOMException.WRONG_DOCUMENT_ERR, "WRONG_DOCUMENT_ERR: A node is used in a different document than the one that created it.");
-				}
-				catch (System.InvalidOperationException)
-				{
+					if (newChild.Lock != Lock)
+						throw new DOMException(DOMException.WRONG_DOCUMENT_ERR, "WRONG_DOCUMENT_ERR: A node is used in a different document than the one that created it.");
 					throw new DOMException(DOMException.HIERARCHY_REQUEST_ERR, "HIERARCHY_REQUEST_ERR: An attempt was made to insert a node where it is not permitted.");
 				}
 			}

@@ -25,7 +25,7 @@ namespace org.json.simple.parser
 			{
 				document = JsonDocument.Parse(s, Options);
 			}
-			catch (JsonException e)
+			catch (System.Exception e) when (e is JsonException || e is System.ArgumentException)
 			{
 				throw new ParseException(e.Message);
 			}
