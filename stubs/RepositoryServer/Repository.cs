@@ -192,6 +192,21 @@ internal sealed class Repository
         node.Props["jcr:predecessors"] = new[] { (string)rootVersion.Props["jcr:uuid"] };
     }
 
+    // Copies the subtree under parent as name. The copy gets new uuids, creation dates and version
+    // histories (through AddMixin); locks are not copied.
+    public RepoNode Copy(RepoNode source, RepoNode parent, string name)
+    {
+        var copy = parent.Add(name, source.PrimaryType);
+        foreach (var (key, value) in source.Props)
+            if (!ProtectedProps.Contains(key))
+                copy.Props[key] = value;
+        foreach (var mixin in source.Mixins)
+            AddMixin(copy, mixin);
+        foreach (var child in source.Children)
+            Copy(child, copy, child.Name);
+        return copy;
+    }
+
     static string HistoryParentPath(string id) => $"{VersionStorage}/{id[..2]}/{id[2..4]}/{id[4..6]}";
 
     public RepoNode HistoryOf(RepoNode node) =>

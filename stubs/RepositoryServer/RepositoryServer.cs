@@ -3,7 +3,7 @@
 // answers what the client sends (shared/notes/repository-server.md), with Basic auth on every request:
 //  - Sling-style JSON: {node}.0.json / .1.json / .infinity.json, property resources, .version.json;
 //    file content (also of a version's original rendition); PUT of files; Sling POST (types,
-//    properties, mixins, absolute property paths, multi-values, removal); DELETE;
+//    properties, mixins, absolute property paths, multi-values, removal, copy and move); DELETE;
 //  - WebDAV: LOCK/UNLOCK with Lock-Token under /crx/server/{workspace}/jcr:root{path}, LABEL on a
 //    version node, and the repository-descriptors REPORT;
 //  - version storage under /jcr:system/jcr:versionStorage, with labels and comments;
@@ -274,6 +274,8 @@ internal sealed class RequestHandler(Repository repo, bool withPackage)
     Reply Post(Request r)
     {
         var node = repo.Find(r.Path);
+        if (r.Param(":operation") is "copy" or "move")
+            return CopyOrMove(r, node, r.Param(":operation") == "move");
         bool created = node == null;
         if (!created && Repository.LockedByOther(node, r.User))
             return Fail(423, node.Path);
@@ -290,6 +292,35 @@ internal sealed class RequestHandler(Repository repo, bool withPackage)
             repo.SetProperty(owner, propertyPath[(propertyPath.LastIndexOf('/') + 1)..], values.ToArray());
         }
         return Json(new { path = node.Path, status = created ? "created" : "modified" }, created ? 201 : 200);
+    }
+
+    // Sling's :operation=copy|move on the source node: :dest is the new node's path, or its parent
+    // when it ends with '/'. A copy gets its own uuids and version histories; a move keeps them.
+    Reply CopyOrMove(Request r, RepoNode node, bool move)
+    {
+        if (node == null || node.Parent == null)
+            return Fail(node == null ? 404 : 409, "no source at " + r.Path);
+        var dest = r.Param(":dest") ?? "";
+        if (dest.EndsWith('/'))
+            dest += node.Name;
+        var parent = repo.Find(Repository.ParentPath(dest));
+        if (!dest.StartsWith('/') || parent == null || repo.Find(dest) != null)
+            return Fail(412, $"cannot {(move ? "move" : "copy")} {node.Path} to {dest}");
+        if (dest == node.Path || dest.StartsWith(node.Path + "/"))
+            return Fail(409, dest + " is inside " + node.Path);
+        if (move && node.Descendants().Prepend(node).Any(n => Repository.LockedByOther(n, r.User)))
+            return Fail(423, node.Path);
+        var name = dest[(dest.LastIndexOf('/') + 1)..];
+        if (move)
+        {
+            node.Parent.Children.Remove(node);
+            node.Parent = parent;
+            node.Name = name;
+            parent.Children.Add(node);
+        }
+        else
+            repo.Copy(node, parent, name);
+        return Json(new { path = dest, status = "created" }, 201);
     }
 
     Reply Delete(Request r)
