@@ -8,7 +8,7 @@ namespace java.io
 {
 	/// <summary>
 	/// Paths are kept in Windows form: '/' and '\' both separate, duplicate and trailing separators are
-	/// dropped, and getPath, getAbsolutePath, getCanonicalPath and toString give '\' paths. A path that
+	/// dropped, and getPath, getCanonicalPath and toString give '\' paths. A path that
 	/// starts with '\' (or "X:\", or "\\") is absolute; a relative path resolves against the current
 	/// directory. Only on disk does a path take this machine's form (see ToMachinePath). Boolean
 	/// methods return false rather than throw.
@@ -106,8 +106,6 @@ namespace java.io
 		}
 
 		public bool isAbsolute() => IsAbsolute(path);
-
-		public string getAbsolutePath() => Absolute(path);
 
 		public File getAbsoluteFile() => new File(Absolute(path));
 

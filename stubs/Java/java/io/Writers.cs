@@ -74,9 +74,8 @@ namespace java.io
 	{
 		public PrintWriter(Writer @out) : base(@out?.BaseWriter ?? throw new java.lang.NullPointerException()) { }
 
-		public virtual void print(string s) => Quietly(() => BaseWriter.Write(s ?? "null"));
-
-		public virtual void println(string x) => Quietly(() => BaseWriter.WriteLine(x ?? "null"));
+		/// <summary>Writes x ("null" for null) and this machine's line separator.</summary>
+		public virtual void println(string x) => Quietly(() => Run(() => BaseWriter.WriteLine(x ?? "null")));
 
 		public override void write(string str) => Quietly(() => base.write(str));
 
@@ -92,6 +91,7 @@ namespace java.io
 			}
 			catch (IOException)
 			{
+				// Java's PrintWriter records the failure instead of throwing it.
 			}
 		}
 	}

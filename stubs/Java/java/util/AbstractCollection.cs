@@ -69,22 +69,8 @@ namespace java.util
 			return result;
 		}
 
-		public override string toString()
-		{
-			List<string> parts = new List<string>();
-			for (Iterator it = iterator(); it.hasNext();)
-			{
-				object o = it.next();
-				parts.Add(o == this ? "(this Collection)" : Text(o));
-			}
-			return "[" + string.Join(", ", parts) + "]";
-		}
-
 		/// <summary>Java equality: both null, or equals.</summary>
 		internal static bool Same(object a, object b) => a == null ? b == null : a.Equals(b);
-
-		/// <summary>Java String.valueOf for an element.</summary>
-		internal static string Text(object o) => o == null ? "null" : o.ToString();
 	}
 
 	public abstract class AbstractSet : AbstractCollection, Set

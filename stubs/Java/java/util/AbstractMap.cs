@@ -1,6 +1,4 @@
 // Stand-in for java.util.AbstractMap and java.util.AbstractMap.SimpleEntry (Java class library).
-using System.Collections.Generic;
-
 namespace java.util
 {
 	public abstract class AbstractMap : java.lang.Object, Map
@@ -22,16 +20,6 @@ namespace java.util
 		/// <summary>A live view whose iteration yields SimpleEntry copies of the entries present when it starts.</summary>
 		public virtual Set entrySet() => new View(this, true);
 
-		public override string toString()
-		{
-			List<string> parts = new List<string>();
-			foreach (SimpleEntry e in Entries())
-			{
-				parts.Add((e.getKey() == this ? "(this Map)" : AbstractCollection.Text(e.getKey())) + "=" + (e.getValue() == this ? "(this Map)" : AbstractCollection.Text(e.getValue())));
-			}
-			return "{" + string.Join(", ", parts) + "}";
-		}
-
 		/// <summary>A consistent copy of the current entries.</summary>
 		internal abstract SimpleEntry[] Entries();
 
@@ -49,8 +37,6 @@ namespace java.util
 			public virtual object getKey() => key;
 
 			public virtual object getValue() => value;
-
-			public override string toString() => AbstractCollection.Text(key) + "=" + AbstractCollection.Text(value);
 		}
 
 		private sealed class View : AbstractSet
@@ -65,10 +51,6 @@ namespace java.util
 			}
 
 			public override int size() => map.size();
-
-			public override bool contains(object o) => entries ? base.contains(o) : map.containsKey(o);
-
-			public override void clear() => map.clear();
 
 			public override Iterator iterator()
 			{

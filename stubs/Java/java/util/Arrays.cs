@@ -13,7 +13,7 @@ namespace java.util
 			string[] parts = new string[a.Length];
 			for (int i = 0; i < a.Length; i++)
 			{
-				parts[i] = AbstractCollection.Text(a[i]);
+				parts[i] = a[i] == null ? "null" : a[i].ToString();
 			}
 			return "[" + string.Join(", ", parts) + "]";
 		}

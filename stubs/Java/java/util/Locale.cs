@@ -27,8 +27,6 @@ namespace java.util
 			defaultLocale = newLocale ?? throw new java.lang.NullPointerException("Can't set default locale to NULL");
 		}
 
-		public override string toString() => country.Length == 0 ? language : language + "_" + country;
-
 		/// <summary>The .NET culture for this locale; the invariant culture when .NET does not know it.</summary>
 		internal CultureInfo ToCultureInfo()
 		{

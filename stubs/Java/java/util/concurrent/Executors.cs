@@ -35,18 +35,14 @@ namespace java.util.concurrent
 
 	public sealed class TimeUnit : java.lang.Object
 	{
-		public static readonly TimeUnit SECONDS = new TimeUnit(1000L, "SECONDS");
+		public static readonly TimeUnit SECONDS = new TimeUnit(1000L);
 
 		private readonly long millis;
-		private readonly string name;
 
-		private TimeUnit(long millis, string name)
+		private TimeUnit(long millis)
 		{
 			this.millis = millis;
-			this.name = name;
 		}
-
-		public override string toString() => name;
 
 		internal long ToMillis(long duration) => duration > long.MaxValue / millis ? long.MaxValue : duration < long.MinValue / millis ? long.MinValue : duration * millis;
 	}

@@ -19,8 +19,6 @@ namespace java.util.concurrent.atomic
 		public int incrementAndGet() => Interlocked.Increment(ref value);
 
 		public int getAndDecrement() => Interlocked.Decrement(ref value) + 1;
-
-		public override string toString() => get().ToString();
 	}
 
 	public class AtomicBoolean : java.lang.Object
@@ -35,7 +33,5 @@ namespace java.util.concurrent.atomic
 		public bool get() => Volatile.Read(ref value) != 0;
 
 		public void set(bool newValue) => Volatile.Write(ref value, newValue ? 1 : 0);
-
-		public override string toString() => get() ? "true" : "false";
 	}
 }
