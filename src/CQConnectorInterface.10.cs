@@ -271,7 +271,8 @@ public partial class CQConnectorInterface
                     // CQNode.
                     string text2 = String.instancehelper_replace((string)entry.getKey(), '\\', '/');
                     CQNode node = new CQNode(cmsSession, null, text2, text);
-                    downloadNodeAndDependents(cmsSession, node, text2, @readOnly != 0);
+                    if (downloadNodeAndDependents(cmsSession, node, text2, @readOnly != 0) != null)
+                        CQConnectorInterface.m_executor.SetTaskStatus(true);
                 }
             }
             exitExecutor();
