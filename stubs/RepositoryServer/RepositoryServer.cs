@@ -82,10 +82,7 @@ internal sealed class RequestHandler(Repository repo, bool withPackage)
         PropertyNamingPolicy = JsonNamingPolicy.CamelCase,
         DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull,
     };
-    static readonly FileExtensionContentTypeProvider MimeTypes = new()
-    {
-        Mappings = { [".fm"] = "application/vnd.framemaker", [".book"] = "application/vnd.framemaker", [".mif"] = "application/vnd.mif" },
-    };
+    static readonly FileExtensionContentTypeProvider MimeTypes = new();
 
     // Body holds the raw body, or the uploaded file of a multipart form.
     sealed record Request(string Method, string Path, IQueryCollection Query, IFormCollection Form, byte[] Body, string User, string LockToken)

@@ -94,21 +94,21 @@ public abstract class SearchJobs
         Upload(cq, s, "sr4", ("a.fm", new string[0]), ("b.fm", new string[0]), ("c.png", new string[0]));
         SetProperty("/content/dam/sr4/b.fm/jcr:content/metadata", "cq:tags", "lifestyle:sport");
         SetProperty("/content/dam/sr4/c.png/jcr:content/metadata", "cq:tags", "nature:tree", "x:y");
-        string pref = Stand.LocalFile("sr/pref.xml", "<Preferences><FileTypes><FmDocuments><Type label='FrameMaker' mimetypes='application/vnd.framemaker, application/x-mif'/><Type label='Bad'/></FmDocuments>"
+        string pref = Stand.LocalFile("sr/pref.xml", "<Preferences><FileTypes><FmDocuments><Type label='Book' mimetypes='application/octet-stream, application/x-mif'/><Type label='Bad'/></FmDocuments>"
             + "<Images><Type label='PNG' mimetypes='image/png'/></Images></FileTypes><Tags><Lifestyle><Tag label='Sport' mimetypes='lifestyle:sport'/></Lifestyle></Tags></Preferences>");
         string written = Stand.Win(Path.Combine(Stand.Root, "sr-advancesearch.xml"));
 
         Assert.False(cq.CQReadPreference(Stand.Win(Path.Combine(Stand.Root, "none.xml")), written));
         Assert.True(cq.CQReadPreference(pref, written));
         var catalogue = XElement.Load(Stand.Unix(written));
-        Assert.Equal(new[] { "FrameMaker" }, catalogue.Element("FileTypes").Element("FmDocuments").Elements("Entry").Select(e => e.Attribute("label").Value));
+        Assert.Equal(new[] { "Book" }, catalogue.Element("FileTypes").Element("FmDocuments").Elements("Entry").Select(e => e.Attribute("label").Value));
         Assert.Equal(new[] { "Sport" }, catalogue.Element("Tags").Element("Lifestyle").Elements("Entry").Select(e => e.Attribute("label").Value));
 
         string Query(string name, string body) =>
             cq.CQAdvanceSearchQueryExec(s, Stand.LocalFile("sr/" + name, "<Query><FullText label='text of'/><Path path='/content/dam/sr4'/>" + body + "</Query>"));
-        // File type by label, tag by label: FrameMaker files tagged Sport.
+        // File type by label, tag by label: book files tagged Sport.
         Assert.Equal(new[] { "b.fm=/content/dam/sr4/b.fm" },
-            Listed(Query("q1.xml", "<FileTypes><FmDocuments><Type label='FrameMaker'/></FmDocuments></FileTypes><Tags><Lifestyle><Tag label='Sport'/></Lifestyle></Tags>")));
+            Listed(Query("q1.xml", "<FileTypes><FmDocuments><Type label='Book'/></FmDocuments></FileTypes><Tags><Lifestyle><Tag label='Sport'/></Lifestyle></Tags>")));
         // Others/OtherTags carry their own values; the date range bounds the last modification.
         string today = DateTime.UtcNow.ToString("yyyy-MM-dd"), tomorrow = DateTime.UtcNow.AddDays(1).ToString("yyyy-MM-dd");
         Assert.Equal(new[] { "c.png=/content/dam/sr4/c.png" },
