@@ -544,10 +544,16 @@ public partial class CQConnectorInterface : java.lang.Object
                 CQConnectorUtil.WriteStringToLog("{GetParentNode} Get Parent", nodePath, true);
                 return retValue;
             }
-            catch (java.lang.Exception e)
+            catch (System.Exception x)
             {
                 // Errors return null and are only logged here. No error message is set, unlike the
-                // listing methods.
+                // listing methods. A missing node has no type, so the type check above throws a
+                // .NET NullReferenceException, which is mapped to its Java counterpart here.
+                java.lang.Exception e = IKVM.Runtime.ByteCodeHelper.MapException<java.lang.Exception>(x, IKVM.Runtime.ByteCodeHelper.MapFlags.None);
+                if (e == null)
+                {
+                    throw;
+                }
                 CQConnectorUtil.WriteStackToLog(e, nodePath);
                 return null;
             }
