@@ -10,7 +10,6 @@ public sealed class BrowseWithoutPackageTests(WithoutPackage server) : BrowseCas
 
 public abstract class BrowseCases(Server server)
 {
-
     // Sends a request to the stand-in apart from the connector, to lay out a test's data.
     internal static void Call(Server server, string method, string path, string user = "admin", params string[] form)
     {
@@ -24,16 +23,23 @@ public abstract class BrowseCases(Server server)
         Assert.True(client.Send(request).IsSuccessStatusCode, method + " " + path);
     }
 
+    // A DAM folder /content/dam/{name} holding the files.
+    internal static string Folder(Server server, string name, params string[] files)
+    {
+        string folder = "/content/dam/" + name;
+        Call(server, "POST", folder, "admin", "./jcr:primaryType", "sling:OrderedFolder");
+        foreach (var file in files)
+            Call(server, "PUT", folder + "/" + file);
+        return folder;
+    }
+
     // A folder holding a sub-folder, a plain node, a.fm, b.fm (depends on a.fm and gone.fm, checked
     // out by admin) and c.fm (checked out by author).
     string Seed(string name)
     {
-        string folder = "/content/dam/" + name;
-        Call(server, "POST", folder, "admin", "./jcr:primaryType", "sling:OrderedFolder");
+        string folder = Folder(server, name, "c.fm", "a.fm", "b.fm");
         Call(server, "POST", folder + "/zeta", "admin", "./jcr:primaryType", "sling:OrderedFolder");
         Call(server, "POST", folder + "/misc", "admin", "./jcr:primaryType", "nt:unstructured");
-        foreach (var file in new[] { "c.fm", "a.fm", "b.fm" })
-            Call(server, "PUT", folder + "/" + file);
         Call(server, "POST", folder + "/b.fm/jcr:content", "admin", "fmDependents", "a.fm", "fmDependents", "gone.fm");
         Call(server, "LOCK", "/crx/server/crx.default/jcr:root" + folder + "/b.fm", "admin");
         Call(server, "LOCK", "/crx/server/crx.default/jcr:root" + folder + "/c.fm", "author");
@@ -92,17 +98,19 @@ public abstract class BrowseCases(Server server)
     {
         string folder = Seed("browse-facts");
         var (cq, s) = server.Connect();
-        string file = folder + "/b.fm", plain = folder + "/a.fm", missing = folder + "/none.fm";
+        string file = folder + "/b.fm", missing = folder + "/none.fm";
+        string[] paths = { folder, file, folder + "/misc", folder + "/c.fm", missing };
 
-        Assert.Equal(new[] { true, true, false }, new[] { folder, file, missing }.Select(p => cq.CRXIsNode(s, p)));
-        Assert.Equal(new[] { true, true, false }, new[] { folder, file, missing }.Select(p => cq.PathExist(s, p)));
-        // A folder that can hold DAM assets counts as one: its parent is given, as for a file; a
+        Assert.Equal(new[] { true, true, true, true, false }, paths.Select(p => cq.CRXIsNode(s, p)));
+        Assert.Equal(new[] { true, true, true, true, false }, paths.Select(p => cq.PathExist(s, p)));
+        // A folder that can hold DAM assets counts as one and gives its parent, as a file does; a
         // folder of another type is its own parent.
-        Assert.Equal(new[] { "/content/dam", folder, folder, "/home/users", null }, new[] { folder, file, folder + "/misc", "/home/users", missing }.Select(p => cq.CQGetParentNode(s, p)));
-        Assert.Equal(new[] { true, true, false, false }, new[] { folder, file, folder + "/misc", missing }.Select(p => cq.CRXIsNodeDamAsset(s, p)));
-        Assert.Equal(new[] { true, true, false, false }, new[] { folder, file, folder + "/misc", missing }.Select(p => cq.CQNodeSupportsDamAsset(s, p)));
-        Assert.Equal(new[] { false, true, false, false }, new[] { folder, file, folder + "/c.fm", missing }.Select(p => cq.IsNodeIsCheckedOutByCurrentUser(s, p)));
-        Assert.Equal(new[] { false, true, false, false }, new[] { folder, file, plain, missing }.Select(p => cq.CRXNodeContainsFMDependents(s, p)));
+        Assert.Equal(new[] { "/content/dam", folder, folder, folder, null }, paths.Select(p => cq.CQGetParentNode(s, p)));
+        Assert.Equal("/home/users", cq.CQGetParentNode(s, "/home/users"));
+        Assert.Equal(new[] { true, true, false, true, false }, paths.Select(p => cq.CRXIsNodeDamAsset(s, p)));
+        Assert.Equal(new[] { true, true, false, true, false }, paths.Select(p => cq.CQNodeSupportsDamAsset(s, p)));
+        Assert.Equal(new[] { false, true, false, false, false }, paths.Select(p => cq.IsNodeIsCheckedOutByCurrentUser(s, p)));
+        Assert.Equal(new[] { false, true, false, false, false }, paths.Select(p => cq.CRXNodeContainsFMDependents(s, p)));
         Assert.Equal(folder + "/gone.fm", cq.CQGetMissingNodePath(s, file, "gone"));
         Assert.Null(cq.CQGetMissingNodePath(s, file, "a.fm"));
         Assert.Null(cq.CQGetMissingNodePath(s, missing, "gone"));

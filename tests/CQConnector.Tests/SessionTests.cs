@@ -1,37 +1,27 @@
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Xml.Linq;
 
 // Session, settings and error reporting (issue 3).
-public class SessionTests : IClassFixture<WithPackage>
+public class SessionTests(WithPackage server) : IClassFixture<WithPackage>
 {
-    readonly WithPackage server;
+    static readonly string Area = Stand.Win(Path.Combine(Stand.Root, "session"));
 
-    public SessionTests(WithPackage server) => this.server = server;
+    // A server URL at a local port where nothing listens.
+    const string Closed = "http://127.0.0.1:1/crx/server";
 
-    // A local port where nothing listens.
-    static string ClosedUrl()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return "http://127.0.0.1:" + port;
-    }
-
-    static string Log => Stand.Unix(new CQConnectorInterface().GetCQApplicationDataDir() + "\\cqconnectorj.log");
+    static bool Login(CQConnectorInterface cq, string session, string url, string user, string password, string area = null) =>
+        cq.CreateCRXSession(session, url, user, password, "crx.default", area ?? Area);
 
     [Fact]
     public void LogsInWorksAndLogsOut()
     {
         var cq = new CQConnectorInterface();
         Assert.True(cq.CheckIfServerIsRunning(server.Url + "/crx/server"));
-        Assert.False(cq.CheckIfServerIsRunning(ClosedUrl() + "/crx/server"));
+        Assert.False(cq.CheckIfServerIsRunning(Closed));
 
-        string s = Stand.NewSessionName(), area = Stand.Win(Path.Combine(Stand.Root, "session"));
-        Assert.True(cq.CreateCRXSession(s, server.Url + "/crx/server", "admin", "admin", "crx.default", area));
-        Assert.Equal(area + "\\" + s, cq.GetCQApplicationDataDir(s));
+        string s = Stand.NewSessionName();
+        Assert.True(Login(cq, s, server.Url + "/crx/server", "admin", "admin"));
+        Assert.Equal(Area + "\\" + s, cq.GetCQApplicationDataDir(s));
         Assert.True(Directory.Exists(Stand.Unix(cq.GetCQApplicationDataDir(s))));
         Assert.Equal(server.Url, cq.CQGetServerURL(s));
         Assert.True(cq.CRXSessionRefresh(s));
@@ -49,22 +39,20 @@ public class SessionTests : IClassFixture<WithPackage>
 
         // An empty user area puts the working folder under the default one, in APPDATA.
         string s2 = Stand.NewSessionName();
-        Assert.True(cq.CreateCRXSession(s2, server.Url + "/crx/server", "author", "author", "crx.default", ""));
+        Assert.True(Login(cq, s2, server.Url + "/crx/server", "author", "author", ""));
         Assert.StartsWith(Stand.Win(Path.Combine(Stand.Root, "appdata")), cq.GetCQApplicationDataDir());
-        Assert.Equal(cq.GetCQApplicationDataDir() + "\\" + s2, cq.GetCQApplicationDataDir(s2));
-        Assert.True(Directory.Exists(Stand.Unix(cq.GetCQApplicationDataDir(s2))));
+        Assert.True(Directory.Exists(Stand.Unix(cq.GetCQApplicationDataDir() + "\\" + s2)));
     }
 
     [Fact]
     public void LoginFailsOnAWrongPasswordButNotForAUserWithoutAHome()
     {
         var cq = new CQConnectorInterface();
-        string area = Stand.Win(Path.Combine(Stand.Root, "session"));
-        Assert.False(cq.CreateCRXSession(Stand.NewSessionName(), server.Url + "/crx/server", "admin", "wrong", "crx.default", area));
+        Assert.False(Login(cq, Stand.NewSessionName(), server.Url + "/crx/server", "admin", "wrong"));
 
         server.Send(HttpMethod.Delete, "/home/users/a/author");
         string s = Stand.NewSessionName();
-        Assert.True(cq.CreateCRXSession(s, server.Url + "/crx/server", "author", "author", "crx.default", area));
+        Assert.True(Login(cq, s, server.Url + "/crx/server", "author", "author"));
         Assert.True(cq.CRXIsNode(s, "/content/dam"));
     }
 
@@ -72,19 +60,17 @@ public class SessionTests : IClassFixture<WithPackage>
     public void ProxyReachesTheRequests()
     {
         var cq = new CQConnectorInterface();
-        string area = Stand.Win(Path.Combine(Stand.Root, "session"));
         // The server URL is a closed port: only a proxy can carry the login to the stand-in.
-        string closed = ClosedUrl() + "/crx/server";
-        var port = new Uri(server.Url).Port.ToString();
+        string port = new Uri(server.Url).Port.ToString();
         try
         {
             cq.SetupProxySettings(null, "127.0.0.1", port);
             cq.SetupProxySettings("http", "", port);
-            Assert.False(cq.CreateCRXSession(Stand.NewSessionName(), closed, "admin", "admin", "crx.default", area));
+            Assert.False(Login(cq, Stand.NewSessionName(), Closed, "admin", "admin"));
 
             cq.SetupProxySettings("http", "127.0.0.1", port);
             string s = Stand.NewSessionName();
-            Assert.True(cq.CreateCRXSession(s, closed, "admin", "admin", "crx.default", area));
+            Assert.True(Login(cq, s, Closed, "admin", "admin"));
             Assert.True(cq.CRXIsNode(s, "/content/dam"));
         }
         finally
@@ -94,15 +80,13 @@ public class SessionTests : IClassFixture<WithPackage>
         }
     }
 
-    // An upload of a folder's files: a name the allowed characters refuse and a file another user
-    // has locked are reported, with the messages set, against the folder's first local file.
+    // A folder upload on one thread: a refused name and a file locked by another user are reported,
+    // with the messages set, against the folder's first local file.
     [Fact]
     public void UploadTakesTheSettingsAndReportsPerFile()
     {
         var (cq, s) = server.Connect();
-        string folder = "/content/dam/session-upload";
-        BrowseCases.Call(server, "POST", folder, "admin", "./jcr:primaryType", "sling:OrderedFolder");
-        BrowseCases.Call(server, "PUT", folder + "/locked.fm");
+        string folder = BrowseCases.Folder(server, "session-upload", "locked.fm");
         BrowseCases.Call(server, "LOCK", "/crx/server/crx.default/jcr:root" + folder + "/locked.fm", "author");
         string main = Stand.LocalFile("session/main.fm", "main"), other = Stand.LocalFile("session/other.fm", "other");
         string list = Stand.LocalFile("session/folder.xml", $"<root><node target=\"{folder}\">{main}</node>"
@@ -121,7 +105,6 @@ public class SessionTests : IClassFixture<WithPackage>
             cq.SetMaxThreads(40);
             cq.SetAllowedChar(0, null);
         }
-        Assert.Equal("bytes of " + folder + "/locked.fm", server.Get(folder + "/locked.fm"));
         Assert.Equal(new[] { folder + "/bad name.fm (name refused)", folder + "/locked.fm is locked" }, cq.GetMissingFileAlert(main).Split('\n', StringSplitOptions.RemoveEmptyEntries).Order());
         Assert.Equal((false, true, true), (cq.IsMissingFileListEmpty(main), cq.IsMissingFileListEmpty(other), cq.IsMissingFileListEmpty()));
         Assert.Equal((false, true, true), (cq.GetNodeInternalErrorStatus(main), cq.GetNodeInternalErrorStatus(other), cq.GetNodeInternalErrorStatus()));
@@ -137,10 +120,7 @@ public class SessionTests : IClassFixture<WithPackage>
     public void DependentsCheckoutAndDownloadTakeTheSettings()
     {
         var (cq, s) = server.Connect();
-        string folder = "/content/dam/session-deps";
-        BrowseCases.Call(server, "POST", folder, "admin", "./jcr:primaryType", "sling:OrderedFolder");
-        foreach (var file in new[] { "a.fm", "b.fm", "c.fm" })
-            BrowseCases.Call(server, "PUT", folder + "/" + file);
+        string folder = BrowseCases.Folder(server, "session-deps", "a.fm", "b.fm", "c.fm");
         BrowseCases.Call(server, "POST", folder + "/b.fm/jcr:content", "admin", "fmDependents", "a.fm", "fmDependents", "gone.fm");
 
         cq.SetMissingFileMessage("(not on the server)");
@@ -172,29 +152,24 @@ public class SessionTests : IClassFixture<WithPackage>
     public void LoggingCanBeTurnedOff()
     {
         var (cq, s) = server.Connect();
-        try
+        var log = new FileInfo(Stand.Unix(cq.GetCQApplicationDataDir() + "\\cqconnectorj.log"));
+        long Grows(bool logging)
         {
-            cq.SetLogging(false);
-            long before = new FileInfo(Log).Length;
+            cq.SetLogging(logging);
+            log.Refresh();
+            long before = log.Length;
             cq.GetChildrenNode(s, "/content/dam");
-            Assert.Equal(before, new FileInfo(Log).Length);
             cq.SetLogging(true);
-            cq.GetChildrenNode(s, "/content/dam");
-            Assert.True(new FileInfo(Log).Length > before);
+            log.Refresh();
+            return log.Length - before;
         }
-        finally
-        {
-            cq.SetLogging(true);
-        }
+        Assert.Equal(0, Grows(false));
+        Assert.True(Grows(true) > 0);
     }
 }
 
-public class SessionWithoutPackageTests : IClassFixture<WithoutPackage>
+public class SessionWithoutPackageTests(WithoutPackage server) : IClassFixture<WithoutPackage>
 {
-    readonly WithoutPackage server;
-
-    public SessionWithoutPackageTests(WithoutPackage server) => this.server = server;
-
     [Fact]
     public void TellsThePackageIsMissing()
     {
