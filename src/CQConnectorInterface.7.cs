@@ -395,6 +395,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 			CQNode rootNode = new CQNode(cmsSession, null, nodePath, userID);
 			if (!rootNode.exists())
 			{
+				AddToMissingFile(nodePath);
 				return null;
 			}
 			CQConnectorUtil.WriteStringToLog("{OpenReadOnly} Download file(s)", nodePath);

@@ -30,6 +30,7 @@ public partial class CQConnectorInterface : java.lang.Object
 			CQConnectorUtil.WriteStringToLog("{CRXNodeDownloadDependents} root node " + cqRootNode.getName());
 
 			if (!cqRootNode.exists()) {
+				AddToMissingFile(nodePath);
 				return null;
 			}
 			
@@ -80,6 +81,7 @@ public partial class CQConnectorInterface : java.lang.Object
 			CQConnectorUtil.WriteStringToLog("{NodeDownload} cqRootNode" + cqRootNode.getPath());
 
 			if (!cqRootNode.exists()) {
+				AddToMissingFile(nodePath);
 				return null;
 			}
 
@@ -115,6 +117,7 @@ public partial class CQConnectorInterface : java.lang.Object
 			CQNode cqRootNode = new CQNode(cmsSession, null, nodePath, userId);
 
 			if (!cqRootNode.exists()) {
+				AddToMissingFile(nodePath);
 				return null;
 			}
 

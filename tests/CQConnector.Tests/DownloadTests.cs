@@ -55,10 +55,13 @@ public class DownloadTests : IClassFixture<WithPackage>
         Upload(cq, s, Node("dl/dlb.fm", "main b", "dlb-gone.fm"));
 
         Assert.Null(cq.CRXNodeOpenReadOnly(s, "/content/dam/dl-none.fm", false));
+        Assert.Contains("/content/dam/dl-none.fm", cq.GetMissingFileAlert());
         cq.ClearRenterantData();
         Assert.Null(cq.CRXNodeDownload(s, "/content/dam/dl-none.fm"));
+        Assert.Contains("/content/dam/dl-none.fm", cq.GetMissingFileAlert());
         cq.ClearRenterantData();
         Assert.Null(cq.CRXNodeDownloadVersion(s, "/content/dam/dl-none.fm", "latest"));
+        Assert.Contains("/content/dam/dl-none.fm", cq.GetMissingFileAlert());
 
         cq.ClearRenterantData();
         Assert.Equal("main b", Text(cq.CRXNodeDownloadDependents(s, "/content/dam/dlb.fm")));
