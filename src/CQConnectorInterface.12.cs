@@ -165,11 +165,13 @@ public partial class CQConnectorInterface : java.lang.Object
             }
             catch (Exception ex)
             {
-                // Java exceptions are swallowed here without logging, so a failed dependency
-                // simply leaves its element out. Unmapped exceptions are rethrown.
+                // A failed dependency leaves its element out; the Java exception is logged and its
+                // message kept. Unmapped exceptions are rethrown.
                 java.lang.Exception mapped = global::IKVM.Runtime.ByteCodeHelper.MapException<java.lang.Exception>(ex, global::IKVM.Runtime.ByteCodeHelper.MapFlags.None);
                 if (object.ReferenceEquals(mapped, null))
                     throw;
+                CQConnectorUtil.WriteStackToLog(mapped, this.dependent);
+                CQConnectorInterface.SetErrorMessage(mapped.getMessage());
             }
         }
     }
@@ -249,7 +251,7 @@ public partial class CQConnectorInterface : java.lang.Object
                         this.AddToMissingFileWrapper(localPath, this.baseFilePath);
                         return;
                     }
-                    relativePath = relativePath.Replace('\\', '/');
+                    relativePath = java.net.URLDecoder.decode(relativePath.Replace('\\', '/'), "UTF-8");
                     // Each leading "../" removes one trailing segment from targetPath and is then
                     // dropped from relativePath. For example, targetPath "/content/dam/a/b" with
                     // "../../img/x.png" ends as "/content/dam" with "img/x.png". If the "../"
@@ -294,7 +296,7 @@ public partial class CQConnectorInterface : java.lang.Object
                 // The existing parentNode is reused when the folder is unchanged. Otherwise a node
                 // is built for the derived folder.
                 CQNode targetNode = !targetPath.Equals(this.parentPath) ? new CQNode(this.cmsSession, (javax.jcr.Node)null, targetPath, this.userId) : this.parentNode;
-                string fileName = localPath.Substring(localPath.LastIndexOf('\\') + 1);
+                string fileName = java.net.URLDecoder.decode(localPath.Substring(localPath.LastIndexOf('\\') + 1), "UTF-8");
                 string[] dependents = (string[])this.fileNode.getDependents().toArray(new string[this.fileNode.getDependents().size()]);
                 string dependentsText = java.util.Arrays.toString((object[])dependents);
                 CQConnectorUtil.WriteStringToLog(new java.lang.StringBuilder().append("dependents list: ").append(dependentsText).toString());

@@ -290,8 +290,8 @@ public partial class CQConnectorInterface : java.lang.Object
     }
 
     /// <summary>
-    /// Returns the first "node" descendant whose name sorts after str, ignoring case, or null when
-    /// sorting is off. getElementsByTagName searches all descendants, not only direct children.
+    /// Returns the first "node" child whose name sorts after str, ignoring case, or null when
+    /// sorting is off. getElementsByTagName searches all descendants, so deeper ones are skipped.
     /// </summary>
     org.w3c.dom.Element findNodeToInsertBefore(org.w3c.dom.Element element, string str) {
         try {
@@ -302,7 +302,7 @@ public partial class CQConnectorInterface : java.lang.Object
             for (int i = 0; i < elementsByTagName.getLength(); ++i) {
                 org.w3c.dom.Element obj = (org.w3c.dom.Element)elementsByTagName.item(i);
                 string nodeValue = obj.getAttributes().getNamedItem("name").getNodeValue();
-                if (java.lang.String.instancehelper_compareToIgnoreCase(nodeValue, str) > 0) {
+                if (obj.getParentNode() == element && java.lang.String.instancehelper_compareToIgnoreCase(nodeValue, str) > 0) {
                     return obj;
                 }
             }

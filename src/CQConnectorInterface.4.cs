@@ -174,9 +174,10 @@ public partial class CQConnectorInterface
 
 	private string readJsonFile(string fileName)
 	{
+		FileInputStream fileInputStream = null;
 		try
 		{
-			FileInputStream fileInputStream = new FileInputStream(fileName);
+			fileInputStream = new FileInputStream(fileName);
 			InputStreamReader @in = new InputStreamReader(fileInputStream, "UTF-8");
 			StringWriter stringWriter = new StringWriter();
 			IOUtils.copy(@in, stringWriter);
@@ -186,6 +187,10 @@ public partial class CQConnectorInterface
 		catch (System.Exception o)
 		{
 			CQConnectorUtil.WriteStackToLog(getStackTrace(o));
+			if (fileInputStream != null)
+			{
+				fileInputStream.close();
+			}
 			return null;
 		}
 	}

@@ -274,6 +274,8 @@ public partial class CQConnectorInterface : java.lang.Object
 				nodePath = CQConnectorUtil.getRelativePath(((CQFileNode) CQXMLFileNodes.@get(0)).getFile(), workingDir, "\\");
 				if (nodePath == null || string.IsNullOrEmpty(nodePath) || nodePath.StartsWith("..")) {
 				  AddToMissingFile("Checkin failed (Cannot resolve node): " + nodePath);
+				  exitExecutor();
+				  return;
 				}
 				nodePath = nodePath.Replace('\\', '/');
 				isAsset = new CQNode(cmsSession, null, nodePath, userId).isDamAsset() ? 1 : 0;

@@ -249,7 +249,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 			CQConnectorUtil.WriteStackToLog(getStackTrace(ex2));
 			// The lock owner is read here to explain the failure in the message.
 			string lockOwner = node.getLockOwner();
-			if (null != lockOwner && global::java.lang.String.instancehelper_equals(lockOwner, (object)MyHttpClient.GetUserID(cmsSession)))
+			if (null != lockOwner && !global::java.lang.String.instancehelper_equals(lockOwner, (object)MyHttpClient.GetUserID(cmsSession)))
 			{
 				setListOfMissingFile(new global::java.lang.StringBuilder().append(nodePath).append(" is locked by ").append(lockOwner).toString());
 			}

@@ -77,11 +77,12 @@ public class CQErrorHandling : java.lang.Object
         this.count.incrementAndGet();
     }
 
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
     public virtual void IncrementCount(string nodeLocalPath)
     {
-        // The check and the put are two separate steps. Two threads that both find the key absent
-        // each store a new counter, and the later put replaces the earlier one, so one increment
-        // can be lost.
+        // The check and the put are two steps, so the method is synchronized: otherwise two
+        // threads that both find the key absent would each store a new counter and lose one
+        // increment.
         if (this.countMap.containsKey(nodeLocalPath))
         {
             AtomicInteger nodeCount = (AtomicInteger)this.countMap.get(nodeLocalPath);
@@ -114,14 +115,15 @@ public class CQErrorHandling : java.lang.Object
         this.errorMessage.add(errMsg);
     }
 
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
     public virtual void AddErrorMessage(string errMsg, string nodeLocalPath)
     {
         if (string.IsNullOrEmpty(errMsg) || errMsg == "null")
         {
             return;
         }
-        // The per-node set is created in the same unguarded check-then-put way as the counters. A
-        // message added during the race can be lost.
+        // The per-node set is created in the same synchronized check-then-put way as the
+        // counters.
         if (this.errorMessageMap.containsKey(nodeLocalPath))
         {
             ConcurrentHashSet messages = (ConcurrentHashSet)this.errorMessageMap.get(nodeLocalPath);
@@ -181,6 +183,7 @@ public class CQErrorHandling : java.lang.Object
     /// <summary>
     /// Unlike AddErrorMessage, this stores the value without filtering null or empty entries.
     /// </summary>
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
     public virtual void AddToStringList(string @string, string nodeLocalPath)
     {
         if (this.stringListMap.containsKey(nodeLocalPath))

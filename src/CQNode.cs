@@ -488,7 +488,14 @@ public class CQNode : Object {
 
   [System.Runtime.CompilerServices.MethodImpl (System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   public virtual void forceInit () {
+    // The lists and the lock flag are only ever added to by parseJson, so they are emptied before
+    // the fresh read, and init keeps ensureInit from reading a second time.
+    children.clear();
+    fmDependents.clear();
+    fmPreference.clear();
+    lockedByUser = false;
     getNodeInfo();
+    init = true;
   }
 
   public virtual Node getNode () {

@@ -48,7 +48,10 @@ public class CheckinOrUploadTask : CQTask
                 CQConnectorInterface.AddToMissingFile("Checkin failed (Cannot resolve node): " + original_localFilePath);
                 return;
             }
-            relativeFilePath = relativeFilePath.Replace('\\', '/');
+            // Both paths are decoded here, so the node path and both branches below use the real
+            // name: "a%2bb%25" is the file "a+b%".
+            relativeFilePath = java.net.URLDecoder.decode(relativeFilePath.Replace('\\', '/'), "UTF-8");
+            original_localFilePath = java.net.URLDecoder.decode(original_localFilePath, "UTF-8");
 
             CQNode node = new CQNode(cmsSession, null, relativeFilePath, userId);
 
@@ -85,12 +88,9 @@ public class CheckinOrUploadTask : CQTask
             // Node already exists.
             // Update node Metadata and upload updated content then checkin
             var dependentsArray = (string[])fileNode.getDependents().toArray(new string[fileNode.getDependents().size()]);
-            // Only the existing-node branch decodes the path; the new-node branch uploads the
-            // still-escaped path.
-            original_localFilePath = java.net.URLDecoder.decode(original_localFilePath, "UTF-8");
             CQConnectorUtil.WriteStringToLog("  {uploadAllNodesContent} Upload Content", relativeFilePath);
-            // Checkin failures are only logged, so no error message is set and the closing log
-            // line still runs.
+            // A checkin failure is logged and its message kept, and the closing log line still
+            // runs.
             try
             {
                 CQConnectorInterface.ExecuteCheckin(cmsSession, node
@@ -100,6 +100,7 @@ public class CheckinOrUploadTask : CQTask
             catch (System.Exception e)
             {
                 CQConnectorUtil.WriteStackToLog(e);
+                CQConnectorInterface.SetErrorMessage(java.lang.Throwable.instancehelper_getMessage(e));
             }
 
             CQConnectorUtil.WriteStringToLog("  {uploadAllNodesContent} Upload Content", relativeFilePath, true);

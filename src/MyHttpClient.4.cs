@@ -56,10 +56,10 @@ public partial class MyHttpClient : java.lang.Object
             CQConnectorUtil.WriteStringToLog("[AEM] uri: " + text2);
             FileBody fileBody = new FileBody(file);
             MultipartEntity multipartEntity = new MultipartEntity();
-            multipartEntity.addPart("comment", new StringBody(comment));
+            multipartEntity.addPart("comment", new StringBody(comment, org.apache.http.entity.ContentType.create("text/plain", "UTF-8")));
             multipartEntity.addPart("operation", new StringBody("postdita"));
             multipartEntity.addPart("createrev", new StringBody("true"));
-            multipartEntity.addPart("path", new StringBody(uri));
+            multipartEntity.addPart("path", new StringBody(uri, org.apache.http.entity.ContentType.create("text/plain", "UTF-8")));
             multipartEntity.addPart("file", fileBody);
             httpPost.setEntity(multipartEntity);
             RequestConfig requestConfig = ((MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getRequestConfig();
@@ -124,30 +124,28 @@ public partial class MyHttpClient : java.lang.Object
 
     /// <summary>
     /// Overwrites fileName with the whole stream, creating missing parent folders first. Errors are
-    /// printed to the Java console and not passed back, so a caller cannot tell whether the file
-    /// was written.
+    /// printed to the Java console, both streams are closed, and the error is passed back to the
+    /// caller.
     /// </summary>
     public static void WriteToFile(InputStream instream, string fileName)
     {
+        FileOutputStream fileOutputStream = null;
         try
         {
             File file = new File(fileName);
             if (!file.exists())
             {
-                // getParentFile returns null for a bare file name with no folder part; the
-                // resulting exception is caught and printed below.
-                file.getParentFile().mkdirs();
+                // A bare file name with no folder part has its parent in the working directory.
+                file.getAbsoluteFile().getParentFile().mkdirs();
                 file.createNewFile();
             }
             else
             {
                 file.delete();
             }
-            FileOutputStream fileOutputStream = new FileOutputStream(file);
+            fileOutputStream = new FileOutputStream(file);
             // copyLarge copies with a long byte count, so streams over 2 GB are not cut short.
             IOUtils.copyLarge(instream, fileOutputStream);
-            // The input stream is closed here on success only; if the copy throws, neither stream
-            // is closed by this method.
             instream.close();
             fileOutputStream.flush();
             fileOutputStream.close();
@@ -160,6 +158,13 @@ public partial class MyHttpClient : java.lang.Object
                 throw;
             }
             java.lang.System.@out.println(ex2.getMessage());
+            // Closing the input stream also gives the response's connection back.
+            instream.close();
+            if (fileOutputStream != null)
+            {
+                fileOutputStream.close();
+            }
+            throw;
         }
     }
 

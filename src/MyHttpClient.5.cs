@@ -144,9 +144,9 @@ public partial class MyHttpClient
             // nodeName, so nodeName is expected to start with '/'.
             string encodedUriString = org.apache.commons.httpclient.util.URIUtil.encodeQuery(targetHost.toURI() + getServerRootPath(cmsSession) + nodeName); //中文要转码
             LockMethod method = new LockMethod(URI.create(encodedUriString));
-            // owner is pasted into the XML with no escaping. A value that contains '<' or '&'
-            // makes the lockinfo body invalid XML.
-            string bodyString = "<?xml version=\"1.0\" encoding=\"utf-8\" ?><D:lockinfo xmlns:D='DAV:'><D:lockscope><D:exclusive/></D:lockscope><D:locktype><D:write/></D:locktype><D:owner>" + owner + "</D:owner>" + "</D:lockinfo>";
+            // owner is escaped for the XML text, so a value that contains '<' or '&' keeps the
+            // lockinfo body valid.
+            string bodyString = "<?xml version=\"1.0\" encoding=\"utf-8\" ?><D:lockinfo xmlns:D='DAV:'><D:lockscope><D:exclusive/></D:lockscope><D:locktype><D:write/></D:locktype><D:owner>" + owner.Replace("&", "&amp;").Replace("<", "&lt;") + "</D:owner>" + "</D:lockinfo>";
             org.apache.http.entity.StringEntity reqBody = new org.apache.http.entity.StringEntity(bodyString, "UTF-8");
             reqBody.setContentType("application/xml");
             method.setEntity(reqBody);
@@ -234,9 +234,9 @@ public partial class MyHttpClient
             string encodedUriString = org.apache.commons.httpclient.util.URIUtil.encodeQuery(targetHost.toURI() + getServerRootPath(cmsSession) + remoteURI);  //如果中文，需要转码，否则request error(400)
             CQConnectorUtil.WriteStringToLog("HTTP UNLOCK TOKEN ", encodedUriString);
             UnlockMethod method = new UnlockMethod(URI.create(encodedUriString));
-            // Sends back the token that LockNodeWebdav returned, without the angle brackets that
+            // Sends back the token that LockNodeWebdav returned, in the angle brackets that
             // LockNodeWebdav removed.
-            method.addHeader(LOCK_TOKEN_HEADER, lockToken);
+            method.addHeader(LOCK_TOKEN_HEADER, "<" + lockToken + ">");
             org.apache.http.client.config.RequestConfig requestConfig = ((HttpRequestInfo)(m_SessionHttpClientMap.get(cmsSession))).getRequestConfig();
             if (requestConfig != null)
                 method.setConfig(requestConfig);

@@ -428,6 +428,12 @@ public partial class MyHttpClient : java.lang.Object
 						CQConnectorUtil.WriteStringToLog("HTTP UPDATE PROPERTIES: Response is OK");
 						
 					}
+					else
+					{
+						// A refused batch fails the whole update; the later batches are not sent.
+						CQConnectorUtil.WriteStringToLog("HTTP UPDATE PROPERTIES: Response is BAD");
+						return false;
+					}
 					nvps = new java.util.ArrayList();
 					nvps.add(new BasicNameValuePair("_charset_", "utf-8"));
 				}

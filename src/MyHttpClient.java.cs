@@ -278,8 +278,8 @@ public partial class MyHttpClient : global::java.lang.Object
 
 	/// <summary>
 	/// Sets the label with a WebDAV LABEL request. On success it returns the value of the
-	/// LOCK_TOKEN_HEADER response header with its angle brackets stripped. It returns null on other
-	/// statuses or on mapped exceptions.
+	/// LOCK_TOKEN_HEADER response header with its angle brackets stripped, or "" without that header.
+	/// It returns null on other statuses or on mapped exceptions.
 	/// </summary>
 	public static string SetNodeVersionLabelWebdav(string cmsSession, string nodeName, string label)
 	{
@@ -295,9 +295,9 @@ public partial class MyHttpClient : global::java.lang.Object
 			global::MyHttpClient.LabelMethod postRequest;
 			postRequest = new global::MyHttpClient.LabelMethod(global::java.net.URI.create(encodeQuery));
 			string strXMLStr;
-			// The label is concatenated into the XML as it stands, so a label containing '<' or
-			// '&' changes the document that is sent.
-			strXMLStr = ("<?xml version=\"1.0\" encoding=\"utf-8\" ?>" + "<D:label xmlns:D='DAV:'>" + "<D:set>" + "<D:label-name>" + label + "</D:label-name>" + "</D:set>" + "</D:label>");
+			// The label is escaped for the XML text, so a label containing '<' or '&' is sent as
+			// it stands.
+			strXMLStr = ("<?xml version=\"1.0\" encoding=\"utf-8\" ?>" + "<D:label xmlns:D='DAV:'>" + "<D:set>" + "<D:label-name>" + label.Replace("&", "&amp;").Replace("<", "&lt;") + "</D:label-name>" + "</D:set>" + "</D:label>");
 			global::org.apache.http.entity.StringEntity strXMLBody;
 			strXMLBody = new global::org.apache.http.entity.StringEntity(strXMLStr, "UTF-8");
 			strXMLBody.setContentType("application/xml");
@@ -318,8 +318,9 @@ public partial class MyHttpClient : global::java.lang.Object
 				global::CQConnectorUtil.WriteStringToLog("HTTP SET VERSION LABEL response is GOOD, code = " + statusCode, nodeName);
 				global::org.apache.http.message.BufferedHeader tokenHeader;
 				tokenHeader = (global::org.apache.http.message.BufferedHeader)webDavResponse.getFirstHeader(LOCK_TOKEN_HEADER);
-				// A header such as "<opaquelocktoken:abc>" becomes "opaquelocktoken:abc".
-				return tokenHeader.getValue().Replace("<", "").Replace(">", "");
+				// A header such as "<opaquelocktoken:abc>" becomes "opaquelocktoken:abc". A label
+				// answer normally has no such header, and then the result is empty.
+				return tokenHeader == null ? "" : tokenHeader.getValue().Replace("<", "").Replace(">", "");
 			}
 			else
 			{

@@ -359,7 +359,8 @@ internal sealed class RequestHandler(Repository repo, bool withPackage)
                     + $"<D:locktoken><D:href>{node.Lock.Token}</D:href></D:locktoken></D:activelock></D:lockdiscovery></D:prop>";
                 return new Reply(200, discovery, XmlType, "<" + node.Lock.Token + ">");
             case "UNLOCK":
-                if (node.Lock == null || node.Lock.Token != r.LockToken.Trim().Trim('<', '>'))
+                // RFC 4918: the header is a Coded-URL, the token in angle brackets.
+                if (node.Lock == null || r.LockToken.Trim() != "<" + node.Lock.Token + ">")
                     return Fail(409, "no lock with this token on " + node.Path);
                 node.Lock = null;
                 return new Reply(204);

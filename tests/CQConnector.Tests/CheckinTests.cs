@@ -95,6 +95,21 @@ public abstract class CheckinJob
     }
 
     [Fact]
+    public void NamesWithPlusPercentAndNonAsciiKeepThemThroughUploadAndCheckin()
+    {
+        var c = server.Connect();
+        string path = Upload(c, "ü+1%.fm");
+        string local = CheckOut(c, path);
+        File.WriteAllText(Stand.Unix(local), "v2");
+
+        CheckIn(c, "Lä", "<node>" + local + "</node>");
+
+        Assert.True(c.cq.IsMissingFileListEmpty());
+        Assert.Equal("v2", server.Get(Uri.EscapeDataString(path).Replace("%2F", "/")));
+        Assert.Contains(Versions(path)[0], new[] { "1.0:Lä:", "1.0::Lä" });
+    }
+
+    [Fact]
     public void ShowVersionListsEveryVersionWithItsLabel()
     {
         var c = server.Connect();

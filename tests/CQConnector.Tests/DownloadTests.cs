@@ -46,6 +46,11 @@ public class DownloadTests : IClassFixture<WithPackage>
         File.Delete(Stand.Unix(cq.CQNodeGetLocalFilePath(s, dep)));
         Assert.Equal("dep a", Text(cq.CRXNodeDownload(s, dep)));
         Assert.True(cq.IsMissingFileListEmpty());
+
+        var node = new CQNode(s, null, main, "admin");
+        Assert.Equal(1, node.getFmDependents().size());
+        node.forceInit();
+        Assert.Equal(1, node.getFmDependents().size());
     }
 
     [Fact]

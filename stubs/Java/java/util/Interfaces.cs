@@ -10,6 +10,7 @@ namespace java.util
 	public interface Collection
 	{
 		bool add(object o);
+		void clear();
 		bool isEmpty();
 		int size();
 		Iterator iterator();

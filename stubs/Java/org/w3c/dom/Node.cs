@@ -47,6 +47,12 @@ namespace org.w3c.dom
 				return Of(Xml.FirstChild);
 		}
 
+		public Node getParentNode()
+		{
+			lock (Lock)
+				return Of(Xml.ParentNode);
+		}
+
 		public Node getNextSibling()
 		{
 			lock (Lock)

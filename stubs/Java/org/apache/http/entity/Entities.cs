@@ -10,6 +10,23 @@ namespace org.apache.http.entity
 		HttpContent createHttpContent();
 	}
 
+	// A MIME type with its charset, e.g. "text/plain; charset=UTF-8".
+	public sealed class ContentType : java.lang.Object
+	{
+		private readonly string mimeType;
+		internal readonly Encoding Encoding;
+
+		private ContentType(string mimeType, Encoding encoding)
+		{
+			this.mimeType = mimeType;
+			Encoding = encoding;
+		}
+
+		public static ContentType create(string mimeType, string charset) => new ContentType(mimeType, Charsets.forName(charset));
+
+		public override string toString() => mimeType + "; charset=" + Charsets.canonicalName(Encoding);
+	}
+
 	public abstract class AbstractHttpEntity : java.lang.Object, HttpEntity, IHttpContentSource
 	{
 		private string contentType;

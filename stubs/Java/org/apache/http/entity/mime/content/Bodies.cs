@@ -13,25 +13,32 @@ namespace org.apache.http.entity.mime.content
 		HttpContent createPart(string name);
 	}
 
-	// A text part. Unlike httpmime's US-ASCII default, the text is sent as UTF-8 (and declared so).
+	// A text part, as httpmime sends it: US-ASCII (other characters become '?') unless a content type names
+	// another charset.
 	public class StringBody : java.lang.Object, ContentBody, IPartSource
 	{
 		private readonly byte[] text;
+		private readonly org.apache.http.entity.ContentType contentType;
 
-		public StringBody(string text)
+		public StringBody(string text) : this(text, org.apache.http.entity.ContentType.create("text/plain", "US-ASCII"))
+		{
+		}
+
+		public StringBody(string text, org.apache.http.entity.ContentType contentType)
 		{
 			if (text == null)
 			{
 				throw new java.lang.IllegalArgumentException("Text may not be null");
 			}
-			this.text = global::System.Text.Encoding.UTF8.GetBytes(text);
+			this.contentType = contentType;
+			this.text = contentType.Encoding.GetBytes(text);
 		}
 
 		HttpContent IPartSource.createPart(string name)
 		{
 			ByteArrayContent part = new ByteArrayContent(text);
 			part.Headers.TryAddWithoutValidation("Content-Disposition", "form-data; name=\"" + name + "\"");
-			part.Headers.TryAddWithoutValidation("Content-Type", "text/plain; charset=UTF-8");
+			part.Headers.TryAddWithoutValidation("Content-Type", contentType.toString());
 			part.Headers.TryAddWithoutValidation("Content-Transfer-Encoding", "8bit");
 			return part;
 		}
