@@ -105,7 +105,7 @@ public abstract class CheckinJob
         CheckIn(c, "Lä", "<node>" + local + "</node>");
 
         Assert.True(c.cq.IsMissingFileListEmpty());
-        Assert.Equal("v2", server.Get(Uri.EscapeDataString(path).Replace("%2F", "/")));
+        Assert.Equal("v2", server.Get(path));
         Assert.Contains(Versions(path)[0], new[] { "1.0:Lä:", "1.0::Lä" });
     }
 
