@@ -30,7 +30,7 @@ public partial class CQConnectorInterface : java.lang.Object
 						CQConnectorInterface.AddToMissingFile("File is already checked out by other user: " + path);
 						return;
 					}
-					bool flag3 = !this.bo.NodeTryCheckout(this.cmsSession, this.node, path, this.isNodeDamAsset, this.node.getUserID(), this.filePath, this.ignoreLockTokens);
+					bool flag3 = !this.owner.NodeTryCheckout(this.cmsSession, this.node, path, this.isNodeDamAsset, this.node.getUserID(), this.filePath, this.ignoreLockTokens);
 					if (flag3)
 					{
 						return;
@@ -64,7 +64,7 @@ public partial class CQConnectorInterface : java.lang.Object
 						else
 						{
 							CQNode node = new CQNode(this.cmsSession, null, path2, userID);
-							this.bo.checkoutFiles(this.cmsSession, node, path2, this.curDirIsViewOnly, userID, this.checkoutWithDependents, this.ignoreLockTokens);
+							this.owner.checkoutFiles(this.cmsSession, node, path2, this.curDirIsViewOnly, userID, this.checkoutWithDependents, this.ignoreLockTokens);
 						}
 					}
 				}

@@ -43,7 +43,7 @@ public partial class CQConnectorInterface : java.lang.Object
     /// Builds one "node" XML element describing a dependency (name, server path, version, created
     /// time, checkout state, file type) and adds it to a shared set.
     /// </summary>
-    internal class h : CQTask
+    internal class DependencyTask : CQTask
     {
         private string dependent;
 
@@ -61,7 +61,7 @@ public partial class CQConnectorInterface : java.lang.Object
 
         internal CQConnectorInterface owner;
 
-        internal h(CQConnectorInterface owner, string dependent, string parentPath, string cmsSession, CQNode parentNode, org.w3c.dom.Document document, ConcurrentHashSet dependencyElements, bool recursive) : base("DependencyTask")
+        internal DependencyTask(CQConnectorInterface owner, string dependent, string parentPath, string cmsSession, CQNode parentNode, org.w3c.dom.Document document, ConcurrentHashSet dependencyElements, bool recursive) : base("DependencyTask")
         {
             this.owner = owner;
             this.parentPath = parentPath;
@@ -461,14 +461,14 @@ public partial class CQConnectorInterface : java.lang.Object
 
         private bool checkoutWithDependents;
 
-        internal CQConnectorInterface bo;
+        internal CQConnectorInterface owner;
 
         /// <summary>
         /// downloadSuccess is accepted but not stored by this constructor.
         /// </summary>
         internal CQCheckoutTask(CQConnectorInterface cqci, string cmsSession, CQNode node, bool isNodeDamAsset, string filePath, bool curDirIsViewOnly, bool downloadSuccess, bool checkoutWithDependents, bool ignoreLockTokens) : base("Checkout")
         {
-            bo = cqci;
+            owner = cqci;
             this.cmsSession = cmsSession;
             this.node = node;
             this.isNodeDamAsset = isNodeDamAsset;

@@ -275,7 +275,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 			while (iterator.hasNext())
 			{
 				string text = (string)iterator.next();
-				ExecuteTask(new CQConnectorInterface.h(this, text, path, cmsSession, node, document, elems, flag != 0));
+				ExecuteTask(new CQConnectorInterface.DependencyTask(this, text, path, cmsSession, node, document, elems, flag != 0));
 			}
 		}
 		catch (global::System.Exception _x)
