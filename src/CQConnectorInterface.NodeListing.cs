@@ -17,118 +17,113 @@ public partial class CQConnectorInterface : java.lang.Object
     /// false when only DAM files are shown and this node is outside the DAM folders.
     /// </summary>
     bool parseJson(string cmsSession, JSONObject jsonObject, org.w3c.dom.Element root, Document document, string parentNodePath, string userId, string nodeType, bool isFile, bool nested) {
-        bool flag0 = true;
         int num = (isFile ? 1 : 0);
-        int num2 = (nested ? 1 : 0);
         try
         {
             org.w3c.dom.Element element = null;
             string str = null;
             int num3 = 0;
             int num4 = 0;
-            if (!(root != null))
+            if (root == null)
             {
                 return false;
             }
             // Keys are visited in HashMap order, so the order of child elements depends on
             // findNodeToInsertBefore, not on the JSON.
-            java.util.Set set = ((java.util.HashMap)jsonObject).keySet();
+            java.util.Set set = jsonObject.keySet();
             java.util.Iterator iterator = set.iterator();
             while (iterator.hasNext())
             {
-                object obj2;
-                object obj = iterator.next();
-                if (((java.util.HashMap)jsonObject).get(obj) is JSONArray)
+                object key = iterator.next();
+                if (jsonObject.get(key) is JSONArray)
                 {
                     // Array entries are handed to getArray with root as their parent, so
                     // JSONObjects inside an array fill root's attributes directly.
-                    getArray(cmsSession, java.lang.Object.instancehelper_toString(obj), ((java.util.HashMap)jsonObject).get(obj), root, document, parentNodePath, userId, nodeType, num != 0);
+                    getArray(cmsSession, java.lang.Object.instancehelper_toString(key), jsonObject.get(key), root, document, parentNodePath, userId, nodeType, num != 0);
                 }
-                else if (((java.util.HashMap)jsonObject).get(obj) is JSONObject)
+                else if (jsonObject.get(key) is JSONObject)
                 {
-                    string str3 = java.lang.Object.instancehelper_toString(obj);
+                    string childName = java.lang.Object.instancehelper_toString(key);
                     // The JCR_CONTENT child is never turned into its own node.
-                    if (java.lang.String.instancehelper_equals(str3, JCR_CONTENT))
+                    if (java.lang.String.instancehelper_equals(childName, JCR_CONTENT))
                     {
                         continue;
                     }
-                    string str4;
+                    string childPath;
                     // This avoids a double slash under the root path. For example, "/" plus
                     // "content" gives "/content", while "/a" plus "b" gives "/a/b".
                     if (java.lang.String.instancehelper_equals(parentNodePath, "/"))
                     {
-                        str4 = parentNodePath + str3;
+                        childPath = parentNodePath + childName;
                     }
                     else
                     {
-                        str4 = parentNodePath + "/" + str3;
+                        childPath = parentNodePath + "/" + childName;
                     }
                     element = document.createElement("node");
-                    element.setAttribute("name", str3);
-                    element.setAttribute("serverpath", str4);
-                    JSONObject obj4 = (JSONObject)((java.util.HashMap)jsonObject).get(obj);
+                    element.setAttribute("name", childName);
+                    element.setAttribute("serverpath", childPath);
+                    JSONObject childJson = (JSONObject)jsonObject.get(key);
                     // An empty child object means the listing was not deep enough. The child's own
                     // ".0.json" is fetched, and on any failure the empty object is kept and the
                     // error is logged.
-                    if (((java.util.HashMap)obj4).isEmpty())
+                    if (childJson.isEmpty())
                     {
                         try
                         {
-                            string str5 = MyHttpClient.GetMetaDataInfoAsString(cmsSession, str4 + ".0.json");
-                            CQConnectorUtil.WriteStringToLog("parse json GetMetaDataInfoAsString result " + str5);
+                            string childJsonText = MyHttpClient.GetMetaDataInfoAsString(cmsSession, childPath + ".0.json");
+                            CQConnectorUtil.WriteStringToLog("parse json GetMetaDataInfoAsString result " + childJsonText);
                             org.json.simple.parser.JSONParser parser = new org.json.simple.parser.JSONParser();
-                            if ((str5 != null) && (!java.lang.String.instancehelper_isEmpty(str5)))
+                            if ((childJsonText != null) && (!java.lang.String.instancehelper_isEmpty(childJsonText)))
                             {
-                                obj2 = parser.parse(str5);
-                                obj4 = (JSONObject)obj2;
+                                childJson = (JSONObject)parser.parse(childJsonText);
                             }
                         }
                         catch (java.lang.Exception exception)
                         {
-                            java.lang.Exception exception2 = exception;
-                            CQConnectorUtil.WriteStackToLog(exception2);
-                            SetErrorMessage("(" + java.lang.Throwable.instancehelper_getMessage(exception2) + ")");
+                            CQConnectorUtil.WriteStackToLog(exception);
+                            SetErrorMessage("(" + java.lang.Throwable.instancehelper_getMessage(exception) + ")");
                         }
                     }
                     // The recursive call fills element's attributes. Because nested is passed as
                     // true, element is attached to root here only when this call is not itself
                     // nested and the child was not filtered out.
-                    if (((bool)parseJson(cmsSession, obj4, element, document, str4, userId, nodeType, num != 0, true)) && (num2 == 0))
+                    if (parseJson(cmsSession, childJson, element, document, childPath, userId, nodeType, num != 0, true) && !nested)
                     {
                         // A null result appends at the end, and that happens whenever sorting is
                         // off or no existing sibling sorts after this name.
-                        var node2 = this.findNodeToInsertBefore(root, str3);
-                        if (node2 == null)
+                        var nextSibling = this.findNodeToInsertBefore(root, childName);
+                        if (nextSibling == null)
                         {
                             root.appendChild(element);
                         }
                         else
                         {
-                            root.insertBefore(element, node2);
+                            root.insertBefore(element, nextSibling);
                         }
                     }
                     continue;
                 }
                 else
                 {
-                    string str6 = java.lang.Object.instancehelper_toString(obj);
+                    string str6 = java.lang.Object.instancehelper_toString(key);
                     if (java.lang.String.instancehelper_equals(str6, "jcr:primaryType"))
                     {
                         // The node type read here overrides the nodeType argument for the checks
                         // further down.
-                        nodeType = java.lang.Object.instancehelper_toString(((java.util.HashMap)jsonObject).get(obj));
+                        nodeType = java.lang.Object.instancehelper_toString(jsonObject.get(key));
                     }
                     else if (java.lang.String.instancehelper_equals(str6, "jcr:isCheckedOut"))
                     {
                         // Only the exact string "true" counts as checked out.
-                        if (java.lang.String.instancehelper_equals(java.lang.Object.instancehelper_toString(((java.util.HashMap)jsonObject).get(obj)), "true"))
+                        if (java.lang.String.instancehelper_equals(java.lang.Object.instancehelper_toString(jsonObject.get(key)), "true"))
                         {
                             num3 = 1;
                         }
                     }
                     else if (java.lang.String.instancehelper_equals(str6, "jcr:lockOwner"))
                     {
-                        str = java.lang.Object.instancehelper_toString(((java.util.HashMap)jsonObject).get(obj));
+                        str = java.lang.Object.instancehelper_toString(jsonObject.get(key));
                     }
                 }
             }
@@ -256,7 +251,7 @@ public partial class CQConnectorInterface : java.lang.Object
         }
         // This point is reached only after a DOMException, so such an error reports true and the
         // node is kept.
-        return flag0;
+        return true;
     }
 
     /// <summary>
@@ -323,9 +318,9 @@ public partial class CQConnectorInterface : java.lang.Object
         {
             return ((java.lang.Boolean)sessionCustomPackageInstalledMap.get(cmsSession)).booleanValue();
         }
-        int num = MyHttpClient.IsCustomPackageInstalled(cmsSession) ? 1 : 0;
-        sessionCustomPackageInstalledMap.put(cmsSession, java.lang.Boolean.valueOf(num != 0));
-        return num != 0;
+        bool installed = MyHttpClient.IsCustomPackageInstalled(cmsSession);
+        sessionCustomPackageInstalledMap.put(cmsSession, java.lang.Boolean.valueOf(installed));
+        return installed;
     }
 
     /// <summary>
