@@ -13,7 +13,6 @@ public partial class CQConnectorInterface : global::java.lang.Object
     [LineNumberTable(new byte[] { 157, 76, 65, 67, 127, 8, 159, 1, 177, 107, 168, 100, 112, 108, 105, 173, 140, 121, 116, 191, 34, 127, 1, 133, 140, 127, 1, 159, 6, 99, 105, 173 })]
     private static string addFolderName(string cmsSession, global::CQNode node, string folderName, bool alreadyExistAsError)
     {
-        int @bool = alreadyExistAsError ? 1 : 0;
         string cmsObjectPath = new global::java.lang.StringBuilder().append(node.getPath()).append("/").append(folderName).toString();
         global::CQConnectorUtil.WriteStringToLog(new global::java.lang.StringBuilder().append("{addFolderName}: cmsObjectPath").append(cmsObjectPath).toString());
         try
@@ -27,7 +26,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
             }
             // Unless an existing folder must be reported as an error, an existing folder is
             // accepted and its resolved path is returned without calling create.
-            if (@bool == 0)
+            if (!alreadyExistAsError)
             {
                 global::CQNode cqnode = new global::CQNode(cmsSession, null, cmsObjectPath, global::MyHttpClient.GetUserID(cmsSession));
                 global::CQConnectorUtil.WriteStringToLog("  {addFolderName} Folder already exists", folderName);
@@ -80,7 +79,6 @@ public partial class CQConnectorInterface : global::java.lang.Object
     })]
     private void ClearOperationState(bool clearRenterantData)
     {
-        int @bool = clearRenterantData ? 1 : 0;
         global::CQConnectorUtil.WriteStringToLog("CLEARED DATA");
         this.setInternalError(0);
         this.clearCountMap();
@@ -90,7 +88,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
         // The reentrant maps, the missing-file list and the task messages are cleared only when
         // asked to. Everything else is always reset, including the node tokens and the upload main
         // path.
-        if (@bool != 0)
+        if (clearRenterantData)
         {
             this.ClearRenterantData();
         }
@@ -320,7 +318,6 @@ public partial class CQConnectorInterface : global::java.lang.Object
       string objectNodePath,
       bool curDirIsViewOnly)
     {
-        int @bool = curDirIsViewOnly ? 1 : 0;
         global::CQConnectorUtil.WriteStringToLog(new global::java.lang.StringBuilder().append("{downloadNodeAndDependents}node path ").append(node.getPath()).toString());
         // The same repository path can be reached again through another file's dependency list. If
         // it was already processed, the method returns the local path without downloading or
@@ -337,7 +334,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
             global::CQConnectorUtil.WriteStringToLog("{downloadNodeAndDependents}file not already processed");
             // The main node is always fetched as read-only. Its dependents inherit only the
             // view-only flag of the current directory.
-            cmsObjectPath = this.downloadContent2(cmsSession, node, objectNodePath, true, @bool != 0);
+            cmsObjectPath = this.downloadContent2(cmsSession, node, objectNodePath, true, curDirIsViewOnly);
             global::CQConnectorUtil.WriteStringToLog(new global::java.lang.StringBuilder().append("{downloadNodeAndDependents}node path ").append(cmsObjectPath).toString());
             global::java.util.List fmDependents = node.getFmDependents();
             global::CQConnectorUtil.WriteStringToLog("{downloadNodeAndDependents}list of dependants ");
@@ -355,38 +352,38 @@ public partial class CQConnectorInterface : global::java.lang.Object
                 // "/content/a/doc.xml" becomes the prefix "/content/a/", and a dependent
                 // "img/x.png" resolves to "/content/a/img/x.png". If the path has no slash,
                 // lastIndexOf gives -1 and the prefix is empty.
-                string str1 = global::java.lang.String.instancehelper_substring(objectNodePath, 0, global::java.lang.String.instancehelper_lastIndexOf(objectNodePath, "/") + 1);
-                global::CQConnectorUtil.WriteStringToLog(new global::java.lang.StringBuilder().append("{downloadNodeAndDependents}parentNodePath").append(str1).toString());
+                string parentNodePath = global::java.lang.String.instancehelper_substring(objectNodePath, 0, global::java.lang.String.instancehelper_lastIndexOf(objectNodePath, "/") + 1);
+                global::CQConnectorUtil.WriteStringToLog(new global::java.lang.StringBuilder().append("{downloadNodeAndDependents}parentNodePath").append(parentNodePath).toString());
                 global::java.util.Iterator iterator2 = fmDependents.iterator();
                 string userID = global::MyHttpClient.GetUserID(cmsSession);
                 global::CQConnectorUtil.WriteStringToLog(new global::java.lang.StringBuilder().append("{downloadNodeAndDependents}userId").append(userID).toString());
                 while (iterator2.hasNext())
                 {
-                    string path = new global::java.lang.StringBuilder().append(str1).append((string)iterator2.next()).toString();
+                    string path = new global::java.lang.StringBuilder().append(parentNodePath).append((string)iterator2.next()).toString();
                     global::CQConnectorUtil.WriteStringToLog(new global::java.lang.StringBuilder().append("{downloadNodeAndDependents}depPath").append(path).toString());
-                    global::CQNode node1 = new global::CQNode(cmsSession, null, path, userID);
-                    global::CQConnectorUtil.WriteStringToLog(new global::java.lang.StringBuilder().append("{downloadNodeAndDependents}cqChildNode").append(node1.getPath()).toString());
+                    global::CQNode dependentNode = new global::CQNode(cmsSession, null, path, userID);
+                    global::CQConnectorUtil.WriteStringToLog(new global::java.lang.StringBuilder().append("{downloadNodeAndDependents}cqChildNode").append(dependentNode.getPath()).toString());
                     global::CQConnectorUtil.WriteStringToLog("  {downloadNodeAndDependents} Get Path", path);
                     // If the dependent exists, its resolved path from the repository is used.
                     // Otherwise the path built from the prefix is kept for the missing-file entry.
-                    string str2 = !node1.exists() ? path : node1.getPath();
+                    string absDepPath = !dependentNode.exists() ? path : dependentNode.getPath();
                     global::CQConnectorUtil.WriteStringToLog("  {downloadNodeAndDependents} Get Path", path, true);
-                    global::CQConnectorUtil.WriteStringToLog(new global::java.lang.StringBuilder().append("{downloadNodeAndDependents}absDepPath").append(str2).toString());
+                    global::CQConnectorUtil.WriteStringToLog(new global::java.lang.StringBuilder().append("{downloadNodeAndDependents}absDepPath").append(absDepPath).toString());
                     // A dependent that is not in the repository is recorded as missing rather than
                     // failing the whole download.
-                    if (!node1.exists())
+                    if (!dependentNode.exists())
                     {
                         global::CQConnectorUtil.WriteStringToLog(new global::java.lang.StringBuilder().append("{downloadNodeAndDependents}missing child node").append(path).toString());
                         AddToMissingFile(path);
                     }
                     else
                     {
-                        global::CQNode cqDepNode = new global::CQNode(cmsSession, null, str2, userID);
+                        global::CQNode cqDepNode = new global::CQNode(cmsSession, null, absDepPath, userID);
                         global::CQConnectorUtil.WriteStringToLog(new global::java.lang.StringBuilder().append("{downloadNodeAndDependents}downloadNodeAndDependents").append(cqDepNode.getPath()).toString());
                         // The recursion downloads the dependent and then its own dependents. The
                         // return value is ignored; only the top-level node's local path is
                         // returned.
-                        this.downloadNodeAndDependents(cmsSession, cqDepNode, str2, @bool != 0);
+                        this.downloadNodeAndDependents(cmsSession, cqDepNode, absDepPath, curDirIsViewOnly);
                     }
                 }
             }
@@ -558,40 +555,38 @@ public partial class CQConnectorInterface : global::java.lang.Object
       bool isReadOnly,
       bool curDirIsViewOnly)
     {
-        int @bool = curDirIsViewOnly ? 1 : 0;
-        int num1 = isReadOnly ? 1 : 0;
         // Builds the local path by joining the current directory and the repository path, then
         // turning '/' into '\'. For example, "/a/b.txt" becomes "<currentDir>\a\b.txt".
         string fileName = global::java.lang.String.instancehelper_replace(new global::java.lang.StringBuilder().append((object)this.m_currentDir).append(nodePath).toString(), '/', '\\');
         global::java.io.File file = new global::java.io.File(fileName);
         if (!cmsObjectNode.exists())
             return (string)null;
-        int num2 = 0;
+        bool readOnly = false;
         // The local file is made read-only when the current directory is view-only, or when a
         // read-only fetch is asked for and the node is not checked out by the current user.
-        if (@bool != 0 || num1 == 1 && !cmsObjectNode.isCheckedOutByCurrentUser())
-            num2 = 1;
+        if (curDirIsViewOnly || isReadOnly && !cmsObjectNode.isCheckedOutByCurrentUser())
+            readOnly = true;
         if (file.exists())
         {
             // A local copy of a node that the current user has checked out is never overwritten,
             // even if the repository copy is newer, so that local edits are kept.
             if (cmsObjectNode.isCheckedOutByCurrentUser())
             {
-                file.setWritable(num2 == 0);
+                file.setWritable(!readOnly);
                 return fileName;
             }
             // The local copy is reused when the repository's last-modified time in milliseconds is
             // not later than the file's. Only the writable flag is refreshed in that case.
             if (cmsObjectNode.getLastModified().getTime() <= file.lastModified())
             {
-                file.setWritable(num2 == 0);
+                file.setWritable(!readOnly);
                 return fileName;
             }
         }
         global::CQConnectorUtil.WriteStringToLog("  {downloadContent} Get content", nodePath);
         // The download runs as a task on the executor. The local path is returned before the file
         // is actually written, so callers must wait for exitExecutor before reading it.
-        global::CQConnectorInterface.ExecuteTask(new global::CQConnectorInterface.CQDownloadTask(cmsSession, nodePath, fileName, num2 != 0));
+        global::CQConnectorInterface.ExecuteTask(new global::CQConnectorInterface.CQDownloadTask(cmsSession, nodePath, fileName, readOnly));
         global::CQConnectorUtil.WriteStringToLog("  {downloadContent} Get content", nodePath, true);
         return fileName;
     }
