@@ -71,18 +71,18 @@ public partial class CQConnectorInterface
 					string lockToken = cQNodeToken.getLockToken();
 					if (nodePath.Equals(cQNodeToken.getNodePath()))
 					{
-						string obj = (string)lockTokenInfo.get(i);
-						int startIndex = obj.IndexOf("::");
+						string entry = (string)lockTokenInfo.get(i);
+						int startIndex = entry.IndexOf("::");
 						// The token is the text between the first "::" and the last "::". For
 						// "/content/a.fm::abc::1700" this gives "abc"; for "/content/a.fm::abc" it
 						// gives "abc" as well.
-						string text = obj.Substring(startIndex + 2);
-						int num = text.LastIndexOf("::");
-						if (num != -1)
+						string storedToken = entry.Substring(startIndex + 2);
+						int lastSeparator = storedToken.LastIndexOf("::");
+						if (lastSeparator != -1)
 						{
-							text = text.Substring(0, num);
+							storedToken = storedToken.Substring(0, lastSeparator);
 						}
-						if (text.Equals(lockToken))
+						if (storedToken.Equals(lockToken))
 						{
 							// Removing at i shifts later entries down, so the break is needed:
 							// going on with the same i would skip an entry. Only the first
@@ -110,8 +110,8 @@ public partial class CQConnectorInterface
 		Iterator iterator = m_newNodePathSet.iterator();
 		while (iterator.hasNext())
 		{
-			string text = (string)iterator.next();
-			ExecuteTask(new AddVersionLabelTask(this, text, cmsSession, versionLabel, ignoreLockTokens));
+			string nodePath = (string)iterator.next();
+			ExecuteTask(new AddVersionLabelTask(this, nodePath, cmsSession, versionLabel, ignoreLockTokens));
 		}
 		exitExecutor();
 	}
@@ -154,13 +154,13 @@ public partial class CQConnectorInterface
 			stringBuilder.append("p.limit=-1&");
 			stringBuilder.append("p.offset=0");
 			CQConnectorUtil.WriteStringToLog("{ShowResult} Execute Query", path);
-			string text = executeQuery(cmsSession, stringBuilder);
+			string queryResult = executeQuery(cmsSession, stringBuilder);
 			CQConnectorUtil.WriteStringToLog("{ShowResult} Execute Query", path, true);
 			// An empty response means no hits or no reply, and both count as having no locked
 			// nodes.
-			if (text.Length != 0)
+			if (queryResult.Length != 0)
 			{
-				return checkSearchResultHasCheckedOutNodes(cmsSession, text);
+				return checkSearchResultHasCheckedOutNodes(cmsSession, queryResult);
 			}
 			return false;
 		}
@@ -403,18 +403,18 @@ public partial class CQConnectorInterface
 			{
 				return;
 			}
-			string text = newNodesPath + "/" + JCR_CONTENT + "/" + FM_DEPENDENTS;
+			string dependentsKey = newNodesPath + "/" + JCR_CONTENT + "/" + FM_DEPENDENTS;
 			if (dependency != null && dependency.Length > 0)
 			{
 				for (int i = 0; i < dependency.Length; i++)
 				{
 					// Dependencies collect under one key per node, so repeated calls append, and
 					// duplicates are kept.
-					if (!m_propertyMap.containsKey(text))
+					if (!m_propertyMap.containsKey(dependentsKey))
 					{
-						m_propertyMap.put(text, new ArrayList());
+						m_propertyMap.put(dependentsKey, new ArrayList());
 					}
-					ArrayList arrayList = (ArrayList)m_propertyMap.get(text);
+					ArrayList arrayList = (ArrayList)m_propertyMap.get(dependentsKey);
 					arrayList.add(dependency[i]);
 				}
 			}
