@@ -384,7 +384,7 @@ public partial class CQConnectorInterface : java.lang.Object
             java.util.Iterator it = versionHistoryNode.getChildren().iterator();
             while (it.hasNext())
             {
-                String childNode = (String)(object)it.next();
+                String childNode = (String)it.next();
                 // The JCR_VERSION_LABELS child is not a version node, so it is skipped before the
                 // UUID comparison.
                 if (childNode.Equals(JCR_VERSION_LABELS))
@@ -455,20 +455,19 @@ public partial class CQConnectorInterface : java.lang.Object
             JSONObject rootJson = (JSONObject)parser.parse(rawJsonString);
             // A missing "total" key makes the cast or the unboxing throw, and the catch below then
             // returns false.
-            long nResult = ((java.lang.Long)((java.util.HashMap)rootJson).get("total")).longValue();
+            long nResult = ((java.lang.Long)rootJson.get("total")).longValue();
             // A zero or negative total means no hits, so the hit list is not read.
             if (nResult <= 0)
             {
                 return false;
             }
             String userId = MyHttpClient.GetUserID(cmsSession);
-            JSONArray searchResults = (JSONArray)((java.util.HashMap)rootJson).get("hits");
-            java.util.Iterator it = ((java.util.ArrayList)searchResults).iterator();
+            JSONArray searchResults = (JSONArray)rootJson.get("hits");
+            java.util.Iterator it = searchResults.iterator();
             while (it.hasNext())
             {
-                object el = it.next();
-                JSONObject jsonHitElement = (JSONObject)el;
-                String nodePath = (String)((java.util.HashMap)jsonHitElement).get("jcr:path");
+                JSONObject jsonHitElement = (JSONObject)it.next();
+                String nodePath = (String)jsonHitElement.get("jcr:path");
                 CQNode resultNode = new CQNode(cmsSession, null, nodePath, userId);
                 // Hits that no longer exist on the server are skipped rather than treated as
                 // errors.
@@ -521,7 +520,7 @@ public partial class CQConnectorInterface : java.lang.Object
                 {
                     if (childNode.getNodeType() == org.w3c.dom.Node.__Fields.ELEMENT_NODE)
                     {
-                        org.w3c.dom.Element childElement = (org.w3c.dom.Element)((org.w3c.dom.Node)childNode);
+                        org.w3c.dom.Element childElement = (org.w3c.dom.Element)childNode;
                         String mimeTypes = childElement.getAttribute("mimetypes");
                         String entrylabel = childElement.getAttribute("label");
 
