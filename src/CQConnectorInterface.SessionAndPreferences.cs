@@ -21,13 +21,13 @@ public partial class CQConnectorInterface : java.lang.Object
 			{
 				Node item = elementsByTagName.item(i);
 				// Node type 1 is a DOM element node; other node types are skipped.
-				if (item.getNodeType() == 1)
+				if (item.getNodeType() == Node.__Fields.ELEMENT_NODE)
 				{
 					Element element = (Element)item;
 					// A missing attribute yields an empty string, which splits to one empty token,
 					// so one empty value term is still appended.
-					string[] array = java.lang.String.instancehelper_split(element.getAttribute("mimetypes"), ",");
-					foreach (string value in array)
+					string[] mimeTypes = java.lang.String.instancehelper_split(element.getAttribute("mimetypes"), ",");
+					foreach (string value in mimeTypes)
 					{
 						// m_prefix is shared instance state and keeps counting across sections and
 						// calls; readSearchTypeAndTagSection resets it to 1 only before the tag
@@ -64,8 +64,8 @@ public partial class CQConnectorInterface : java.lang.Object
 			{
 				// Only the first element with this tag name is read. A missing attribute gives an
 				// empty string, so the output is "prefix=&".
-				string attribute2 = ((Element)elementsByTagName.item(0)).getAttribute(attribute);
-				queryBuilder.append(queryPrefix).append("=").append(attribute2)
+				string attributeValue = ((Element)elementsByTagName.item(0)).getAttribute(attribute);
+				queryBuilder.append(queryPrefix).append("=").append(attributeValue)
 					.append("&");
 			}
 			else
@@ -94,17 +94,17 @@ public partial class CQConnectorInterface : java.lang.Object
 			for (int i = 0; i < elementsByTagName.getLength(); i++)
 			{
 				Node item = elementsByTagName.item(i);
-				if (item.getNodeType() == 1)
+				if (item.getNodeType() == Node.__Fields.ELEMENT_NODE)
 				{
 					Element element = (Element)item;
-					string attribute = element.getAttribute("from");
-					string attribute2 = element.getAttribute("to");
+					string fromDate = element.getAttribute("from");
+					string toDate = element.getAttribute("to");
 					// Each DateModified element writes the same three index-prefixed keys, so
 					// several such elements produce repeated keys under one index.
 					queryBuilder.append(index.ToString()).append("_daterange.property=jcr:content/jcr:lastModified&");
-					queryBuilder.append(index.ToString()).append("_daterange.lowerBound=").append(attribute)
+					queryBuilder.append(index.ToString()).append("_daterange.lowerBound=").append(fromDate)
 						.append("&");
-					queryBuilder.append(index.ToString()).append("_daterange.upperBound=").append(attribute2)
+					queryBuilder.append(index.ToString()).append("_daterange.upperBound=").append(toDate)
 						.append("&");
 				}
 			}
@@ -191,39 +191,39 @@ public partial class CQConnectorInterface : java.lang.Object
 		try
 		{
 			// A preference path cached for the session at CreateCRXSession is tried first.
-			string text = (string)m_SessionUserPrefNodeMap.get(cmsSession);
-			if (text != null)
+			string cachedPrefPath = (string)m_SessionUserPrefNodeMap.get(cmsSession);
+			if (cachedPrefPath != null)
 			{
-				CQNode cQNode = new CQNode(cmsSession, null, text + "/" + COMMON_PREFERENCE_FILE, userId);
-				if (cQNode.exists())
+				CQNode cachedPrefNode = new CQNode(cmsSession, null, cachedPrefPath + "/" + COMMON_PREFERENCE_FILE, userId);
+				if (cachedPrefNode.exists())
 				{
-					return cQNode;
+					return cachedPrefNode;
 				}
 			}
 			// Falls back to sharded home paths: first letter, then two- and three-letter prefixes.
 			// For "alice" these are a/alice, a/al/alice and a/al/ali/alice. An empty userId throws
 			// on userId[0], and the exception is logged before null is returned.
-			CQNode cQNode2 = new CQNode(cmsSession, null, USER_AREA_FOLDER + userId[0] + "/" + userId + "/" + COMMON_PREFERENCE_FILE, userId);
-			if (cQNode2.exists())
+			CQNode prefNode = new CQNode(cmsSession, null, USER_AREA_FOLDER + userId[0] + "/" + userId + "/" + COMMON_PREFERENCE_FILE, userId);
+			if (prefNode.exists())
 			{
-				return cQNode2;
+				return prefNode;
 			}
 			// A length over 2 is required before the two-letter shard is tried, so a two-letter id
 			// never gets it, even though it has two characters.
 			if (userId.Length > 2)
 			{
-				cQNode2 = new CQNode(cmsSession, null, USER_AREA_FOLDER + userId[0] + "/" + userId[0] + userId[1] + "/" + userId + "/" + COMMON_PREFERENCE_FILE, userId);
-				if (cQNode2.exists())
+				prefNode = new CQNode(cmsSession, null, USER_AREA_FOLDER + userId[0] + "/" + userId[0] + userId[1] + "/" + userId + "/" + COMMON_PREFERENCE_FILE, userId);
+				if (prefNode.exists())
 				{
-					return cQNode2;
+					return prefNode;
 				}
 			}
 			if (userId.Length > 3)
 			{
-				cQNode2 = new CQNode(cmsSession, null, USER_AREA_FOLDER + userId[0] + "/" + userId[0] + userId[1] + "/" + userId[0] + userId[1] + userId[2] + "/" + userId + "/" + COMMON_PREFERENCE_FILE, userId);
-				if (cQNode2.exists())
+				prefNode = new CQNode(cmsSession, null, USER_AREA_FOLDER + userId[0] + "/" + userId[0] + userId[1] + "/" + userId[0] + userId[1] + userId[2] + "/" + userId + "/" + COMMON_PREFERENCE_FILE, userId);
+				if (prefNode.exists())
 				{
-					return cQNode2;
+					return prefNode;
 				}
 			}
 		}
@@ -243,18 +243,18 @@ public partial class CQConnectorInterface : java.lang.Object
 	{
 		try
 		{
-			CQNode cQNode = userPrefNode(cmsSession, userId);
+			CQNode prefNode = userPrefNode(cmsSession, userId);
 			CQConnectorUtil.WriteStringToLog("Set Lock TOKEN preference");
 			// When no per-user preference file is found, tokens go to the shared everyone
 			// preference file, keyed by userId.
-			if (cQNode != null && cQNode.exists())
+			if (prefNode != null && prefNode.exists())
 			{
-				MyHttpClient.SetUserFMPreferneceInfo(cmsSession, cQNode.getPath(), lockTokenList);
+				MyHttpClient.SetUserFMPreferneceInfo(cmsSession, prefNode.getPath(), lockTokenList);
 			}
 			else
 			{
-				CQNode cQNode2 = new CQNode(cmsSession, null, CQConnectorInterface.COMMON_EVERYONE_FOLDER + "/" + CQConnectorInterface.COMMON_PREFERENCE_FILE, userId);
-				MyHttpClient.SetUserFMPreferneceInfo(cmsSession, cQNode2.getPath(), userId, lockTokenList);
+				CQNode everyonePrefNode = new CQNode(cmsSession, null, CQConnectorInterface.COMMON_EVERYONE_FOLDER + "/" + CQConnectorInterface.COMMON_PREFERENCE_FILE, userId);
+				MyHttpClient.SetUserFMPreferneceInfo(cmsSession, everyonePrefNode.getPath(), userId, lockTokenList);
 			}
 		}
 		catch (System.Exception x)
@@ -276,31 +276,31 @@ public partial class CQConnectorInterface : java.lang.Object
 	private static string lockNode(string cmsSession, string nodePath, string userId, bool ignoreLockTokens)
 	{
 		CQConnectorUtil.WriteStringToLog("Trying to lock node", nodePath);
-		string text = MyHttpClient.LockNode(cmsSession, nodePath, userId, ignoreLockTokens);
+		string lockToken = MyHttpClient.LockNode(cmsSession, nodePath, userId, ignoreLockTokens);
 		// Lock success is judged differently per mode. With tokens, an empty string counts as
 		// failure. Without tokens, any non-null result counts as success, including an empty one.
 		if (!ignoreLockTokens)
 		{
-			if (text != null && text.Length != 0)
+			if (lockToken != null && lockToken.Length != 0)
 			{
-				CQConnectorUtil.WriteStringToLog("Lock Succeded with token: " + text, nodePath);
+				CQConnectorUtil.WriteStringToLog("Lock Succeded with token: " + lockToken, nodePath);
 			}
 			else
 			{
 				CQConnectorUtil.WriteStringToLog("Lock Failed", nodePath);
-				text = null;
+				lockToken = null;
 			}
 		}
-		else if (text != null)
+		else if (lockToken != null)
 		{
 			CQConnectorUtil.WriteStringToLog("Lock Succeded without token", nodePath);
 		}
 		else
 		{
 			CQConnectorUtil.WriteStringToLog("Lock Failed", nodePath);
-			text = null;
+			lockToken = null;
 		}
-		return text;
+		return lockToken;
 	}
 
 	private string getCmsFilePathFromFilePath(string cmsSession, string filePath)
@@ -310,16 +310,16 @@ public partial class CQConnectorInterface : java.lang.Object
 		// that is not caught here.
 		if (java.lang.String.instancehelper_startsWith(filePath, (string)hashMap.get(cmsSession)))
 		{
-			string text = java.lang.String.instancehelper_substring(filePath, ((string)CQConnectorUtil.m_sessionUserAreaList.get(cmsSession)).Length);
-			text = text.Replace('\\', '/');
-			string[] array = java.lang.String.instancehelper_split(text, "/");
-			text = "";
-			for (int i = 2; i < array.Length; i++)
+			string cmsPath = java.lang.String.instancehelper_substring(filePath, ((string)CQConnectorUtil.m_sessionUserAreaList.get(cmsSession)).Length);
+			cmsPath = cmsPath.Replace('\\', '/');
+			string[] pathSegments = java.lang.String.instancehelper_split(cmsPath, "/");
+			cmsPath = "";
+			for (int i = 2; i < pathSegments.Length; i++)
 			{
-				text += "/";
-				text += array[i];
+				cmsPath += "/";
+				cmsPath += pathSegments[i];
 			}
-			return text;
+			return cmsPath;
 		}
 		return "";
 	}
@@ -351,38 +351,36 @@ public partial class CQConnectorInterface : java.lang.Object
 
 	public virtual bool CreateCRXSession(string name, string server, string userName, string password, string workSpace, string userArea)
 	{
-		bool flag = true;
 		ClearOperationState();
 		try
 		{
 			CQConnectorUtil.WriteStringToLog("{CreateSession} Login");
-			string text = name;
 			CQConnectorUtil.WriteStringToLog("{CreateSession} Login", true);
-			CQConnectorUtil.createCRXApplicationDir(text, userArea, java.lang.String.instancehelper_toLowerCase(name));
+			CQConnectorUtil.createCRXApplicationDir(name, userArea, java.lang.String.instancehelper_toLowerCase(name));
 			URL uRL = new URL(server);
 			int port = uRL.getPort();
 			// The port is always written out. If the URL has no explicit port, getPort returns -1,
 			// which ends up in m_server.
 			m_server = uRL.getProtocol() + "://" + uRL.getHost() + ":" + Integer.toString(port);
 			CQConnectorUtil.WriteStringToLog("{CreateSession} Init HttpClient");
-			if (MyHttpClient.InitHttpClient(text, m_server, userName, password, workSpace) != flag)
+			if (!MyHttpClient.InitHttpClient(name, m_server, userName, password, workSpace))
 			{
 				CQConnectorUtil.WriteStringToLog("{CreateSession} Init HttpClient", true);
 				return false;
 			}
 			CQConnectorUtil.WriteStringToLog("{CreateSession} Init HttpClient", true);
 			CQConnectorUtil.WriteStringToLog("{CreateSession} Repository is CQ");
-			RepositoryIsCQ(text);
+			RepositoryIsCQ(name);
 			CQConnectorUtil.WriteStringToLog("{CreateSession} Repository is CQ", true);
 			// The repository from CheckIfServerIsRunning is discarded, so any later use of m_rep
 			// needs a new lookup.
 			m_rep = null;
 			m_SortChildren = false;
 			// A user whose home is not found keeps no entry; userPrefNode then tries the sharded paths.
-			string preferenceNodePath = MyHttpClient.GetPreferenceNodePath(text, userName);
+			string preferenceNodePath = MyHttpClient.GetPreferenceNodePath(name, userName);
 			if (preferenceNodePath != null)
 			{
-				m_SessionUserPrefNodeMap.put(text, preferenceNodePath);
+				m_SessionUserPrefNodeMap.put(name, preferenceNodePath);
 			}
 			return true;
 		}
