@@ -81,14 +81,14 @@ public partial class CQConnectorInterface : global::java.lang.Object
 			// repository data are not rejected by the DOM.
 			document.setStrictErrorChecking(false);
 			string userID = MyHttpClient.GetUserID(cmsSession);
-			object obj = new global::org.json.simple.parser.JSONParser().parse(metaDataInfoAsString);
+			object parsedJson = new global::org.json.simple.parser.JSONParser().parse(metaDataInfoAsString);
 			CQConnectorUtil.WriteStringToLog("GetChildrenNode GetMetaDataInfoAsString result " + metaDataInfoAsString);
 			// A JSON "null" body parses to null. In that case no file is written and the method
 			// returns null without setting an error.
-			if (obj != null)
+			if (parsedJson != null)
 			{
-				global::org.json.simple.JSONObject jSONObject = (global::org.json.simple.JSONObject)obj;
-				this.parseJson(cmsSession, jSONObject, element, document, parentNodePath, userID, null, false, false);
+				global::org.json.simple.JSONObject rootJson = (global::org.json.simple.JSONObject)parsedJson;
+				this.parseJson(cmsSession, rootJson, element, document, parentNodePath, userID, null, false, false);
 				global::javax.xml.transform.TransformerFactory transformerFactory = global::javax.xml.transform.TransformerFactory.newInstance();
 				global::javax.xml.transform.Transformer transformer = transformerFactory.newTransformer();
 				transformer.setOutputProperty("encoding", "utf-8");
@@ -156,7 +156,6 @@ public partial class CQConnectorInterface : global::java.lang.Object
 	/// </summary>
 	public virtual string CRXAddFolder(string cmsSession, string nodePath, string folderName, bool alreadyExistAsError)
 	{
-		int existAsError = (alreadyExistAsError ? 1 : 0);
 		CQConnectorUtil.WriteStringToLog("{CRXAddFolder}: Add Folder");
 		this.ClearOperationState();
 		try
@@ -183,7 +182,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 				CQConnectorUtil.WriteStringToLog("{CRXAddFolder}: folderNode " + folderNode.getPath());
 				if (folderNode.exists())
 				{
-					if (existAsError != 0)
+					if (alreadyExistAsError)
 					{
 						CQConnectorUtil.WriteStringToLog("{CRXAddFolder}: folder already exists");
 						SetErrorMessage("Folder already exists");
@@ -192,7 +191,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 					CQConnectorUtil.WriteStringToLog("{CRXAddFolder}: return value" + folderNode.getPath());
 					return folderNode.getPath();
 				}
-				string folderNodePath = addFolderName(cmsSession, parentNode, folderName, existAsError != 0);
+				string folderNodePath = addFolderName(cmsSession, parentNode, folderName, alreadyExistAsError);
 				CQConnectorUtil.WriteStringToLog("{CRXAddFolder}: folderNodePath" + folderNodePath);
 				if (folderNodePath != null)
 				{
@@ -358,9 +357,9 @@ public partial class CQConnectorInterface : global::java.lang.Object
 			CQNode contentNode = new CQNode(cmsSession, null, nodePath, MyHttpClient.GetUserID(cmsSession));
 			CQConnectorUtil.WriteStringToLog("{NodeContainsFMDependents} Get content node", nodePath, true);
 			CQConnectorUtil.WriteStringToLog("{NodeContainsFMDependents} Get FM_DEPENDENTS property", nodePath);
-			int result = ((contentNode.getFmDependents() != null && contentNode.getFmDependents().size() > 0) ? 1 : 0);
+			bool hasDependents = contentNode.getFmDependents() != null && contentNode.getFmDependents().size() > 0;
 			CQConnectorUtil.WriteStringToLog("{NodeContainsFMDependents} Get FM_DEPENDENTS property", nodePath, true);
-			return result != 0;
+			return hasDependents;
 		}
 		catch (global::System.Exception ex)
 		{
@@ -382,9 +381,8 @@ public partial class CQConnectorInterface : global::java.lang.Object
 	/// </summary>
 	public virtual string CRXNodeOpenReadOnly(string cmsSession, string nodePath, bool viewOnlyDir)
 	{
-		int viewOnly = (viewOnlyDir ? 1 : 0);
 		this.ClearOperationState();
-		this.m_currentDir = ((viewOnly != 1) ? CQConnectorUtil.getWorkingApplicationDir(cmsSession) : CQConnectorUtil.getViewOnlyApplicationDir(cmsSession));
+		this.m_currentDir = (!viewOnlyDir ? CQConnectorUtil.getWorkingApplicationDir(cmsSession) : CQConnectorUtil.getViewOnlyApplicationDir(cmsSession));
 		string downloadedPath = null;
 		try
 		{
@@ -400,7 +398,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 			}
 			CQConnectorUtil.WriteStringToLog("{OpenReadOnly} Download file(s)", nodePath);
 			this.initExecutor();
-			downloadedPath = this.downloadNodeAndDependents(cmsSession, rootNode, nodePath, viewOnly != 0);
+			downloadedPath = this.downloadNodeAndDependents(cmsSession, rootNode, nodePath, viewOnlyDir);
 			this.exitExecutor();
 			CQConnectorUtil.WriteStringToLog("{OpenReadOnly} Download file(s)", nodePath, true);
 		}
@@ -428,7 +426,6 @@ public partial class CQConnectorInterface : global::java.lang.Object
 	/// </summary>
 	public virtual string CRXNodeCheckout(string cmsSession, string nodePath, bool checkoutWithDependents)
 	{
-		int withDependents = (checkoutWithDependents ? 1 : 0);
 		CQConnectorUtil.WriteStringToLog("{NodeCheckout} clearing operation state");
 		this.ClearOperationState(false);
 		this.m_currentDir = CQConnectorUtil.getWorkingApplicationDir(cmsSession);
@@ -440,7 +437,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 			CQConnectorUtil.WriteStringToLog("{NodeCheckout} userid " + userID);
 			// This is decided before the checkout, and the same flag controls both the checkout
 			// and the later WriteTokenInfo call.
-			int ignoreLockTokens = (this.CQShouldIgnoreLockTokens(cmsSession, nodePath) ? 1 : 0);
+			bool ignoreLockTokens = this.CQShouldIgnoreLockTokens(cmsSession, nodePath);
 			CQNode rootNode = new CQNode(cmsSession, null, nodePath, userID);
 			CQConnectorUtil.WriteStringToLog("{NodeCheckout} rootnode " + rootNode.getName());
 			if (!rootNode.exists())
@@ -452,12 +449,12 @@ public partial class CQConnectorInterface : global::java.lang.Object
 			CQConnectorUtil.WriteStringToLog("{NodeCheckout} starting executor");
 			this.initExecutor();
 			CQConnectorUtil.WriteStringToLog("{NodeCheckout} calling checkout files");
-			result = this.checkoutFiles(cmsSession, rootNode, nodePath, false, userID, withDependents != 0, ignoreLockTokens != 0);
+			result = this.checkoutFiles(cmsSession, rootNode, nodePath, false, userID, checkoutWithDependents, ignoreLockTokens);
 			CQConnectorUtil.WriteStringToLog("{NodeCheckout} finidhed checkout files");
 			this.exitExecutor();
 			CQConnectorUtil.WriteStringToLog("{NodeCheckout} exit executror");
 			CQConnectorUtil.WriteStringToLog("{NodeCheckout} Download file(s)", nodePath, true);
-			if (ignoreLockTokens == 0)
+			if (!ignoreLockTokens)
 			{
 				CQConnectorUtil.WriteStringToLog("{NodeCheckout} writing token info");
 				this.WriteTokenInfo(cmsSession, userID);
