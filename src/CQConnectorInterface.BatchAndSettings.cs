@@ -12,7 +12,6 @@ public partial class CQConnectorInterface
     /// </summary>
     public virtual bool CRXCopyNode(string cmsSession, string srcPath, string destPath, bool toMove)
     {
-        int num = toMove ? 1 : 0;
         try
         {
             // The server copies or moves the node (with its subtree) to destPath.
@@ -30,7 +29,7 @@ public partial class CQConnectorInterface
             }
             // The move branch returns true right after logging, so it never reaches the copy path
             // or its session-save logging below.
-            if (num == 1)
+            if (toMove)
             {
                 CQConnectorUtil.WriteStringToLog("{MoveNode}", srcPath);
                 CQConnectorUtil.WriteStringToLog("{MoveNode}", srcPath, true);
@@ -83,8 +82,6 @@ public partial class CQConnectorInterface
     /// </summary>
     public virtual void CQMarkNodeForOperation(string cmsSession, string nodePath, bool readOnly, bool withDeps)
     {
-        int num = readOnly ? 1 : 0;
-        int num2 = withDeps ? 1 : 0;
         // A node that is already marked and visited is left alone, so re-marking cannot reset its
         // visited flag. An unvisited entry is replaced by a new cache entry.
         if (CQConnectorInterface.m_markNodePathMap.containsKey(nodePath) && ((CQFileCache)CQConnectorInterface.m_markNodePathMap.get(nodePath)).isVisited())
@@ -93,7 +90,7 @@ public partial class CQConnectorInterface
         }
         string localPath = new StringBuilder().append(CQConnectorUtil.getWorkingApplicationDir(cmsSession)).append(nodePath).toString();
         localPath = String.instancehelper_replace(localPath, '/', '\\');
-        CQFileCache fileCache = new CQFileCache(cmsSession, localPath, num != 0, num2 != 0);
+        CQFileCache fileCache = new CQFileCache(cmsSession, localPath, readOnly, withDeps);
         CQConnectorInterface.m_markNodePathMap.put(nodePath, fileCache);
         CQConnectorUtil.WriteStringToLog(new StringBuilder().append("Marked! Size is ").append(CQConnectorInterface.m_markNodePathMap.size()).toString(), nodePath);
     }
@@ -104,19 +101,17 @@ public partial class CQConnectorInterface
     /// </summary>
     public virtual bool CQCancelCheckoutAllNodes(string cmsSession, bool revertAllFile, bool revertUnchangedFile)
     {
-        int num = revertAllFile ? 1 : 0;
-        int num2 = revertUnchangedFile ? 1 : 0;
         // Clears the previous operation's state before the shared executor is reused. Otherwise
         // stale errors or missing-file entries could leak into this run's status.
         ClearOperationState(false);
         m_currentDir = CQConnectorUtil.getWorkingApplicationDir(cmsSession);
         try
         {
-            string text = MyHttpClient.GetUserID(cmsSession);
-            bool flag = false;
-            bool flag2 = false;
+            string userId = MyHttpClient.GetUserID(cmsSession);
+            bool lockSettingsRead = false;
+            bool ignoreLockTokens = false;
             initExecutor();
-            object obj = new java.util.ArrayList();
+            object lockTokens = new java.util.ArrayList();
             CQConnectorUtil.WriteStringToLog("{CQCancelCheckoutAllNodes} Cancel Checkout File");
             java.util.Iterator iterator = CQConnectorInterface.m_markNodePathMap.entrySet().iterator();
             while (iterator.hasNext())
@@ -125,24 +120,24 @@ public partial class CQConnectorInterface
                 // The ignore-lock-tokens decision and the token list are taken once, from the
                 // first marked node, and shared by every task. With an empty map nothing is read,
                 // the flag stays false, and RemoveToken still runs.
-                if (!flag)
+                if (!lockSettingsRead)
                 {
-                    flag2 = CQShouldIgnoreLockTokens(cmsSession, (string)entry.getKey());
-                    obj = flag2 ? new java.util.ArrayList() : getLockTokenInfo(cmsSession, text);
-                    flag = true;
+                    ignoreLockTokens = CQShouldIgnoreLockTokens(cmsSession, (string)entry.getKey());
+                    lockTokens = ignoreLockTokens ? new java.util.ArrayList() : getLockTokenInfo(cmsSession, userId);
+                    lockSettingsRead = true;
                 }
                 // Dependents are reverted only when the node was marked with dependents and
                 // revertAllFile is set.
-                bool flag3 = ((CQFileCache)entry.getValue()).withDeps() && num != 0;
-                ExecuteTask(new CQConnectorInterface.CancelCheckoutInit(this, cmsSession, (string)entry.getKey(), flag3, num2 != 0, text, (java.util.List)obj, flag2));
+                bool revertDependents = ((CQFileCache)entry.getValue()).withDeps() && revertAllFile;
+                ExecuteTask(new CQConnectorInterface.CancelCheckoutInit(this, cmsSession, (string)entry.getKey(), revertDependents, revertUnchangedFile, userId, (java.util.List)lockTokens, ignoreLockTokens));
             }
             CQConnectorUtil.WriteStringToLog("{CQCancelCheckoutAllNodes} Cancel Checkout File");
             // exitExecutor must come before token removal so that all cancel tasks have finished
             // using the shared token list.
             exitExecutor();
-            if (!flag2)
+            if (!ignoreLockTokens)
             {
-                RemoveToken(cmsSession, text);
+                RemoveToken(cmsSession, userId);
             }
         }
         catch (Exception ex4)
@@ -163,17 +158,16 @@ public partial class CQConnectorInterface
     /// </summary>
     public virtual bool CQCheckoutAndDownloadAllNodes(string cmsSession, bool checkoutWithDependents)
     {
-        int num = checkoutWithDependents ? 1 : 0;
         ClearOperationState(false);
         m_currentDir = CQConnectorUtil.getWorkingApplicationDir(cmsSession);
         try
         {
-            string text = MyHttpClient.GetUserID(cmsSession);
-            bool flag = false;
-            bool flag2 = false;
+            string userId = MyHttpClient.GetUserID(cmsSession);
+            bool ignoreSettingRead = false;
+            bool ignoreLockTokens = false;
             // Tells each checkout task whether the working directory equals the view-only
             // directory.
-            bool flag3 = m_currentDir.equals(CQConnectorUtil.getViewOnlyApplicationDir(cmsSession));
+            bool curDirIsViewOnly = m_currentDir.equals(CQConnectorUtil.getViewOnlyApplicationDir(cmsSession));
             initExecutor();
             CQConnectorUtil.WriteStringToLog("MARKED ENTRIES: Loop start...");
             java.util.Iterator iterator = CQConnectorInterface.m_markNodePathMap.entrySet().iterator();
@@ -188,20 +182,20 @@ public partial class CQConnectorInterface
                 else
                 {
                     CQConnectorUtil.WriteStringToLog("MARKED ENTRIES: Now visiting", cqFileCache.getFilePath());
-                    int num2 = cqFileCache.isReadOnly() ? 1 : 0;
+                    bool readOnly = cqFileCache.isReadOnly();
                     // The visited flag is set before the task is queued. A node whose task fails
                     // therefore stays visited and is not retried until it is re-marked.
                     cqFileCache.setVisited(true);
                     // As in cancel-checkout, the ignore-lock-tokens decision comes from the first
                     // node visited and applies to the whole batch.
-                    if (!flag)
+                    if (!ignoreSettingRead)
                     {
-                        flag2 = CQShouldIgnoreLockTokens(cmsSession, (string)entry.getKey());
-                        flag = true;
+                        ignoreLockTokens = CQShouldIgnoreLockTokens(cmsSession, (string)entry.getKey());
+                        ignoreSettingRead = true;
                     }
-                    if (num2 == 0)
+                    if (!readOnly)
                     {
-                        ExecuteTask(new CQConnectorInterface.CheckoutInitTask(this, cmsSession, (string)entry.getKey(), text, flag3, num != 0, flag2));
+                        ExecuteTask(new CQConnectorInterface.CheckoutInitTask(this, cmsSession, (string)entry.getKey(), userId, curDirIsViewOnly, checkoutWithDependents, ignoreLockTokens));
                     }
                     else
                     {
@@ -209,7 +203,7 @@ public partial class CQConnectorInterface
                         // GetNewNodeSetAsStringList reports, and then only downloaded.
                         CQConnectorInterface.m_newNodePathSet.add(entry.getKey());
                         CQConnectorUtil.WriteStringToLog(new StringBuilder().append("UNMARKED ENTRIES: new size is: ").append(CQConnectorInterface.m_newNodePathSet.size()).toString(), (string)entry.getKey());
-                        ExecuteTask(new CQConnectorInterface.CQDownloadTask(cmsSession, (string)entry.getKey(), cqFileCache.getFilePath(), num2 != 0));
+                        ExecuteTask(new CQConnectorInterface.CQDownloadTask(cmsSession, (string)entry.getKey(), cqFileCache.getFilePath(), readOnly));
                     }
                 }
             }
@@ -218,9 +212,9 @@ public partial class CQConnectorInterface
             CQConnectorUtil.WriteStringToLog("Exited Checkout Executor");
             // Token info is written after exitExecutor so it captures tokens gathered by every
             // finished task. It is skipped when lock tokens are ignored.
-            if (!flag2)
+            if (!ignoreLockTokens)
             {
-                WriteTokenInfo(cmsSession, text);
+                WriteTokenInfo(cmsSession, userId);
             }
             CQConnectorUtil.WriteStringToLog("After ignore lock tokens in checkout");
         }
@@ -248,7 +242,7 @@ public partial class CQConnectorInterface
         m_currentDir = CQConnectorUtil.getWorkingApplicationDir(cmsSession);
         try
         {
-            string text = MyHttpClient.GetUserID(cmsSession);
+            string userId = MyHttpClient.GetUserID(cmsSession);
             initExecutor();
             CQConnectorUtil.WriteStringToLog("MARKED ENTRIES: Loop start...");
             java.util.Iterator iterator = CQConnectorInterface.m_markNodePathMap.entrySet().iterator();
@@ -263,15 +257,15 @@ public partial class CQConnectorInterface
                 else
                 {
                     CQConnectorUtil.WriteStringToLog("MARKED ENTRIES: Now visiting", cqFileCache.getFilePath());
-                    int @readOnly = cqFileCache.isReadOnly() ? 1 : 0;
+                    bool readOnly = cqFileCache.isReadOnly();
                     cqFileCache.setVisited(true);
                     CQConnectorInterface.m_newNodePathSet.add(entry.getKey());
                     CQConnectorUtil.WriteStringToLog(new StringBuilder().append("UNMARKED ENTRIES: new size is: ").append(CQConnectorInterface.m_newNodePathSet.size()).toString(), (string)entry.getKey());
                     // Backslashes are turned back into repository slashes before building the
                     // CQNode.
-                    string text2 = String.instancehelper_replace((string)entry.getKey(), '\\', '/');
-                    CQNode node = new CQNode(cmsSession, null, text2, text);
-                    if (downloadNodeAndDependents(cmsSession, node, text2, @readOnly != 0) != null)
+                    string nodePath = String.instancehelper_replace((string)entry.getKey(), '\\', '/');
+                    CQNode node = new CQNode(cmsSession, null, nodePath, userId);
+                    if (downloadNodeAndDependents(cmsSession, node, nodePath, readOnly) != null)
                         CQConnectorInterface.m_executor.SetTaskStatus(true);
                 }
             }
@@ -353,8 +347,7 @@ public partial class CQConnectorInterface
 
     public virtual void SetShowDamFilesOnly(bool value, string folders)
     {
-        int num = value ? 1 : 0;
-        CQConnectorInterface.m_ShowDamFilesOnly = (num != 0);
+        CQConnectorInterface.m_ShowDamFilesOnly = value;
         // A null or empty folders string clears the folder filter. Otherwise the value is split on
         // commas with no trimming, so "a, b" yields " b".
         if (folders != null && !String.instancehelper_isEmpty(folders))
@@ -367,8 +360,7 @@ public partial class CQConnectorInterface
 
     public virtual void SetSortChildren(bool value)
     {
-        int num = value ? 1 : 0;
-        CQConnectorInterface.m_SortChildren = (num != 0);
+        CQConnectorInterface.m_SortChildren = value;
     }
 
     public virtual void SetAllowedChar(int iAllowedChar, string allowedChars)
@@ -394,8 +386,7 @@ public partial class CQConnectorInterface
 
     public virtual void SetLogging(bool value)
     {
-        int num = value ? 1 : 0;
-        CQConnectorUtil.m_enableLogging = (num != 0);
+        CQConnectorUtil.m_enableLogging = value;
     }
 
     /// <summary>
@@ -431,8 +422,8 @@ public partial class CQConnectorInterface
             array = (string[])CQConnectorInterface.m_newNodePathSet.toArray(new string[CQConnectorInterface.m_newNodePathSet.size()]);
             for (int i = 0; i < array.Length; i++)
             {
-                string text = array[i];
-                CQConnectorUtil.WriteStringToLog(new StringBuilder().append("GetNewNodeSetAsStringList: ").append(text).append(" ").toString());
+                string nodePath = array[i];
+                CQConnectorUtil.WriteStringToLog(new StringBuilder().append("GetNewNodeSetAsStringList: ").append(nodePath).append(" ").toString());
             }
             return array;
         }
@@ -492,8 +483,7 @@ public partial class CQConnectorInterface
 
     public virtual void SetExplicitLockUnlockMenus(bool value)
     {
-        int num = value ? 1 : 0;
-        CQConnectorUtil.m_enableExplicitLockUnlockMenus = (num != 0);
+        CQConnectorUtil.m_enableExplicitLockUnlockMenus = value;
     }
 
     /// <summary>
@@ -505,13 +495,13 @@ public partial class CQConnectorInterface
         try
         {
             string userId = MyHttpClient.GetUserID(cmsSession);
-            int num = CQShouldIgnoreLockTokens(cmsSession, nodePath) ? 1 : 0;
-            string text = lockNode(cmsSession, nodePath, userId, num != 0);
-            if (text != null)
+            bool ignoreLockTokens = CQShouldIgnoreLockTokens(cmsSession, nodePath);
+            string lockToken = lockNode(cmsSession, nodePath, userId, ignoreLockTokens);
+            if (lockToken != null)
             {
-                if (num == 0)
+                if (!ignoreLockTokens)
                 {
-                    appendLockToken(nodePath, text, userId, nodePath);
+                    appendLockToken(nodePath, lockToken, userId, nodePath);
                     WriteTokenInfo(cmsSession, userId);
                 }
                 return true;
