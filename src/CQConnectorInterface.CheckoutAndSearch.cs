@@ -21,9 +21,6 @@ public partial class CQConnectorInterface : Object
     /// </summary>
     private bool allNodeCancelCheckout(string cmsSession, CQNode cmsNode, string cmsNodePath, string userId, bool revertAllFile, bool revertUnchangedFiles, List tokens, bool ignoreLockTokens)
     {
-        int revertUnchanged = (revertUnchangedFiles ? 1 : 0);
-        int ignoreTokens = (ignoreLockTokens ? 1 : 0);
-        int revertAll = (revertAllFile ? 1 : 0);
         try
         {
             // The check and the add run under one lock so two callers cannot both miss on the same
@@ -40,8 +37,8 @@ public partial class CQConnectorInterface : Object
                 CQConnectorUtil.WriteStringToLog("  {allNodeCancelCheckout} Cache not hit. Adding...", cmsNodePath);
             }
             // The node itself is cancelled before its dependents are visited.
-            executeCancelCheckout(cmsSession, cmsNode, cmsNodePath, revertUnchanged != 0, userId, tokens, ignoreTokens != 0);
-            if (revertAll == 1)
+            executeCancelCheckout(cmsSession, cmsNode, cmsNodePath, revertUnchangedFiles, userId, tokens, ignoreLockTokens);
+            if (revertAllFile)
             {
                 List fmDependents = cmsNode.getFmDependents();
                 if (fmDependents != null && fmDependents.size() != 0)
@@ -59,7 +56,7 @@ public partial class CQConnectorInterface : Object
                         // as errors.
                         if (dependentNode.exists())
                         {
-                            allNodeCancelCheckout(cmsSession, dependentNode, dependentPath, userId, revertAll != 0, revertUnchanged != 0, tokens, ignoreTokens != 0);
+                            allNodeCancelCheckout(cmsSession, dependentNode, dependentPath, userId, revertAllFile, revertUnchangedFiles, tokens, ignoreLockTokens);
                         }
                     }
                 }
@@ -81,9 +78,6 @@ public partial class CQConnectorInterface : Object
     /// </summary>
     private string checkoutFiles(string cmsSession, CQNode node, string objectNodePath, bool curDirIsViewOnly, string userId, bool checkoutWithDependents, bool ignoreLockTokens)
     {
-        int viewOnly = (curDirIsViewOnly ? 1 : 0);
-        int withDependents = (checkoutWithDependents ? 1 : 0);
-        int lockTokens = (ignoreLockTokens ? 1 : 0);
         if (fileAlreadyProcessed(objectNodePath))
         {
             // The local path is m_currentDir followed by the repository path, with forward slashes
@@ -94,10 +88,10 @@ public partial class CQConnectorInterface : Object
         // early return above.
         CQConnectorInterface.m_newNodePathSet.add(objectNodePath);
         CQConnectorUtil.WriteStringToLog($"UNMARKED ENTRIES: new size is: {CQConnectorInterface.m_newNodePathSet.size()}", objectNodePath);
-        int isDamAsset = (node.isDamAsset() ? 1 : 0);
-        string localPath = downloadContent2(cmsSession, node, objectNodePath, isReadOnly: false, viewOnly != 0);
+        bool isDamAsset = node.isDamAsset();
+        string localPath = downloadContent2(cmsSession, node, objectNodePath, isReadOnly: false, curDirIsViewOnly);
         // The task runs after the download has finished, so it works on content already on disk.
-        CQCheckoutTask task = new CQCheckoutTask(this, cmsSession, node, isDamAsset != 0, localPath, viewOnly != 0, true, withDependents != 0, lockTokens != 0);
+        CQCheckoutTask task = new CQCheckoutTask(this, cmsSession, node, isDamAsset, localPath, curDirIsViewOnly, true, checkoutWithDependents, ignoreLockTokens);
         ExecuteTask(task);
         return localPath;
     }
@@ -166,12 +160,12 @@ public partial class CQConnectorInterface : Object
             DocumentBuilder documentBuilder = documentBuilderFactory.newDocumentBuilder();
             CQConnectorInterface.m_document = documentBuilder.newDocument();
             Element element = CQConnectorInterface.m_document.createElement("AdvanceSearch");
-            ((Node)CQConnectorInterface.m_document).appendChild((Node)element);
+            CQConnectorInterface.m_document.appendChild(element);
             // readSection appends its entries under m_element, so m_element must point at the
             // right group before each run of readSection calls.
             CQConnectorInterface.m_element = null;
             CQConnectorInterface.m_element = CQConnectorInterface.m_document.createElement("FileTypes");
-            ((Node)element).appendChild((Node)CQConnectorInterface.m_element);
+            element.appendChild(CQConnectorInterface.m_element);
             DocumentBuilderFactory parserFactory = DocumentBuilderFactory.newInstance();
             // External entities are turned off so the preference file cannot pull in outside
             // content while parsing.
@@ -187,7 +181,7 @@ public partial class CQConnectorInterface : Object
             result = (readSection(document, "Multimedia", CQConnectorInterface.m_SearchFileTypeMultimediaMap) ? result : 0);
             CQConnectorInterface.m_element = null;
             CQConnectorInterface.m_element = CQConnectorInterface.m_document.createElement("Tags");
-            ((Node)element).appendChild((Node)CQConnectorInterface.m_element);
+            element.appendChild(CQConnectorInterface.m_element);
             result = (readSection(document, "Business", CQConnectorInterface.m_SearchTagBusinessMap) ? result : 0);
             result = (readSection(document, "Industry", CQConnectorInterface.m_SearchTagIndustryMap) ? result : 0);
             result = (readSection(document, "Lifestyle", CQConnectorInterface.m_SearchTagLifeStyleMap) ? result : 0);
@@ -205,10 +199,10 @@ public partial class CQConnectorInterface : Object
                 // whichever transformer implementation is loaded.
                 transformer.setOutputProperty("{http://xml.apache.org/xalan}indent-amount", "2");
                 transformer.setOutputProperty("{http://xml.apache.org/xslt}indent-amount", "2");
-                DOMSource source = new DOMSource((Node)CQConnectorInterface.m_document);
+                DOMSource source = new DOMSource(CQConnectorInterface.m_document);
                 File outputTarget = new File(appDataPrefFile);
                 StreamResult streamResult = new StreamResult(outputTarget);
-                transformer.transform((Source)source, (Result)streamResult);
+                transformer.transform(source, streamResult);
             }
             return result != 0;
         }
@@ -309,8 +303,8 @@ public partial class CQConnectorInterface : Object
             DocumentBuilderFactory documentBuilderFactory = DocumentBuilderFactory.newInstance();
             DocumentBuilder documentBuilder = documentBuilderFactory.newDocumentBuilder();
             Document document = documentBuilder.newDocument();
-            Element element = document.createElement("root");
-            ((Node)document).appendChild((Node)element);
+            Element rootElement = document.createElement("root");
+            document.appendChild(rootElement);
             string userId = MyHttpClient.GetUserID(cmsSession);
             JSONArray hits = (JSONArray)searchResult.get("hits");
             Iterator iterator = hits.iterator();
@@ -362,8 +356,8 @@ public partial class CQConnectorInterface : Object
                 // without a dot gives the whole name, because LastIndexOf returns -1 and the
                 // substring starts at 0.
                 int dotIndex = name.LastIndexOf(".");
-                string value = name.Substring(dotIndex + 1);
-                nodeElement.setAttribute("filetype", value);
+                string fileType = name.Substring(dotIndex + 1);
+                nodeElement.setAttribute("filetype", fileType);
                 if (cQNode.isCheckedOutByCurrentUser())
                 {
                     nodeElement.setAttribute("isCheckedOutByCurrentUser", "True");
@@ -373,7 +367,7 @@ public partial class CQConnectorInterface : Object
                     nodeElement.setAttribute("isCheckedOutByCurrentUser", "False");
                 }
                 nodeElement.setAttribute("isLatestVersion", "True");
-                ((Node)element).appendChild((Node)nodeElement);
+                rootElement.appendChild(nodeElement);
             }
             TransformerFactory transformerFactory = TransformerFactory.newInstance();
             Transformer transformer = transformerFactory.newTransformer();
@@ -382,10 +376,10 @@ public partial class CQConnectorInterface : Object
             transformer.setOutputProperty(OutputKeys.INDENT, "yes");
             transformer.setOutputProperty("{http://xml.apache.org/xalan}indent-amount", "2");
             transformer.setOutputProperty("{http://xml.apache.org/xslt}indent-amount", "2");
-            DOMSource source = new DOMSource((Node)document);
+            DOMSource source = new DOMSource(document);
             File outputTarget = new File(generateUniqueXmlFileName(System.Environment.GetEnvironmentVariable("TEMP")));
             StreamResult result = new StreamResult(outputTarget);
-            transformer.transform((Source)source, (Result)result);
+            transformer.transform(source, result);
             return outputTarget.ToString();
         }
         catch (Exception ex)
