@@ -167,9 +167,6 @@ public partial class CQConnectorInterface : java.lang.Object
     public virtual bool CRXNodeCancelCheckout(string cmsSession, string nodePath,
 			bool revertAllFile,  bool revertUnchangedFiles) {
 
-	    int intRevertAll = revertAllFile ? 1 : 0;
-	    int intRevertUnchanged = revertUnchangedFiles ? 1 : 0;
-
 		ClearOperationState();
 		int ret = 0;
 		m_currentDir = CQConnectorUtil.getWorkingApplicationDir(cmsSession);
@@ -190,7 +187,7 @@ public partial class CQConnectorInterface : java.lang.Object
 			initExecutor();
 
 			object lockTokenList = (ignoreLockTokens != 0) ? new ArrayList() : getLockTokenInfo(cmsSession, userId);
-			ExecuteTask(new CancelCheckoutInit(this, cmsSession, nodePath, intRevertAll != 0, intRevertUnchanged != 0, userId,
+			ExecuteTask(new CancelCheckoutInit(this, cmsSession, nodePath, revertAllFile, revertUnchangedFiles, userId,
 					(List) lockTokenList, ignoreLockTokens != 0));
 
 			exitExecutor();
@@ -326,7 +323,6 @@ public partial class CQConnectorInterface : java.lang.Object
 	 */
 	public virtual bool CRXNodeDelete(string cmsSession,  string cmsNodePath,
 			bool includeDependents ) {
-		int includeDependantInts = includeDependents ? 1 : 0;
 
 		ClearOperationState();
 		AtomicBoolean returnVal = new AtomicBoolean(true);
@@ -342,11 +338,11 @@ public partial class CQConnectorInterface : java.lang.Object
 			CQConnectorUtil.WriteStringToLog("{NodeDelete} Delete file(s)", cmsNodePath);
 			initExecutor();
 
-			if (includeDependantInts == 0 && folderHasLockedNodes(cmsSession, cqNode)) {
+			if (!includeDependents && folderHasLockedNodes(cmsSession, cqNode)) {
 				returnVal.set(false);
 				SetErrorMessage("Check permissions, and lock status.");
 			} else {
-				removeFilesFromCQ(cmsSession, cqNode, includeDependantInts != 0, returnVal);
+				removeFilesFromCQ(cmsSession, cqNode, includeDependents, returnVal);
 				if (!returnVal.@get()) {
 					SetErrorMessage("Check file permissions, and lock status.");
 				}
