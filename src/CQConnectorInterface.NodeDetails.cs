@@ -129,7 +129,7 @@ public partial class CQConnectorInterface : java.lang.Object
                             }
                             // Each remaining child name is taken as a version name and read as a
                             // node under the history path, for its creation date and UUID.
-                            CQNode node_1 = new CQNode(cmsSession, null, node_2_1.getPath() + "/" + version, socketServer);
+                            CQNode versionNode = new CQNode(cmsSession, null, node_2_1.getPath() + "/" + version, socketServer);
                             node_2 = doc.createElement("node");
                             node_2.setAttribute("isLatestVersion", "False");
                             node_2.setAttribute("serverpath", serverpath);
@@ -137,7 +137,7 @@ public partial class CQConnectorInterface : java.lang.Object
                             node_2.setAttribute("version", version);
                             CQConnectorUtil.WriteStringToLog("{ShowVersion} Version Node Property jcr:created",
                                     nodePath);
-                            node_2.setAttribute("createdon", node_1.getCreated());
+                            node_2.setAttribute("createdon", versionNode.getCreated());
                             CQConnectorUtil.WriteStringToLog("{ShowVersion} Version Node Property jcr:created",
                                     nodePath, true);
                             // The checkout flags on each version row are copied from the current
@@ -153,7 +153,7 @@ public partial class CQConnectorInterface : java.lang.Object
                             // The label lookup is keyed by the version's UUID, so it matches
                             // labels to versions whichever way versionsNodes was filled.
                             node_2.setAttribute("versionlabel",
-                                    getVersionLabels(versionsNodes, node_1.getUUID()));
+                                    getVersionLabels(versionsNodes, versionNode.getUUID()));
                             node_2.setAttribute("filetype", fileType);
 
                             /** GET VERSIONS CHECKED OUT BY * */
@@ -394,19 +394,19 @@ public partial class CQConnectorInterface : java.lang.Object
                     urlBuilder.append("p.limit=-1&");
                     urlBuilder.append("p.offset=0");
                     CQConnectorUtil.WriteStringToLog("{ShowResult} Execute Query", nodePath);
-                    String retVal = executeQuery(cmsSession, urlBuilder);
+                    String resultFile = executeQuery(cmsSession, urlBuilder);
                     CQConnectorUtil.WriteStringToLog("{ShowResult} Execute Query",
                             nodePath, true);
 
                     // An empty or null response leaves retValue null, so the caller gets null both
                     // for no result and for an error.
-                    if (!String.IsNullOrEmpty(retVal))
+                    if (!String.IsNullOrEmpty(resultFile))
                     {
                         CQConnectorUtil.WriteStringToLog("{ShowResult} Create search result",
                                 nodePath);
                         // The raw query response is handed to createSearchResult, and its return
                         // value goes straight to the caller.
-                        String retValue1 = createSearchResult(cmsSession, retVal);
+                        String retValue1 = createSearchResult(cmsSession, resultFile);
                         CQConnectorUtil.WriteStringToLog(
                                 "{ShowResult} Create search result",
                                 nodePath, true);
@@ -514,14 +514,14 @@ public partial class CQConnectorInterface : java.lang.Object
                 String nodeType = node.getNodeType();
                 // Ordered folders, plain folders and authorizable folders count as containers. For
                 // these the node's own path is returned as the "parent".
-                int containsType = (nodeType.Equals(SLING_ORDERED_FOLDER) ||
+                bool isContainer = nodeType.Equals(SLING_ORDERED_FOLDER) ||
                         nodeType.Equals(NT_FOLDER) ||
-                        nodeType.Equals("rep:AuthorizableFolder")) ? 1 : 0;
+                        nodeType.Equals("rep:AuthorizableFolder");
                 CQConnectorUtil.WriteStringToLog("{GetParentNode} Get Parent", nodePath);
                 // An asset is always resolved to its containing path, even when its type is also a
                 // folder type. The same holds for any node that is not a container.
                 if (node.isDamAsset() ||
-                        containsType == 0)
+                        !isContainer)
                 {
                     // The parent is the text before the last '/'. For example, "/content/a/b"
                     // gives "/content/a". A parent that does not exist gives null.
