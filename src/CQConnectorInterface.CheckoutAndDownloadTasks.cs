@@ -21,50 +21,44 @@ public partial class CQConnectorInterface : java.lang.Object
 			try
 			{
 				string path = this.node.getPath();
-				bool flag = !this.node.isCheckedOutByCurrentUser();
-				if (flag)
+				if (!this.node.isCheckedOutByCurrentUser())
 				{
-					bool flag2 = this.node.isCheckedOut();
-					if (flag2)
+					if (this.node.isCheckedOut())
 					{
 						CQConnectorInterface.AddToMissingFile("File is already checked out by other user: " + path);
 						return;
 					}
-					bool flag3 = !this.owner.NodeTryCheckout(this.cmsSession, this.node, path, this.isNodeDamAsset, this.node.getUserID(), this.filePath, this.ignoreLockTokens);
-					if (flag3)
+					if (!this.owner.NodeTryCheckout(this.cmsSession, this.node, path, this.isNodeDamAsset, this.node.getUserID(), this.filePath, this.ignoreLockTokens))
 					{
 						return;
 					}
 				}
-				bool flag4 = !this.checkoutWithDependents;
-				if (flag4)
+				if (!this.checkoutWithDependents)
 				{
 					return;
 				}
 				this.node.setCheckedOutByCurrentUser(true);
 				List fmDependents = this.node.getFmDependents();
-				bool flag5 = fmDependents != null;
-				if (flag5)
+				if (fmDependents != null)
 				{
-					string text = path.Substring(0, path.LastIndexOf("/") + 1);
+					string parentFolder = path.Substring(0, path.LastIndexOf("/") + 1);
 					Iterator iterator = fmDependents.iterator();
 					string userID = this.node.getUserID();
 					while (iterator.hasNext())
 					{
-						string text2 = text + (string)iterator.next();
-						CQNode cQNode = new CQNode(this.cmsSession, null, text2, userID);
-						CQConnectorUtil.WriteStringToLog("  {downloadNodeAndDependents} Get Path", text2);
-						string path2 = (!cQNode.exists()) ? text2 : cQNode.getPath();
-						CQConnectorUtil.WriteStringToLog("  {downloadNodeAndDependents} Get Path", text2, true);
-						bool flag6 = !cQNode.exists();
-						if (flag6)
+						string dependentPath = parentFolder + (string)iterator.next();
+						CQNode dependentNode = new CQNode(this.cmsSession, null, dependentPath, userID);
+						CQConnectorUtil.WriteStringToLog("  {downloadNodeAndDependents} Get Path", dependentPath);
+						string dependentNodePath = (!dependentNode.exists()) ? dependentPath : dependentNode.getPath();
+						CQConnectorUtil.WriteStringToLog("  {downloadNodeAndDependents} Get Path", dependentPath, true);
+						if (!dependentNode.exists())
 						{
-							CQConnectorInterface.AddToMissingFile(path2);
+							CQConnectorInterface.AddToMissingFile(dependentNodePath);
 						}
 						else
 						{
-							CQNode node = new CQNode(this.cmsSession, null, path2, userID);
-							this.owner.checkoutFiles(this.cmsSession, node, path2, this.curDirIsViewOnly, userID, this.checkoutWithDependents, this.ignoreLockTokens);
+							CQNode node = new CQNode(this.cmsSession, null, dependentNodePath, userID);
+							this.owner.checkoutFiles(this.cmsSession, node, dependentNodePath, this.curDirIsViewOnly, userID, this.checkoutWithDependents, this.ignoreLockTokens);
 						}
 					}
 				}
@@ -105,12 +99,10 @@ public partial class CQConnectorInterface : java.lang.Object
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void RunInternal()
 		{
-			bool flag = MyHttpClient.GetNodeContent(this.cmsSession, this.nodePath, this.filePath);
-			if (flag)
+			if (MyHttpClient.GetNodeContent(this.cmsSession, this.nodePath, this.filePath))
 			{
 				java.io.File file = new java.io.File(this.filePath);
-				bool flag2 = this.readOnly;
-				if (flag2)
+				if (this.readOnly)
 				{
 					file.setReadOnly();
 				}
