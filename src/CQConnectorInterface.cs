@@ -24,8 +24,8 @@ public partial class CQConnectorInterface : global::java.lang.Object
 	{
 		try
 		{
-			global::java.io.File file2 = new global::java.io.File(new global::java.net.URI(file));
-			m_executor.AddToMissingFileList(new global::java.lang.StringBuilder().append(file2.getCanonicalPath()).append("\n").toString());
+			global::java.io.File localFile = new global::java.io.File(new global::java.net.URI(file));
+			m_executor.AddToMissingFileList(new global::java.lang.StringBuilder().append(localFile.getCanonicalPath()).append("\n").toString());
 		}
 		catch (global::System.Exception _x)
 		{
@@ -48,31 +48,29 @@ public partial class CQConnectorInterface : global::java.lang.Object
 	/// </summary>
 	public static string EnsureExist(string cmsSession, bool isDAM, string path)
 	{
-		int flag = isDAM ? 1 : 0;
-		string text = null;
-		int flag2 = MyHttpClient.PathExists(cmsSession, path) ? 1 : 0;
-		if (flag2 != 0)
+		string existingPath = null;
+		if (MyHttpClient.PathExists(cmsSession, path))
 		{
-			text = path;
+			existingPath = path;
 		}
 		else if (global::java.lang.String.instancehelper_indexOf(path, "/") != -1)
 		{
 			// 47 is the character code of '/'. For "a/b/c", this call first ensures "a/b" exists,
 			// which in turn ensures "a".
-			string text2 = EnsureExist(cmsSession, flag != 0, global::java.lang.String.instancehelper_substring(path, 0, global::java.lang.String.instancehelper_lastIndexOf(path, 47)));
-			if (null != text2)
+			string parentPath = EnsureExist(cmsSession, isDAM, global::java.lang.String.instancehelper_substring(path, 0, global::java.lang.String.instancehelper_lastIndexOf(path, 47)));
+			if (null != parentPath)
 			{
-				if (MyHttpClient.CreateFolder(cmsSession, text2, global::java.lang.String.instancehelper_substring(path, global::java.lang.String.instancehelper_lastIndexOf(path, 47) + 1), flag != 0))
+				if (MyHttpClient.CreateFolder(cmsSession, parentPath, global::java.lang.String.instancehelper_substring(path, global::java.lang.String.instancehelper_lastIndexOf(path, 47) + 1), isDAM))
 				{
-					text = path;
+					existingPath = path;
 				}
 				else if (MyHttpClient.PathExists(cmsSession, path))
 				{
-					text = path;
+					existingPath = path;
 				}
 			}
 		}
-		return text;
+		return existingPath;
 	}
 	/// <summary>
 	/// Queues the upload of one node under node.getPath() + "/" + nodeName. It returns true only
@@ -81,7 +79,6 @@ public partial class CQConnectorInterface : global::java.lang.Object
 	/// </summary>
 	public static bool uploadSingleNode(string session, CQNode node, string localFilePath, string nodeName, string[] dependency, string userId, bool isMainNode, string baseFilePath)
 	{
-		int flag = isMainNode ? 1 : 0;
 		try
 		{
 			string text = new global::java.lang.StringBuilder().append(node.getPath()).append("/").append(nodeName).toString();
@@ -117,7 +114,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 				}
 			}
 			// The upload runs on the executor. Errors raised inside the task are not caught here.
-			ExecuteTask(new CQConnectorInterface.UploadSingleNodeTask(session, node, nodeName, localFilePath, dependency, flag != 0, baseFilePath));
+			ExecuteTask(new CQConnectorInterface.UploadSingleNodeTask(session, node, nodeName, localFilePath, dependency, isMainNode, baseFilePath));
 		}
 		catch (global::System.Exception _x)
 		{
@@ -146,21 +143,20 @@ public partial class CQConnectorInterface : global::java.lang.Object
 	/// </summary>
 	public static bool ExecuteCheckin(string cmsSession, CQNode node, string localFilePath, string nodePath, string versionLabel, string[] dependency, global::java.util.List lockTokenInfos, bool ignoreLockTokens)
 	{
-		int flag = ignoreLockTokens ? 1 : 0;
-		int flag2 = 0;
+		bool checkedIn = false;
 		try
 		{
 			global::java.io.File file = new global::java.io.File(localFilePath);
 			if (file.exists())
 			{
 				CQConnectorUtil.WriteStringToLog("CHECKIN: Uploading file", localFilePath);
-				flag2 = (updateContentOfNode(cmsSession, node, localFilePath, nodePath, versionLabel, dependency, lockTokenInfos, flag != 0) ? 1 : 0);
+				checkedIn = updateContentOfNode(cmsSession, node, localFilePath, nodePath, versionLabel, dependency, lockTokenInfos, ignoreLockTokens);
 			}
 			else
 			{
 				SetErrorMessage(new global::java.lang.StringBuilder().append("Cannot Checkin File: ").append(localFilePath).append(" (File is missing from the disk)").toString());
 			}
-			if (flag2 == 0)
+			if (!checkedIn)
 			{
 				AddToMissingFile(new global::java.lang.StringBuilder().append("Checkin failed: ").append(nodePath).toString());
 			}
@@ -181,7 +177,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 			CQConnectorUtil.WriteStackToLog((global::System.Exception)ex2, nodePath);
 			SetErrorMessage(global::java.lang.Throwable.instancehelper_getMessage((global::System.Exception)ex2));
 		}
-		return flag2 != 0;
+		return checkedIn;
 	}
 	public static void SetErrorMessage(string errMsg)
 	{
@@ -193,8 +189,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 	/// </summary>
 	public virtual void addVersionLabel(string cmsSession, string nodePath, string versionLabel, bool ignoreLockTokens)
 	{
-		int flag = ignoreLockTokens ? 1 : 0;
-		if (flag == 0)
+		if (!ignoreLockTokens)
 		{
 			addVersionLabelWebdav(cmsSession, nodePath, versionLabel);
 		}
@@ -210,21 +205,20 @@ public partial class CQConnectorInterface : global::java.lang.Object
 	/// </summary>
 	private bool NodeTryCheckout(string cmsSession, CQNode node, string nodePath, bool isNodeDamAsset, string userId, string filePath, bool ignoreLockTokens)
 	{
-		int flag = ignoreLockTokens ? 1 : 0;
 		try
 		{
 			if (!node.isLockable())
 			{
 				enableLocking(cmsSession, nodePath);
 			}
-			string text = lockNode(cmsSession, nodePath, userId, !CQConnectorUtil.IsLockUnLockMenuDisabled(), flag != 0);
-			if (null != text)
+			string lockToken = lockNode(cmsSession, nodePath, userId, !CQConnectorUtil.IsLockUnLockMenuDisabled(), ignoreLockTokens);
+			if (null != lockToken)
 			{
 				// The token is stored only when lock tokens are in use, because later WebDAV calls
 				// need it.
-				if (flag == 0)
+				if (!ignoreLockTokens)
 				{
-					appendLockToken(nodePath, text, userId, filePath);
+					appendLockToken(nodePath, lockToken, userId, filePath);
 				}
 			}
 			else
@@ -235,8 +229,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 				}
 				setListOfMissingFile(new global::java.lang.StringBuilder().append(nodePath).append(" can't be locked.").toString());
 			}
-			int num = (null != text) ? 1 : 0;
-			return num != 0;
+			return null != lockToken;
 		}
 		catch (global::System.Exception _x)
 		{
@@ -266,7 +259,6 @@ public partial class CQConnectorInterface : global::java.lang.Object
 	/// </summary>
 	private void getDependencyData(CQNode node, string cmsSession, global::org.w3c.dom.Document document, bool allDependents, ConcurrentHashSet elems)
 	{
-		int flag = allDependents ? 1 : 0;
 		string path = node.getPath();
 		try
 		{
@@ -274,8 +266,8 @@ public partial class CQConnectorInterface : global::java.lang.Object
 			global::java.util.Iterator iterator = dependents.iterator();
 			while (iterator.hasNext())
 			{
-				string text = (string)iterator.next();
-				ExecuteTask(new CQConnectorInterface.DependencyTask(this, text, path, cmsSession, node, document, elems, flag != 0));
+				string dependent = (string)iterator.next();
+				ExecuteTask(new CQConnectorInterface.DependencyTask(this, dependent, path, cmsSession, node, document, elems, allDependents));
 			}
 		}
 		catch (global::System.Exception _x)
@@ -320,8 +312,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 			global::java.net.URL baseUrl = new global::java.net.URL(new global::java.lang.StringBuilder().append("file://").append(basePath).toString());
 			global::java.net.URL url = new global::java.net.URL(baseUrl, depPath);
 			text = url.getPath();
-			string text2 = text;
-			if (text2.Contains(".."))
+			if (text.Contains(".."))
 			{
 				CQConnectorUtil.WriteStringToLog(new global::java.lang.StringBuilder().append("Could not relativize: ").append(depPath).toString(), basePath);
 				text = null;
@@ -346,7 +337,6 @@ public partial class CQConnectorInterface : global::java.lang.Object
 	/// </summary>
 	private void removeFilesFromCQ(string cmsSession, CQNode cmsNode, bool includeDependents, global::java.util.concurrent.atomic.AtomicBoolean status)
 	{
-		int flag = includeDependents ? 1 : 0;
 		if (!status.get())
 		{
 			return;
@@ -370,23 +360,23 @@ public partial class CQConnectorInterface : global::java.lang.Object
 			status.set(false);
 			return;
 		}
-		if (flag != 0)
+		if (includeDependents)
 		{
 			global::java.util.List dependents = cmsNode.getFmDependents();
 			global::java.util.Iterator iterator = dependents.iterator();
 			while (iterator.hasNext())
 			{
-				string text = (string)iterator.next();
+				string dependent = (string)iterator.next();
 				if (!status.get())
 				{
 					return;
 				}
 				// Dependents are stored relative to the node's folder. The substring keeps the
 				// trailing "/" so URL resolution treats it as a directory.
-				string text2 = relativizeNodePath(global::java.lang.String.instancehelper_substring(path, 0, global::java.lang.String.instancehelper_lastIndexOf(path, "/") + 1), text);
-				if (null != text2)
+				string dependentPath = relativizeNodePath(global::java.lang.String.instancehelper_substring(path, 0, global::java.lang.String.instancehelper_lastIndexOf(path, "/") + 1), dependent);
+				if (null != dependentPath)
 				{
-					ExecuteTask(new CQConnectorInterface.DeleteDependentTask(this, text2, cmsSession, cmsNode, flag != 0, status));
+					ExecuteTask(new CQConnectorInterface.DeleteDependentTask(this, dependentPath, cmsSession, cmsNode, includeDependents, status));
 				}
 			}
 		}
@@ -398,10 +388,9 @@ public partial class CQConnectorInterface : global::java.lang.Object
 	/// </summary>
 	private static void executeUploadTask(string session, CQNode node, string newNodesPath, string nodeName, string localFilePath, string[] dependency, bool isMainNode, string baseFilePath)
 	{
-		int flag = isMainNode ? 1 : 0;
 		try
 		{
-			int num = node.isDamAsset() ? 1 : 0;
+			bool isDamAsset = node.isDamAsset();
 			CQConnectorUtil.WriteStringToLog("  {executeUploadTask} Upload Content", newNodesPath);
 			if (!MyHttpClient.PutNodeContent(session, newNodesPath, localFilePath, node.getComment(), "upload"))
 			{
@@ -420,16 +409,16 @@ public partial class CQConnectorInterface : global::java.lang.Object
 				CQConnectorUtil.WriteStringToLog("  {executeUploadTask} Upload Content", newNodesPath, true);
 				enableLocking2(session, newNodesPath);
 				CQNode cQNode = new CQNode(session, null, newNodesPath, node.getUserID());
-				if (num == 0 && !cQNode.isCheckedOut())
+				if (!isDamAsset && !cQNode.isCheckedOut())
 				{
 					cQNode.setCheckOut(true);
 				}
-				setFMDependentProperty(session, cQNode, newNodesPath, dependency, num != 0);
-				if (num == 0 && cQNode.isCheckedOut())
+				setFMDependentProperty(session, cQNode, newNodesPath, dependency, isDamAsset);
+				if (!isDamAsset && cQNode.isCheckedOut())
 				{
 					cQNode.setCheckOut(false);
 				}
-				if (flag != 0)
+				if (isMainNode)
 				{
 					// Only the main node sets this path. A failed upload leaves the previous value
 					// in place.
