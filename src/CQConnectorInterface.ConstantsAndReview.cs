@@ -84,7 +84,7 @@ public partial class CQConnectorInterface : java.lang.Object
             {
                 // A token is looked up for this node among the user's tokens. If none is found,
                 // the method falls through and returns false without attempting the unlock.
-                lockTokenID = getTokenInfoFromList(cmsSession, nodePath, (java.util.List)lockTokens);
+                lockTokenID = getTokenInfoFromList(cmsSession, nodePath, lockTokens);
                 if (lockTokenID != null && unlockNode(cmsSession, nodePath, lockTokenID, shouldIgnoreToken))
                 {
                     // The token is recorded with a zero timestamp after a successful unlock, and
@@ -142,9 +142,8 @@ public partial class CQConnectorInterface : java.lang.Object
         var appDirPath = CQConnectorUtil.getWorkingApplicationDir(cmsSession);
         // Repository paths use '/', so the combined path is changed to Windows separators.
         // Example: a directory "C:\\app" plus "/content/a.fm" gives "C:\\app\\content\\a.fm".
-        var text = java.lang.String.instancehelper_replace(
+        return java.lang.String.instancehelper_replace(
             new java.lang.StringBuilder().append(appDirPath).append(nodePath).toString(), '/', '\\');
-        return text;
     }
 
     /// <summary>
@@ -156,9 +155,8 @@ public partial class CQConnectorInterface : java.lang.Object
     public virtual string CQNodeGetLocalFilePathViewOnly(string cmsSession, string nodePath)
     {
         var appDirPath = CQConnectorUtil.getViewOnlyApplicationDir(cmsSession);
-        var text = java.lang.String.instancehelper_replace(
+        return java.lang.String.instancehelper_replace(
             new java.lang.StringBuilder().append(appDirPath).append(nodePath).toString(), '/', '\\');
-        return text;
     }
 
     /// <summary>
