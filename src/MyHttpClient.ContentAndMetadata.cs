@@ -23,7 +23,6 @@ public partial class MyHttpClient : java.lang.Object
     /// </summary>
     public static bool PutNodeContentAEM(string cmsSession, string uri, string fileName, bool retry, string comment)
     {
-        int num = retry ? 1 : 0;
         CloseableHttpClient closeableHttpClient;
         HttpHost targetHost;
         HttpPost httpPost;
@@ -34,11 +33,11 @@ public partial class MyHttpClient : java.lang.Object
             // turns into false.
             closeableHttpClient = ((MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getClient();
             targetHost = ((MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getTargetHost();
-            string text2 = org.apache.commons.httpclient.util.URIUtil.encodeQuery(targetHost.toURI() + "/bin/referencelistener", "utf-8");
+            string encodedUri = org.apache.commons.httpclient.util.URIUtil.encodeQuery(targetHost.toURI() + "/bin/referencelistener", "utf-8");
             // encodeQuery leaves a literal '+' as is, and the server may read '+' in a query as a
             // space, so it is escaped by hand afterwards; the same step is done for GET reads but
             // not for the form posts below.
-            httpPost = new HttpPost(text2.Replace("+", "%2b"));
+            httpPost = new HttpPost(encodedUri.Replace("+", "%2b"));
             File file = new File(fileName);
             // Missing file is reported and refused before any request is built, so no connection
             // is used for it.
@@ -53,7 +52,7 @@ public partial class MyHttpClient : java.lang.Object
             {
                 comment = "FrameMaker";
             }
-            CQConnectorUtil.WriteStringToLog("[AEM] uri: " + text2);
+            CQConnectorUtil.WriteStringToLog("[AEM] uri: " + encodedUri);
             FileBody fileBody = new FileBody(file);
             MultipartEntity multipartEntity = new MultipartEntity();
             multipartEntity.addPart("comment", new StringBody(comment, org.apache.http.entity.ContentType.create("text/plain", "UTF-8")));
@@ -67,7 +66,7 @@ public partial class MyHttpClient : java.lang.Object
             {
                 httpPost.setConfig(requestConfig);
             }
-            HttpResponse httpResponse = closeableHttpClient.execute(targetHost, httpPost, (HttpContext)((MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getContext());
+            HttpResponse httpResponse = closeableHttpClient.execute(targetHost, httpPost, ((MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getContext());
             CQConnectorUtil.WriteStringToLog("[AEM] Response status is: " + httpResponse);
             int statusCode = httpResponse.getStatusLine().getStatusCode();
             CQConnectorUtil.WriteStringToLog("[AEM]Put Content response = " + statusCode, uri);
@@ -98,7 +97,7 @@ public partial class MyHttpClient : java.lang.Object
         catch (NoSuchElementException e)
         {
             CQConnectorUtil.WriteStackToLog(e, uri);
-            if (num != 0)
+            if (retry)
             {
                 CQConnectorUtil.WriteStringToLog("[AEM]Retry Put Content: ", uri);
                 // Only one extra attempt is made: the recursive call passes retry as false, so a
@@ -174,22 +173,20 @@ public partial class MyHttpClient : java.lang.Object
     /// </summary>
     public static string GetMetaDataInfoAsString(string cmsSession, string nodeuri, bool retry)
     {
-        int num = retry ? 1 : 0;
-        string result;
         try
         {
             CQConnectorUtil.WriteStringToLog("{GetMetaDataInfoAsString}");
             CloseableHttpClient closeableHttpClient = ((MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getClient();
             HttpHost targetHost = ((MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getTargetHost();
-            string text = org.apache.commons.httpclient.util.URIUtil.encodeQuery(targetHost.toURI() + nodeuri);
-            HttpGet httpGet = new HttpGet(text.Replace("+", "%2b"));
-            CQConnectorUtil.WriteStringToLog("uri " + text);
+            string encodedUri = org.apache.commons.httpclient.util.URIUtil.encodeQuery(targetHost.toURI() + nodeuri);
+            HttpGet httpGet = new HttpGet(encodedUri.Replace("+", "%2b"));
+            CQConnectorUtil.WriteStringToLog("uri " + encodedUri);
             RequestConfig requestConfig = ((MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getRequestConfig();
             if (requestConfig != null)
             {
                 httpGet.setConfig(requestConfig);
             }
-            HttpResponse httpResponse = closeableHttpClient.execute(targetHost, httpGet, (HttpContext)((MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getContext());
+            HttpResponse httpResponse = closeableHttpClient.execute(targetHost, httpGet, ((MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getContext());
             CQConnectorUtil.WriteStringToLog("response=" + httpResponse);
             int statusCode = httpResponse.getStatusLine().getStatusCode();
             CQConnectorUtil.WriteStringToLog("Response status is[info as string]: " + statusCode, nodeuri);
@@ -200,10 +197,10 @@ public partial class MyHttpClient : java.lang.Object
                 HttpEntity entity = httpResponse.getEntity();
                 if (entity != null)
                 {
-                    string result2 = EntityUtils.toString(entity, "UTF-8");
+                    string body = EntityUtils.toString(entity, "UTF-8");
                     EntityUtils.consume(entity);
                     CQConnectorUtil.WriteStringToLog("Response is Ok", nodeuri);
-                    return result2;
+                    return body;
                 }
             }
             EntityUtils.consume(httpResponse.getEntity());
@@ -211,7 +208,7 @@ public partial class MyHttpClient : java.lang.Object
         catch (NoSuchElementException e)
         {
             CQConnectorUtil.WriteStackToLog(e, nodeuri);
-            if (num != 0)
+            if (retry)
             {
                 CQConnectorUtil.WriteStringToLog("Retry getting metadata [info as string]: ", nodeuri);
                 return MyHttpClient.GetMetaDataInfoAsString(cmsSession, nodeuri, false);
@@ -227,8 +224,7 @@ public partial class MyHttpClient : java.lang.Object
             CQConnectorUtil.WriteStackToLog(ex, nodeuri);
         }
         CQConnectorUtil.WriteStringToLog("!!! GetMetaDataInfoAsString :: Response is BAD !!!", nodeuri);
-        result = null;
-        return result;
+        return null;
     }
 
     /// <summary>
@@ -238,19 +234,18 @@ public partial class MyHttpClient : java.lang.Object
     /// </summary>
     public static bool SetFMDependencyProperty(string session, string path, string[] dependents, bool retry)
     {
-        int num = retry ? 1 : 0;
         CloseableHttpClient closeableHttpClient;
         HttpHost targetHost;
-        string text;
+        string encodedUri;
         HttpPost httpPost;
         ArrayList arrayList;
         try
         {
             closeableHttpClient = ((MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(session)).getClient();
             targetHost = ((MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(session)).getTargetHost();
-            text = org.apache.commons.httpclient.util.URIUtil.encodeQuery(targetHost.toURI() + path);
+            encodedUri = org.apache.commons.httpclient.util.URIUtil.encodeQuery(targetHost.toURI() + path);
             // Unlike the upload and read calls, '+' in the path is not escaped here.
-            httpPost = new HttpPost(text);
+            httpPost = new HttpPost(encodedUri);
             arrayList = new ArrayList();
             // _charset_ tells the server to decode the form fields as UTF-8, matching the entity
             // encoding below.
@@ -273,7 +268,7 @@ public partial class MyHttpClient : java.lang.Object
             {
                 httpPost.setConfig(requestConfig);
             }
-            HttpResponse httpResponse = closeableHttpClient.execute(targetHost, httpPost, (HttpContext)((MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(session)).getContext());
+            HttpResponse httpResponse = closeableHttpClient.execute(targetHost, httpPost, ((MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(session)).getContext());
             int statusCode = httpResponse.getStatusLine().getStatusCode();
             CQConnectorUtil.WriteStringToLog("Set FMDependency Property: Response status is: " + statusCode, path);
             if (statusCode >= 200 && statusCode < 400)
@@ -287,7 +282,7 @@ public partial class MyHttpClient : java.lang.Object
         catch (NoSuchElementException e)
         {
             CQConnectorUtil.WriteStackToLog(e, path);
-            if (num != 0)
+            if (retry)
             {
                 CQConnectorUtil.WriteStringToLog("Retry Set FMDependency Property: ", path);
                 return MyHttpClient.SetFMDependencyProperty(session, path, dependents, false);
@@ -312,18 +307,17 @@ return false;
 /// </summary>
 public static bool UpdateMixinProperties(string session, string path, bool retry)
 {
-int num = retry ? 1 : 0;
 CloseableHttpClient closeableHttpClient;
 HttpHost targetHost;
-string text;
+string encodedUri;
 HttpPost httpPost;
 ArrayList arrayList;
 try
 {
     closeableHttpClient = ((MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(session)).getClient();
     targetHost = ((MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(session)).getTargetHost();
-    text = org.apache.commons.httpclient.util.URIUtil.encodeQuery(targetHost.toURI() + path);
-    httpPost = new HttpPost(text);
+    encodedUri = org.apache.commons.httpclient.util.URIUtil.encodeQuery(targetHost.toURI() + path);
+    httpPost = new HttpPost(encodedUri);
     arrayList = new ArrayList();
     arrayList.add(new BasicNameValuePair("./jcr:mixinTypes", "mix:lockable"));
     arrayList.add(new BasicNameValuePair("./jcr:mixinTypes", "mix:versionable"));
@@ -335,7 +329,7 @@ try
     {
         httpPost.setConfig(requestConfig);
     }
-    HttpResponse httpResponse = closeableHttpClient.execute(targetHost, httpPost, (HttpContext)((MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(session)).getContext());
+    HttpResponse httpResponse = closeableHttpClient.execute(targetHost, httpPost, ((MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(session)).getContext());
     int statusCode = httpResponse.getStatusLine().getStatusCode();
     CQConnectorUtil.WriteStringToLog("Update Mixin Properties: Response status is: " + statusCode, path);
     if (statusCode >= 200 && statusCode < 400)
@@ -349,7 +343,7 @@ try
 catch (NoSuchElementException e)
 {
     CQConnectorUtil.WriteStackToLog(e, path);
-    if (num != 0)
+    if (retry)
     {
         CQConnectorUtil.WriteStringToLog("Retry Update Mixin Properties: ", path);
         return MyHttpClient.UpdateMixinProperties(session, path, false);
@@ -375,19 +369,17 @@ return false;
 /// </summary>
 public static bool CreateFolder(string session, string parent, string folder, bool isDAM, bool retry)
 {
-int num = isDAM ? 1 : 0;
-int num2 = retry ? 1 : 0;
 try
 {
     CloseableHttpClient closeableHttpClient = ((MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(session)).getClient();
     HttpHost targetHost = ((MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(session)).getTargetHost();
     // parent is joined with a single "/", so a parent ending in "/" yields a doubled slash in the
     // request path.
-    string text = org.apache.commons.httpclient.util.URIUtil.encodeQuery(targetHost.toURI() + parent + "/" + folder);
-    HttpPost httpPost = new HttpPost(text);
+    string encodedUri = org.apache.commons.httpclient.util.URIUtil.encodeQuery(targetHost.toURI() + parent + "/" + folder);
+    HttpPost httpPost = new HttpPost(encodedUri);
     ArrayList arrayList = new ArrayList();
     arrayList.add(new BasicNameValuePair("_charset_", "utf-8"));
-    if (num != 0)
+    if (isDAM)
     {
         arrayList.add(new BasicNameValuePair("./jcr:primaryType", CQConnectorInterface.SLING_ORDERED_FOLDER));
         arrayList.add(new BasicNameValuePair("./jcr:content/jcr:primaryType", CQConnectorInterface.NT_UNSTRUCTURED));
@@ -402,7 +394,7 @@ try
     {
         httpPost.setConfig(requestConfig);
     }
-    HttpResponse httpResponse = closeableHttpClient.execute(targetHost, httpPost, (HttpContext)((MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(session)).getContext());
+    HttpResponse httpResponse = closeableHttpClient.execute(targetHost, httpPost, ((MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(session)).getContext());
     int statusCode = httpResponse.getStatusLine().getStatusCode();
     CQConnectorUtil.WriteStringToLog("Create Folder: Response status is: " + statusCode, parent + "/" + folder);
     if (statusCode >= 200 && statusCode < 400)
@@ -418,11 +410,11 @@ catch (NoSuchElementException e)
     // The retry path logs only the folder name, while other log lines use the full parent/folder
     // path.
     CQConnectorUtil.WriteStackToLog(e, folder);
-    if (num2 != 0)
+    if (retry)
     {
         CQConnectorUtil.WriteStringToLog("Retry Create Folder: ", folder);
         // isDAM is passed through unchanged so the retried request creates the same folder type.
-        return MyHttpClient.CreateFolder(session, parent, folder, num != 0, false);
+        return MyHttpClient.CreateFolder(session, parent, folder, isDAM, false);
     }
 }
 catch (Exception ex2)
