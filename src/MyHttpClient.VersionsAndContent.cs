@@ -60,7 +60,7 @@ public partial class MyHttpClient : global::java.lang.Object
 	/// </summary>
 	public static global::java.util.List GetAnyVersionCommentsNodePath(string cmsSession, string nodePath)
 	{
-		string versionRenditionPath = null;
+		string comment = null;
 		global::java.util.ArrayList comments = null;
 		try
 		{
@@ -83,10 +83,10 @@ public partial class MyHttpClient : global::java.lang.Object
 						global::org.json.simple.JSONObject handlerObj = (global::org.json.simple.JSONObject)jsonParseArray.get(i);
 						if (handlerObj.containsKey("comment"))
 						{
-							versionRenditionPath = handlerObj.get("comment").ToString();
+							comment = handlerObj.get("comment").ToString();
 							string version = handlerObj.get("id").ToString();
-							global::CQConnectorUtil.WriteStringToLog("comment:" + versionRenditionPath + "id " + version);
-							((global::java.util.List)comments).add(new global::org.apache.http.message.BasicNameValuePair(versionRenditionPath, version));
+							global::CQConnectorUtil.WriteStringToLog("comment:" + comment + "id " + version);
+							comments.add(new global::org.apache.http.message.BasicNameValuePair(comment, version));
 						}
 					}
 				}
@@ -128,10 +128,10 @@ public partial class MyHttpClient : global::java.lang.Object
 			requestConfig = ((global::MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getRequestConfig();
 			if (requestConfig != null)
 			{
-				((global::org.apache.http.client.methods.HttpRequestBase)getHandler).setConfig(requestConfig);
+				getHandler.setConfig(requestConfig);
 			}
 			global::org.apache.http.HttpResponse webDavResponse;
-			webDavResponse = ((global::org.apache.http.client.HttpClient)httpClient).execute(targetHost, getHandler, ((global::MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getContext());
+			webDavResponse = httpClient.execute(targetHost, getHandler, ((global::MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getContext());
 			int statusCode;
 			statusCode = webDavResponse.getStatusLine().getStatusCode();
 			global::CQConnectorUtil.WriteStringToLog("Response status is: " + statusCode, nodeuri);
@@ -184,13 +184,13 @@ public partial class MyHttpClient : global::java.lang.Object
 	/// </summary>
 	public static bool PutNodeContent(string cmsSession, string uri, string fileName, string comment, string type)
 	{
-		int isCustomPackageInstalled;
-		isCustomPackageInstalled = global::MyHttpClient.IsCustomPackageInstalled(cmsSession) ? 1 : 0;
-		if (isCustomPackageInstalled != 0 && (type).Equals("checkin"))
+		bool isCustomPackageInstalled;
+		isCustomPackageInstalled = global::MyHttpClient.IsCustomPackageInstalled(cmsSession);
+		if (isCustomPackageInstalled && (type).Equals("checkin"))
 		{
 			return global::MyHttpClient.PutNodeContentAEM(cmsSession, uri, fileName, true, comment);
 		}
-		if (isCustomPackageInstalled != 0 && (type).Equals("upload"))
+		if (isCustomPackageInstalled && (type).Equals("upload"))
 		{
 			global::CQConnectorUtil.WriteStringToLog("!!! AEM Upload pt node content normal");
 			return global::MyHttpClient.PutNodeContent(cmsSession, uri, fileName, true);
@@ -233,21 +233,21 @@ public partial class MyHttpClient : global::java.lang.Object
 			postRequest = new global::org.apache.http.client.methods.HttpPost(encodeQuery);
 			global::java.util.ArrayList postParameters;
 			postParameters = new global::java.util.ArrayList();
-			((global::java.util.List)postParameters).add(new global::org.apache.http.message.BasicNameValuePair("_charset_", "utf-8"));
-			((global::java.util.List)postParameters).add(new global::org.apache.http.message.BasicNameValuePair("filePath", nodeName));
-			((global::java.util.List)postParameters).add(new global::org.apache.http.message.BasicNameValuePair("operation", "setVersionLabel"));
-			((global::java.util.List)postParameters).add(new global::org.apache.http.message.BasicNameValuePair("label", label));
+			postParameters.add(new global::org.apache.http.message.BasicNameValuePair("_charset_", "utf-8"));
+			postParameters.add(new global::org.apache.http.message.BasicNameValuePair("filePath", nodeName));
+			postParameters.add(new global::org.apache.http.message.BasicNameValuePair("operation", "setVersionLabel"));
+			postParameters.add(new global::org.apache.http.message.BasicNameValuePair("label", label));
 			global::org.apache.http.client.entity.UrlEncodedFormEntity rEntity;
-			rEntity = new global::org.apache.http.client.entity.UrlEncodedFormEntity((global::java.util.List)postParameters, "UTF-8");
-			((global::org.apache.http.client.methods.HttpEntityEnclosingRequestBase)postRequest).setEntity(rEntity);
+			rEntity = new global::org.apache.http.client.entity.UrlEncodedFormEntity(postParameters, "UTF-8");
+			postRequest.setEntity(rEntity);
 			global::org.apache.http.client.config.RequestConfig requestConfig;
 			requestConfig = ((global::MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getRequestConfig();
 			if (requestConfig != null)
 			{
-				((global::org.apache.http.client.methods.HttpRequestBase)postRequest).setConfig(requestConfig);
+				postRequest.setConfig(requestConfig);
 			}
 			global::org.apache.http.HttpResponse webDavResponse;
-			webDavResponse = ((global::org.apache.http.client.HttpClient)httpClient).execute(targetHost, postRequest, ((global::MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getContext());
+			webDavResponse = httpClient.execute(targetHost, postRequest, ((global::MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getContext());
 			int statusCode;
 			statusCode = webDavResponse.getStatusLine().getStatusCode();
 			// The body is consumed before the status is checked, so the connection is freed on
@@ -306,10 +306,10 @@ public partial class MyHttpClient : global::java.lang.Object
 			requestConfig = ((global::MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getRequestConfig();
 			if (requestConfig != null)
 			{
-				((global::org.apache.http.client.methods.HttpRequestBase)postRequest).setConfig(requestConfig);
+				postRequest.setConfig(requestConfig);
 			}
 			global::org.apache.http.HttpResponse webDavResponse;
-			webDavResponse = ((global::org.apache.http.client.HttpClient)httpClient).execute(targetHost, postRequest, ((global::MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getContext());
+			webDavResponse = httpClient.execute(targetHost, postRequest, ((global::MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getContext());
 			int statusCode;
 			statusCode = webDavResponse.getStatusLine().getStatusCode();
 			global::org.apache.http.util.EntityUtils.consume(webDavResponse.getEntity());
@@ -362,10 +362,10 @@ public partial class MyHttpClient : global::java.lang.Object
 			requestConfig = ((global::MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getRequestConfig();
 			if (requestConfig != null)
 			{
-				((global::org.apache.http.client.methods.HttpRequestBase)getHandler).setConfig(requestConfig);
+				getHandler.setConfig(requestConfig);
 			}
 			global::org.apache.http.HttpResponse webDavResponse;
-			webDavResponse = ((global::org.apache.http.client.HttpClient)httpClient).execute(targetHost, getHandler, ((global::MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getContext());
+			webDavResponse = httpClient.execute(targetHost, getHandler, ((global::MyHttpClient.HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getContext());
 			int statusCode;
 			statusCode = webDavResponse.getStatusLine().getStatusCode();
 			if (statusCode >= 200 && statusCode < 400)
@@ -375,13 +375,13 @@ public partial class MyHttpClient : global::java.lang.Object
 				entity = webDavResponse.getEntity();
 				global::java.io.File file;
 				file = new global::java.io.File(fileName);
-				int deleteFile;
+				bool deleteFile;
 				// The code treats a failed rename of an existing file onto its own name as a sign
 				// that the file cannot be replaced, for example while another program holds it
 				// open. In that case nothing is written and the method returns false. A file that
 				// does not exist yet always passes this check.
-				deleteFile = (file.exists() && !file.renameTo(file)) ? 1 : 0;
-				if (deleteFile != 0)
+				deleteFile = file.exists() && !file.renameTo(file);
+				if (deleteFile)
 				{
 					// The entity is drained even when the download is refused, so the pooled
 					// connection can be reused for the session's next request.
@@ -431,23 +431,23 @@ public partial class MyHttpClient : global::java.lang.Object
 			jsonParser = new global::org.json.simple.parser.JSONParser();
 			global::org.json.simple.JSONObject jsonParseList;
 			jsonParseList = (global::org.json.simple.JSONObject)jsonParser.parse(jsonStr);
-			if (((global::java.util.HashMap)jsonParseList).containsKey(userId))
+			if (jsonParseList.containsKey(userId))
 			{
 				object handlerObj;
-				handlerObj = ((global::java.util.HashMap)jsonParseList).get(userId);
+				handlerObj = jsonParseList.get(userId);
 				if (handlerObj is global::org.json.simple.JSONArray)
 				{
 					global::org.json.simple.JSONArray jsonParseArray = (global::org.json.simple.JSONArray)handlerObj;
-					global::java.util.Iterator i = ((global::java.util.ArrayList)jsonParseArray).iterator();
+					global::java.util.Iterator i = jsonParseArray.iterator();
 					while (i.hasNext())
 					{
 						object item = i.next();
-						((global::java.util.List)groups).add((string)item);
+						groups.add((string)item);
 					}
 				}
 				else
 				{
-					((global::java.util.List)groups).add(handlerObj.ToString());
+					groups.add(handlerObj.ToString());
 				}
 			}
 		}
