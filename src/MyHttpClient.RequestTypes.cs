@@ -36,8 +36,8 @@ public partial class MyHttpClient : java.lang.Object
 			// lookup return null and the getClient call throws.
 			CloseableHttpClient client = ((HttpRequestInfo)m_SessionHttpClientMap.get(session)).getClient();
 			HttpHost targetHost = ((HttpRequestInfo)m_SessionHttpClientMap.get(session)).getTargetHost();
-			string text = URIUtil.encodeQuery(new java.lang.StringBuilder().append(targetHost.toURI()).append(path).toString());
-			HttpPost httpPost = new HttpPost(text);
+			string encodedUri = URIUtil.encodeQuery(new java.lang.StringBuilder().append(targetHost.toURI()).append(path).toString());
+			HttpPost httpPost = new HttpPost(encodedUri);
 			java.util.ArrayList nameValuePairs = new java.util.ArrayList();
 			// The label name is the form field name and the base version is its value, so the body
 			// reads label=version in UTF-8 form encoding.
@@ -101,28 +101,28 @@ public partial class MyHttpClient : java.lang.Object
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	public static bool PutMetadataInfo(string cmsSession, string nodeName, string jsonFileName)
 	{
-		int num;
+		int statusCode;
 		try
 		{
 			CloseableHttpClient client = ((HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getClient();
 			HttpHost targetHost = ((HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getTargetHost();
-			string text = URIUtil.encodeQuery(new java.lang.StringBuilder().append(targetHost.toURI()).append(nodeName).toString());
+			string encodedUri = URIUtil.encodeQuery(new java.lang.StringBuilder().append(targetHost.toURI()).append(nodeName).toString());
 			// encodeQuery leaves a literal plus sign in the path, which the server would read as a
 			// space, so each plus is escaped to %2b by hand; the double backslash is needed
 			// because replaceAll takes a regular expression.
-			HttpPut httpPut2 = new HttpPut(java.lang.String.instancehelper_replaceAll(text, "\\+", "%2b"));
+			HttpPut httpPut = new HttpPut(java.lang.String.instancehelper_replaceAll(encodedUri, "\\+", "%2b"));
 			FileEntity httpEntity = new FileEntity(new java.io.File(jsonFileName));
-			httpPut2.setEntity(httpEntity);
+			httpPut.setEntity(httpEntity);
 			org.apache.http.client.config.RequestConfig requestConfig = ((HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getRequestConfig();
 			if (requestConfig != null)
 			{
-				httpPut2.setConfig(requestConfig);
+				httpPut.setConfig(requestConfig);
 			}
 			HttpResponse httpResponse = client.execute(
-				targetHost, httpPut2, ((HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getContext()
+				targetHost, httpPut, ((HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getContext()
 			);
-			num = httpResponse.getStatusLine().getStatusCode();
-			if (num >= 200 && num < 400)
+			statusCode = httpResponse.getStatusLine().getStatusCode();
+			if (statusCode >= 200 && statusCode < 400)
 			{
 				HttpEntity entity = httpResponse.getEntity();
 				if (entity != null)
@@ -133,7 +133,7 @@ public partial class MyHttpClient : java.lang.Object
 				{
 					// The response had no body, so there is nothing to consume before returning
 					// success.
-					httpPut2.expectContinue();
+					httpPut.expectContinue();
 				}
 				return true;
 			}
@@ -171,21 +171,21 @@ public partial class MyHttpClient : java.lang.Object
 			// The package manager's list command returns every installed package as XML, and the
 			// version is picked out by the parser, so a null from it or from this method means the
 			// package or the response body was not found.
-			string text = URIUtil.encodeQuery(new java.lang.StringBuilder().append(targetHost.toURI()).append("/crx/packmgr/service.jsp?cmd=ls").toString());
-			HttpGet httpGet = new HttpGet(text);
+			string encodedUri = URIUtil.encodeQuery(new java.lang.StringBuilder().append(targetHost.toURI()).append("/crx/packmgr/service.jsp?cmd=ls").toString());
+			HttpGet httpGet = new HttpGet(encodedUri);
 			org.apache.http.client.config.RequestConfig requestConfig = ((HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getRequestConfig();
 			if (requestConfig != null)
 			{
 				httpGet.setConfig(requestConfig);
 			}
-			org.apache.http.HttpResponse httpResponse2 = client.execute(targetHost, httpGet, ((HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getContext());
-			int statusCode = httpResponse2.getStatusLine().getStatusCode();
+			org.apache.http.HttpResponse httpResponse = client.execute(targetHost, httpGet, ((HttpRequestInfo)m_SessionHttpClientMap.get(cmsSession)).getContext());
+			int statusCode = httpResponse.getStatusLine().getStatusCode();
 			// A success status whose response has no entity falls through and returns null, the
 			// same as a failure.
 			if (statusCode >= 200 && statusCode < 400)
 			{
-				CQConnectorUtil.WriteStringToLog(new java.lang.StringBuilder().append("HTTP GetCustomPackageInstalledVersion response is GOOD = ").append(statusCode).toString(), text);
-				HttpEntity entity = httpResponse2.getEntity();
+				CQConnectorUtil.WriteStringToLog(new java.lang.StringBuilder().append("HTTP GetCustomPackageInstalledVersion response is GOOD = ").append(statusCode).toString(), encodedUri);
+				HttpEntity entity = httpResponse.getEntity();
 				if (entity != null)
 				{
 					string xmlResp = EntityUtils.toString(entity, "UTF-8");
@@ -197,8 +197,8 @@ public partial class MyHttpClient : java.lang.Object
 			}
 			else
 			{
-				CQConnectorUtil.WriteStringToLog(new java.lang.StringBuilder().append("HTTP GetCustomPackageInstalledVersion response is BAD = ").append(statusCode).toString(), text);
-				EntityUtils.consume(httpResponse2.getEntity());
+				CQConnectorUtil.WriteStringToLog(new java.lang.StringBuilder().append("HTTP GetCustomPackageInstalledVersion response is BAD = ").append(statusCode).toString(), encodedUri);
+				EntityUtils.consume(httpResponse.getEntity());
 			}
 		}
 		catch (Exception ex2)
@@ -314,17 +314,15 @@ public partial class MyHttpClient : java.lang.Object
 			// A new context is built on every call, so credentials and the auth cache are never
 			// shared between requests.
 			CredentialsProvider credentialsProvider = new BasicCredentialsProvider();
-			CredentialsProvider credentialsProvider2 = credentialsProvider;
 			// The auth scope is limited to this host and port, so the credentials are never
 			// offered to any other server.
 			AuthScope authScope = new AuthScope(targetHost.getHostName(), targetHost.getPort());
-			credentialsProvider2.setCredentials(authScope, credentials);
+			credentialsProvider.setCredentials(authScope, credentials);
 			// Putting a Basic scheme for the host into the auth cache makes the client send
 			// credentials on the first request instead of waiting for a 401 challenge.
 			AuthCache authCache = new BasicAuthCache();
-			AuthCache authCache2 = authCache;
 			BasicScheme authScheme = new BasicScheme();
-			authCache2.put(targetHost, authScheme);
+			authCache.put(targetHost, authScheme);
 			HttpClientContext httpClientContext = HttpClientContext.create();
 			httpClientContext.setCredentialsProvider(credentialsProvider);
 			httpClientContext.setAuthCache(authCache);
