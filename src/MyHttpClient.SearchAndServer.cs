@@ -20,10 +20,10 @@ public partial class MyHttpClient : global::java.lang.Object
   /// </summary>
   public static List GetSearchResults(string cmsSession, string path, string query)
   {
-    CloseableHttpClient closeableHttpClient = (CloseableHttpClient) ((MyHttpClient.HttpRequestInfo) MyHttpClient.m_SessionHttpClientMap.get((object) cmsSession)).getClient();
+    CloseableHttpClient closeableHttpClient = ((MyHttpClient.HttpRequestInfo) MyHttpClient.m_SessionHttpClientMap.get(cmsSession)).getClient();
     HttpHost targetHost = ((MyHttpClient.HttpRequestInfo) MyHttpClient.m_SessionHttpClientMap.get((object) cmsSession)).getTargetHost();
-    string str = "";
-    object obj = (object) new ArrayList();
+    string responseJson = "";
+    object results = new ArrayList();
     try
     {
       // Every operation on the search, review and comment paths shares the same listener endpoint.
@@ -46,8 +46,8 @@ public partial class MyHttpClient : global::java.lang.Object
       ((List) arrayList).add((object) new BasicNameValuePair("operation", "SEARCH_EX"));
       // URLEncodedUtils.format percent-encodes each name and value as UTF-8. For that reason the
       // parameters are appended after encodeQuery has run, so they are not encoded twice.
-      string str1 = uriStr + "?" + URLEncodedUtils.format((List) arrayList, "utf-8");
-      HttpGet request = new HttpGet(str1);
+      string requestUrl = uriStr + "?" + URLEncodedUtils.format(arrayList, "utf-8");
+      HttpGet request = new HttpGet(requestUrl);
       RequestConfig requestConfig = ((MyHttpClient.HttpRequestInfo) MyHttpClient.m_SessionHttpClientMap.get((object) cmsSession)).getRequestConfig();
       // A null RequestConfig leaves the client defaults in place, which includes any proxy or
       // timeout settings.
@@ -61,16 +61,16 @@ public partial class MyHttpClient : global::java.lang.Object
       // not followed.
       if (statusCode >= 200 && statusCode < 400)
       {
-        CQConnectorUtil.WriteStringToLog("HTTP GetSearchResults response is GOOD = " + statusCode, str1);
+        CQConnectorUtil.WriteStringToLog("HTTP GetSearchResults response is GOOD = " + statusCode, requestUrl);
         HttpEntity entity = httpResponse.getEntity();
         if (entity != null)
         {
           Gson gson = new Gson();
-          str = EntityUtils.toString(entity, "UTF-8");
+          responseJson = EntityUtils.toString(entity, "UTF-8");
           java.lang.reflect.Type type = new MyHttpClient.StringListTypeToken().getType();
-          obj = (object) gson.fromJson(str, type);
-          if (obj == null)
-            obj = (object) new ArrayList();
+          results = gson.fromJson(responseJson, type);
+          if (results == null)
+            results = new ArrayList();
           // Consuming the entity frees the pooled connection for reuse. The error branch does the
           // same for the same reason.
           EntityUtils.consume(entity);
@@ -78,7 +78,7 @@ public partial class MyHttpClient : global::java.lang.Object
       }
       else
       {
-        CQConnectorUtil.WriteStringToLog("HTTP GetSearchResults response is BAD = " + statusCode, str1);
+        CQConnectorUtil.WriteStringToLog("HTTP GetSearchResults response is BAD = " + statusCode, requestUrl);
         EntityUtils.consume(httpResponse.getEntity());
       }
     }
@@ -96,23 +96,23 @@ public partial class MyHttpClient : global::java.lang.Object
     // Returns an empty list when the status is bad, the body is missing, the JSON is the literal
     // null, or a Java exception was logged. It may still return null if the JSON parses to
     // something that is not a List.
-    return obj as List;
+    return results as List;
   }
 
   public static int IsUnderReview(string cmsSession, string nodePath)
   {
-    CloseableHttpClient closeableHttpClient = (CloseableHttpClient) ((MyHttpClient.HttpRequestInfo) MyHttpClient.m_SessionHttpClientMap.get((object) cmsSession)).getClient();
+    CloseableHttpClient closeableHttpClient = ((MyHttpClient.HttpRequestInfo) MyHttpClient.m_SessionHttpClientMap.get(cmsSession)).getClient();
     HttpHost targetHost = ((MyHttpClient.HttpRequestInfo) MyHttpClient.m_SessionHttpClientMap.get((object) cmsSession)).getTargetHost();
-    int num = 0;
-    object obj = (object) new ArrayList();
+    int reviewStatus = 0;
+    object statusList = new ArrayList();
     try
     {
       string uriStr = URIUtil.encodeQuery(targetHost.toURI() + "/bin/publishlistener");
       ArrayList arrayList = new ArrayList();
       ((List) arrayList).add((object) new BasicNameValuePair("topics", "[\"" + nodePath + "\"]"));
       ((List) arrayList).add((object) new BasicNameValuePair("operation", "REVIEWSTATUS"));
-      string str = uriStr + "?" + URLEncodedUtils.format((List) arrayList, "utf-8");
-      HttpGet request = new HttpGet(str);
+      string requestUrl = uriStr + "?" + URLEncodedUtils.format(arrayList, "utf-8");
+      HttpGet request = new HttpGet(requestUrl);
       RequestConfig requestConfig = ((MyHttpClient.HttpRequestInfo) MyHttpClient.m_SessionHttpClientMap.get((object) cmsSession)).getRequestConfig();
       if (requestConfig != null)
         request.setConfig(requestConfig);
@@ -120,23 +120,23 @@ public partial class MyHttpClient : global::java.lang.Object
       int statusCode = httpResponse.getStatusLine().getStatusCode();
       if (statusCode >= 200 && statusCode < 400)
       {
-        CQConnectorUtil.WriteStringToLog("HTTP IsUnderReview response is GOOD = " + statusCode, str);
+        CQConnectorUtil.WriteStringToLog("HTTP IsUnderReview response is GOOD = " + statusCode, requestUrl);
         HttpEntity entity = httpResponse.getEntity();
         if (entity != null)
         {
           Gson gson = new Gson();
           string json = EntityUtils.toString(entity, "UTF-8");
           java.lang.reflect.Type type = new MyHttpClient.LongListTypeToken().getType();
-          obj = (object) gson.fromJson(json, type);
+          statusList = gson.fromJson(json, type);
           // The response must be a JSON array whose first element Gson reads as a Long. An empty
           // array or another element type throws, and the method then returns 0.
-          num = ((Long) ((List) obj).get(0)).intValue();
+          reviewStatus = ((Long) ((List) statusList).get(0)).intValue();
           EntityUtils.consume(entity);
         }
       }
       else
       {
-        CQConnectorUtil.WriteStringToLog("HTTP IsUnderReview response is BAD = " + statusCode, str);
+        CQConnectorUtil.WriteStringToLog("HTTP IsUnderReview response is BAD = " + statusCode, requestUrl);
         EntityUtils.consume(httpResponse.getEntity());
       }
     }
@@ -150,14 +150,14 @@ public partial class MyHttpClient : global::java.lang.Object
     }
     // Returns 0 on any failure, so a caller cannot tell "not under review" apart from a failed
     // request.
-    return num;
+    return reviewStatus;
   }
 
   public static bool CommentStatusChange(string cmsSession, string nodePath, string commentId, string status)
   {
-    CloseableHttpClient closeableHttpClient = (CloseableHttpClient) ((MyHttpClient.HttpRequestInfo) MyHttpClient.m_SessionHttpClientMap.get((object) cmsSession)).getClient();
+    CloseableHttpClient closeableHttpClient = ((MyHttpClient.HttpRequestInfo) MyHttpClient.m_SessionHttpClientMap.get(cmsSession)).getClient();
     HttpHost targetHost = ((MyHttpClient.HttpRequestInfo) MyHttpClient.m_SessionHttpClientMap.get((object) cmsSession)).getTargetHost();
-    java.lang.Boolean flag = java.lang.Boolean.valueOf(false);
+    java.lang.Boolean changed = java.lang.Boolean.valueOf(false);
     try
     {
       string uriStr = URIUtil.encodeQuery(targetHost.toURI() + "/bin/publishlistener");
@@ -166,8 +166,8 @@ public partial class MyHttpClient : global::java.lang.Object
       ((List) arrayList).add((object) new BasicNameValuePair("commentId", commentId));
       ((List) arrayList).add((object) new BasicNameValuePair("status", status));
       ((List) arrayList).add((object) new BasicNameValuePair(":operation", "COMMENTSTATUSCHANGE"));
-      string str = uriStr + "?" + URLEncodedUtils.format((List) arrayList, "utf-8");
-      HttpPost request = new HttpPost(str);
+      string requestUrl = uriStr + "?" + URLEncodedUtils.format(arrayList, "utf-8");
+      HttpPost request = new HttpPost(requestUrl);
       RequestConfig requestConfig = ((MyHttpClient.HttpRequestInfo) MyHttpClient.m_SessionHttpClientMap.get((object) cmsSession)).getRequestConfig();
       if (requestConfig != null)
         request.setConfig(requestConfig);
@@ -175,15 +175,15 @@ public partial class MyHttpClient : global::java.lang.Object
       int statusCode = httpResponse.getStatusLine().getStatusCode();
       if (statusCode >= 200 && statusCode < 400)
       {
-        CQConnectorUtil.WriteStringToLog("HTTP CommentStatusChange response is GOOD = " + statusCode, str);
-        flag = java.lang.Boolean.valueOf(true);
+        CQConnectorUtil.WriteStringToLog("HTTP CommentStatusChange response is GOOD = " + statusCode, requestUrl);
+        changed = java.lang.Boolean.valueOf(true);
         HttpEntity entity = httpResponse.getEntity();
         if (entity != null)
           EntityUtils.consume(entity);
       }
       else
       {
-        CQConnectorUtil.WriteStringToLog("HTTP CommentStatusChange response is BAD = " + statusCode, str);
+        CQConnectorUtil.WriteStringToLog("HTTP CommentStatusChange response is BAD = " + statusCode, requestUrl);
         EntityUtils.consume(httpResponse.getEntity());
       }
     }
@@ -196,8 +196,8 @@ public partial class MyHttpClient : global::java.lang.Object
         CQConnectorUtil.WriteStackToLog(exception);
     }
     // True only when the server returned a status from 200 to 399. Every failure path leaves the
-    // flag false.
-    return flag.booleanValue();
+    // changed flag false.
+    return changed.booleanValue();
   }
 
   public static string GetServerURL(string cmsSession)
@@ -208,9 +208,9 @@ public partial class MyHttpClient : global::java.lang.Object
 
   public static bool IsCustomPackageInstalled(string cmsSession)
   {
-    CloseableHttpClient closeableHttpClient = (CloseableHttpClient) ((MyHttpClient.HttpRequestInfo) MyHttpClient.m_SessionHttpClientMap.get((object) cmsSession)).getClient();
+    CloseableHttpClient closeableHttpClient = ((MyHttpClient.HttpRequestInfo) MyHttpClient.m_SessionHttpClientMap.get(cmsSession)).getClient();
     HttpHost targetHost = ((MyHttpClient.HttpRequestInfo) MyHttpClient.m_SessionHttpClientMap.get((object) cmsSession)).getTargetHost();
-    int num = 0;
+    bool installed = false;
     try
     {
       string uriStr = URIUtil.encodeQuery(targetHost.toURI() + "/bin/publishlistener");
@@ -223,7 +223,7 @@ public partial class MyHttpClient : global::java.lang.Object
       if (statusCode >= 200 && statusCode < 400)
       {
         CQConnectorUtil.WriteStringToLog("HTTP IsCustomPackageInstalled response is GOOD = " + statusCode, uriStr);
-        num = 1;
+        installed = true;
         HttpEntity entity = httpResponse.getEntity();
         if (entity != null)
           EntityUtils.consume(entity);
@@ -242,14 +242,14 @@ public partial class MyHttpClient : global::java.lang.Object
       else
         CQConnectorUtil.WriteStackToLog(exception);
     }
-    return num != 0;
+    return installed;
   }
 
   public static bool IsVersionAPIPackageInstalled(string cmsSession, string path)
   {
-    CloseableHttpClient closeableHttpClient = (CloseableHttpClient) ((MyHttpClient.HttpRequestInfo) MyHttpClient.m_SessionHttpClientMap.get((object) cmsSession)).getClient();
+    CloseableHttpClient closeableHttpClient = ((MyHttpClient.HttpRequestInfo) MyHttpClient.m_SessionHttpClientMap.get(cmsSession)).getClient();
     HttpHost targetHost = ((MyHttpClient.HttpRequestInfo) MyHttpClient.m_SessionHttpClientMap.get((object) cmsSession)).getTargetHost();
-    int num = 0;
+    bool installed = false;
     try
     {
       // Presence of the version API is inferred by asking for the lock status of the given path.
@@ -258,8 +258,8 @@ public partial class MyHttpClient : global::java.lang.Object
       ArrayList arrayList = new ArrayList();
       ((List) arrayList).add((object) new BasicNameValuePair("operation", "lockstatus"));
       ((List) arrayList).add((object) new BasicNameValuePair("filePath", path));
-      string str = uriStr + "?" + URLEncodedUtils.format((List) arrayList, "utf-8");
-      HttpGet request = new HttpGet(str);
+      string requestUrl = uriStr + "?" + URLEncodedUtils.format(arrayList, "utf-8");
+      HttpGet request = new HttpGet(requestUrl);
       RequestConfig requestConfig = ((MyHttpClient.HttpRequestInfo) MyHttpClient.m_SessionHttpClientMap.get((object) cmsSession)).getRequestConfig();
       if (requestConfig != null)
         request.setConfig(requestConfig);
@@ -267,15 +267,15 @@ public partial class MyHttpClient : global::java.lang.Object
       int statusCode = httpResponse.getStatusLine().getStatusCode();
       if (statusCode >= 200 && statusCode < 400)
       {
-        CQConnectorUtil.WriteStringToLog("HTTP IsVersionAPIPackageInstalled response is GOOD = " + statusCode, str);
-        num = 1;
+        CQConnectorUtil.WriteStringToLog("HTTP IsVersionAPIPackageInstalled response is GOOD = " + statusCode, requestUrl);
+        installed = true;
         HttpEntity entity = httpResponse.getEntity();
         if (entity != null)
           EntityUtils.consume(entity);
       }
       else
       {
-        CQConnectorUtil.WriteStringToLog("HTTP IsVersionAPIPackageInstalled response is BAD = " + statusCode, str);
+        CQConnectorUtil.WriteStringToLog("HTTP IsVersionAPIPackageInstalled response is BAD = " + statusCode, requestUrl);
         EntityUtils.consume(httpResponse.getEntity());
       }
     }
@@ -287,7 +287,7 @@ public partial class MyHttpClient : global::java.lang.Object
       else
         CQConnectorUtil.WriteStackToLog(exception);
     }
-    return num != 0;
+    return installed;
   }
 
   public static void SetProxyInfo(string proxyType, string server, string port)
@@ -308,14 +308,14 @@ public partial class MyHttpClient : global::java.lang.Object
   {
     try
     {
-      CloseableHttpClient closeableHttpClient = (CloseableHttpClient) ((MyHttpClient.HttpRequestInfo) MyHttpClient.m_SessionHttpClientMap.get((object) cmsSession)).getClient();
+      CloseableHttpClient closeableHttpClient = ((MyHttpClient.HttpRequestInfo) MyHttpClient.m_SessionHttpClientMap.get(cmsSession)).getClient();
       HttpHost targetHost = ((MyHttpClient.HttpRequestInfo) MyHttpClient.m_SessionHttpClientMap.get((object) cmsSession)).getTargetHost();
       // nodeuri is appended directly to the server root, so it must begin with "/".
       string uriStr = URIUtil.encodeQuery(targetHost.toURI() + nodeuri);
       // encodeQuery leaves "+" as it is, and the server may read a bare "+" in a path as a space.
       // Rewriting it as %2b keeps a literal plus in the node name, so "a+b" is sent as "a%2bb".
-      string str = uriStr.Replace("+", "%2b");
-      HttpDelete request = new HttpDelete(str);
+      string requestUrl = uriStr.Replace("+", "%2b");
+      HttpDelete request = new HttpDelete(requestUrl);
       RequestConfig requestConfig = ((MyHttpClient.HttpRequestInfo) MyHttpClient.m_SessionHttpClientMap.get((object) cmsSession)).getRequestConfig();
       if (requestConfig != null)
         request.setConfig(requestConfig);
