@@ -111,9 +111,9 @@ public partial class MyHttpClient : java.lang.Object
 			string returnString = GetMetaDataInfoAsString(cmsSession, preferencesPath);
 
 			JSONParser parser = new JSONParser();
-			object obj = parser.parse(returnString);
+			object parsedJson = parser.parse(returnString);
 
-			JSONObject jsonObject = (JSONObject)obj;
+			JSONObject jsonObject = (JSONObject)parsedJson;
 
 			//get user preference node
 			if (jsonObject.containsKey("authorizables"))
@@ -205,8 +205,8 @@ public partial class MyHttpClient : java.lang.Object
 			nvps.add(new BasicNameValuePair("_charset_", "utf-8"));
 			nvps.add(new BasicNameValuePair("operation", "lockstatus"));
 			nvps.add(new BasicNameValuePair("files", path));
-			UrlEncodedFormEntity logInFormEntity = new UrlEncodedFormEntity((java.util.List)(nvps), "UTF-8");
-			httpPost.setEntity((HttpEntity)logInFormEntity);
+			UrlEncodedFormEntity logInFormEntity = new UrlEncodedFormEntity(nvps, "UTF-8");
+			httpPost.setEntity(logInFormEntity);
 			RequestConfig requestConfig = ((HttpRequestInfo)(m_SessionHttpClientMap.get(cmsSession))).getRequestConfig();
 			if (requestConfig != null)
 			{
@@ -326,8 +326,8 @@ public partial class MyHttpClient : java.lang.Object
 			var result = GetMetaDataInfoAsString(cmsSession, nodePath + ".version.json");
 
 			JSONParser parser = new JSONParser();
-			object obj = parser.parse(result);
-			JSONObject jsonObject = (JSONObject)obj;
+			object parsedJson = parser.parse(result);
+			JSONObject jsonObject = (JSONObject)parsedJson;
 			var versionsObj = jsonObject.get("versions");
 			if(versionsObj is JSONArray)
 			{
@@ -405,9 +405,9 @@ public partial class MyHttpClient : java.lang.Object
 
 				if(nvps.size() > MAX_PROPS)
 				{
-					UrlEncodedFormEntity logInFormEntity = new UrlEncodedFormEntity((java.util.List)(nvps), "UTF-8");
+					UrlEncodedFormEntity logInFormEntity = new UrlEncodedFormEntity(nvps, "UTF-8");
 
-					httpPost.setEntity((HttpEntity)logInFormEntity);
+					httpPost.setEntity(logInFormEntity);
 
 					RequestConfig requestConfig = ((HttpRequestInfo)(m_SessionHttpClientMap.get(cmsSession))).getRequestConfig();
 					if (requestConfig != null)
@@ -440,9 +440,9 @@ public partial class MyHttpClient : java.lang.Object
 
 			}
 
-			UrlEncodedFormEntity logInForm = new UrlEncodedFormEntity((java.util.List)(nvps), "UTF-8");
+			UrlEncodedFormEntity logInForm = new UrlEncodedFormEntity(nvps, "UTF-8");
 
-			httpPost.setEntity((HttpEntity)logInForm);
+			httpPost.setEntity(logInForm);
 
 			RequestConfig requestConfig1 = ((HttpRequestInfo)(m_SessionHttpClientMap.get(cmsSession))).getRequestConfig();
 			if (requestConfig1 != null)
