@@ -18,7 +18,7 @@ using IKVM.Runtime;
 		{
 			// An empty list is returned when the file is missing or parsing fails. Callers cannot
 			// distinguish those cases from an XML file with no node elements.
-			global::java.util.ArrayList arrayList = new global::java.util.ArrayList();
+			global::java.util.ArrayList fileNodes = new global::java.util.ArrayList();
 			global::java.io.File file = new global::java.io.File(xmlFile);
 			if (file.exists())
 			{
@@ -33,49 +33,49 @@ using IKVM.Runtime;
 					javax.xml.parsers.DocumentBuilder documentBuilder = documentBuilderFactory.newDocumentBuilder();
 					org.w3c.dom.Document document = documentBuilder.parse(file);
 					org.w3c.dom.NodeList elementsByTagName = document.getElementsByTagName("node");
-					int num = 0;
-					while (num < elementsByTagName.getLength())
+					int i = 0;
+					while (i < elementsByTagName.getLength())
 					{
-						org.w3c.dom.Node node = elementsByTagName.item(num);
+						org.w3c.dom.Node node = elementsByTagName.item(i);
 						// The node's own name is its first child's text. A node whose first child
 						// is not a text node, or which has no children, throws here, and the whole
 						// parse ends with a partial list.
-						string text = global::java.lang.String.instancehelper_trim(node.getFirstChild().getNodeValue());
-						global::CQConnectorUtil.WriteStringToLog("XML PARSE: New node", text);
-						global::java.util.ArrayList arrayList2 = new global::java.util.ArrayList();
-						global::org.w3c.dom.Node node2 = node.getFirstChild();
+						string filePath = global::java.lang.String.instancehelper_trim(node.getFirstChild().getNodeValue());
+						global::CQConnectorUtil.WriteStringToLog("XML PARSE: New node", filePath);
+						global::java.util.ArrayList dependents = new global::java.util.ArrayList();
+						global::org.w3c.dom.Node child = node.getFirstChild();
 						// Every element child is taken as a dependency path, whatever its tag
 						// name.
-						while (node2 != null)
+						while (child != null)
 						{
-							if (node2.getNodeType() == 1)
+							if (child.getNodeType() == org.w3c.dom.Node.__Fields.ELEMENT_NODE)
 							{
-								string text2 = global::java.lang.String.instancehelper_trim(node2.getFirstChild().getNodeValue());
+								string dependentPath = global::java.lang.String.instancehelper_trim(child.getFirstChild().getNodeValue());
 								// Order matters here. Literal "%20" first becomes a space, then
 								// every remaining '%' is escaped and '+' becomes "%2b", so
 								// decoding leaves other percent and plus characters unchanged. For
 								// example, "a%20b+c%d" becomes "a b%2bc%25d" and decodes to "a
 								// b+c%d".
-								text2 = global::java.lang.String.instancehelper_replaceAll(global::java.lang.String.instancehelper_replaceAll(text2, "%20", " "), "%", "%25");
-								text2 = global::java.lang.String.instancehelper_replaceAll(text2, "\\+", "%2b");
-								text2 = global::java.net.URLDecoder.decode(text2, "UTF-8");
-								global::java.io.File file2 = new global::java.io.File(text2);
+								dependentPath = global::java.lang.String.instancehelper_replaceAll(global::java.lang.String.instancehelper_replaceAll(dependentPath, "%20", " "), "%", "%25");
+								dependentPath = global::java.lang.String.instancehelper_replaceAll(dependentPath, "\\+", "%2b");
+								dependentPath = global::java.net.URLDecoder.decode(dependentPath, "UTF-8");
+								global::java.io.File dependentFile = new global::java.io.File(dependentPath);
 								// Only relative dependency paths are kept, with backslashes turned
 								// into forward slashes. Absolute ones are logged and dropped.
-								if (!file2.isAbsolute())
+								if (!dependentFile.isAbsolute())
 								{
-									global::CQConnectorUtil.WriteStringToLog("XML PARSE: Dependent added", text2);
-									arrayList2.add(global::java.lang.String.instancehelper_replace(text2, '\\', '/'));
+									global::CQConnectorUtil.WriteStringToLog("XML PARSE: Dependent added", dependentPath);
+									dependents.add(global::java.lang.String.instancehelper_replace(dependentPath, '\\', '/'));
 								}
 								else
 								{
-									global::CQConnectorUtil.WriteStringToLog("XML PARSE: Dependent not added", text2);
+									global::CQConnectorUtil.WriteStringToLog("XML PARSE: Dependent not added", dependentPath);
 								}
 							}
-							node2 = node2.getNextSibling();
+							child = child.getNextSibling();
 						}
-						arrayList.add(new global::CQFileNode(text, arrayList2));
-						num++;
+						fileNodes.add(new global::CQFileNode(filePath, dependents));
+						i++;
 					}
 				}
 				catch (Exception ex)
@@ -90,7 +90,7 @@ using IKVM.Runtime;
 					global::CQConnectorUtil.WriteStackToLog(ex2, xmlFile);
 				}
 			}
-			return arrayList;
+			return fileNodes;
 		}
 
 		/// <summary>
@@ -110,7 +110,7 @@ using IKVM.Runtime;
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static global::java.util.List parseFolderXML(string xmlFile)
 		{
-			global::java.util.ArrayList arrayList = new global::java.util.ArrayList();
+			global::java.util.ArrayList groups = new global::java.util.ArrayList();
 			global::java.io.File file = new global::java.io.File(xmlFile);
 			if (file.exists())
 			{
@@ -123,62 +123,62 @@ using IKVM.Runtime;
 					javax.xml.parsers.DocumentBuilder documentBuilder = documentBuilderFactory.newDocumentBuilder();
 					org.w3c.dom.Document document = documentBuilder.parse(file);
 					org.w3c.dom.NodeList elementsByTagName = document.getElementsByTagName("node");
-					global::java.util.ArrayList arrayList2 = new global::java.util.ArrayList();
-					string text = "";
-					int num = 0;
-					while (num < elementsByTagName.getLength())
+					global::java.util.ArrayList groupNodes = new global::java.util.ArrayList();
+					string groupTarget = "";
+					int i = 0;
+					while (i < elementsByTagName.getLength())
 					{
-						org.w3c.dom.Node node = elementsByTagName.item(num);
+						org.w3c.dom.Node node = elementsByTagName.item(i);
 						// The cast assumes each node is an element, which holds because
 						// getElementsByTagName returns only elements. A missing attribute yields
 						// an empty string.
-						string attribute = ((org.w3c.dom.Element)node).getAttribute("target");
-						if (!global::java.lang.String.instancehelper_isEmpty(attribute))
+						string target = ((org.w3c.dom.Element)node).getAttribute("target");
+						if (!global::java.lang.String.instancehelper_isEmpty(target))
 						{
 							// The previous group is stored only if it has a target and at least
 							// one node. Nodes seen before the first target are discarded.
-							if (!global::java.lang.String.instancehelper_isEmpty(text) && arrayList2.size() != 0)
+							if (!global::java.lang.String.instancehelper_isEmpty(groupTarget) && groupNodes.size() != 0)
 							{
-								global::java.util.AbstractMap.SimpleEntry simpleEntry = new global::java.util.AbstractMap.SimpleEntry(text, arrayList2);
-								arrayList.add(simpleEntry);
+								global::java.util.AbstractMap.SimpleEntry group = new global::java.util.AbstractMap.SimpleEntry(groupTarget, groupNodes);
+								groups.add(group);
 							}
-							text = attribute;
-							arrayList2 = new global::java.util.ArrayList();
+							groupTarget = target;
+							groupNodes = new global::java.util.ArrayList();
 						}
-						string text2 = global::java.lang.String.instancehelper_trim(node.getFirstChild().getNodeValue());
-						global::CQConnectorUtil.WriteStringToLog("XML PARSE: New node", text2);
-						global::java.util.ArrayList arrayList3 = new global::java.util.ArrayList();
-						global::org.w3c.dom.Node node2 = node.getFirstChild();
-						while (node2 != null)
+						string filePath = global::java.lang.String.instancehelper_trim(node.getFirstChild().getNodeValue());
+						global::CQConnectorUtil.WriteStringToLog("XML PARSE: New node", filePath);
+						global::java.util.ArrayList dependents = new global::java.util.ArrayList();
+						global::org.w3c.dom.Node child = node.getFirstChild();
+						while (child != null)
 						{
-							if (node2.getNodeType() == 1)
+							if (child.getNodeType() == org.w3c.dom.Node.__Fields.ELEMENT_NODE)
 							{
-								string text3 = global::java.lang.String.instancehelper_trim(node2.getFirstChild().getNodeValue());
+								string dependentPath = global::java.lang.String.instancehelper_trim(child.getFirstChild().getNodeValue());
 								// Unlike parseXML, "%20" is escaped and not turned into a space,
 								// so a literal "%20" in a path stays as text after decoding.
-								text3 = global::java.lang.String.instancehelper_replaceAll(global::java.lang.String.instancehelper_replaceAll(text3, "%", "%25"), "\\+", "%2b");
-								text3 = global::java.net.URLDecoder.decode(text3, "UTF-8");
-								global::java.io.File file2 = new global::java.io.File(text3);
-								if (!file2.isAbsolute())
+								dependentPath = global::java.lang.String.instancehelper_replaceAll(global::java.lang.String.instancehelper_replaceAll(dependentPath, "%", "%25"), "\\+", "%2b");
+								dependentPath = global::java.net.URLDecoder.decode(dependentPath, "UTF-8");
+								global::java.io.File dependentFile = new global::java.io.File(dependentPath);
+								if (!dependentFile.isAbsolute())
 								{
-									global::CQConnectorUtil.WriteStringToLog("XML PARSE: Dependent added", text3);
-									arrayList3.add(global::java.lang.String.instancehelper_replace(text3, '\\', '/'));
+									global::CQConnectorUtil.WriteStringToLog("XML PARSE: Dependent added", dependentPath);
+									dependents.add(global::java.lang.String.instancehelper_replace(dependentPath, '\\', '/'));
 								}
 								else
 								{
-									global::CQConnectorUtil.WriteStringToLog("XML PARSE: Dependent not added", text3);
+									global::CQConnectorUtil.WriteStringToLog("XML PARSE: Dependent not added", dependentPath);
 								}
 							}
-							node2 = node2.getNextSibling();
+							child = child.getNextSibling();
 						}
-						arrayList2.add(new global::CQFileNode(text2, arrayList3));
-						num++;
+						groupNodes.add(new global::CQFileNode(filePath, dependents));
+						i++;
 					}
 					// Stores the last group, which no later target closes.
-					if (!global::java.lang.String.instancehelper_isEmpty(text) && arrayList2.size() != 0)
+					if (!global::java.lang.String.instancehelper_isEmpty(groupTarget) && groupNodes.size() != 0)
 					{
-						global::java.util.AbstractMap.SimpleEntry simpleEntry2 = new global::java.util.AbstractMap.SimpleEntry(text, arrayList2);
-						arrayList.add(simpleEntry2);
+						global::java.util.AbstractMap.SimpleEntry group = new global::java.util.AbstractMap.SimpleEntry(groupTarget, groupNodes);
+						groups.add(group);
 					}
 				}
 				catch (Exception ex)
@@ -191,7 +191,7 @@ using IKVM.Runtime;
 					global::CQConnectorUtil.WriteStackToLog(ex2, xmlFile);
 				}
 			}
-			return arrayList;
+			return groups;
 		}
 
 		[LineNumberTable(new byte[] { 159, 105, 162, 103, 104, 136, 141, 137, 151, 117, 144, 159, 9, 131, 168 })]
@@ -216,8 +216,7 @@ using IKVM.Runtime;
 				javax.xml.xpath.XPathExpression xpathExpression = javax.xml.xpath.XPathFactory.newInstance().newXPath().compile("//package[group='com.adobe.fmdita']/version");
 				org.w3c.dom.NodeList nodeList = (org.w3c.dom.NodeList)xpathExpression.evaluate(document, javax.xml.xpath.XPathConstants.NODESET);
 				org.w3c.dom.Element element = (org.w3c.dom.Element)nodeList.item(0);
-				string textContent = element.getTextContent();
-				return textContent;
+				return element.getTextContent();
 			}
 			catch (Exception ex)
 			{
