@@ -69,9 +69,7 @@ public class CQFileCache : java.lang.Object
 	})]
 	public virtual void setVisited(bool visited)
 	{
-		// The bool passes through an int and back unchanged; true stays true, false stays false.
-		int num = visited ? 1 : 0;
-		this.visited = (num != 0);
+		this.visited = visited;
 	}
 
 	[LineNumberTable((ushort)19)]
@@ -96,7 +94,6 @@ public class CQFileCache : java.lang.Object
 	})]
 	public virtual void setReadOnly(bool value)
 	{
-		int num = value ? 1 : 0;
-		this.readOnly = (num != 0);
+		this.readOnly = value;
 	}
 }
