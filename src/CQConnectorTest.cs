@@ -24,21 +24,20 @@ public class CQConnectorTest : java.lang.Object
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	public static void main(string[] args)
 	{
-		string[] array;
+		string[] settings;
 		try
 		{
-			array = new string[] { "aemserver", "http://cq-host.example:4502/crx/server", "admin", "YOUR_PASSWORD", "crx.default", "/content/dam/kmiller/testFMPS.fm", "C:\\Users\\jdoe\\Documents\\aemserver\\content\\dam\\kmiller\\testFMPS.fm" };
+			settings = new string[] { "aemserver", "http://cq-host.example:4502/crx/server", "admin", "YOUR_PASSWORD", "crx.default", "/content/dam/kmiller/testFMPS.fm", "C:\\Users\\jdoe\\Documents\\aemserver\\content\\dam\\kmiller\\testFMPS.fm" };
 			int[] argSlots = new int[] { 1, 2, 3, 5, 6 };
 			for (int i = 0; i < args.Length && i < argSlots.Length; i++)
 			{
-				array[argSlots[i]] = args[i];
+				settings[argSlots[i]] = args[i];
 			}
-			CQConnectorInterface cQConnectorInterface = new CQConnectorInterface();
-			bool flag = cQConnectorInterface.CreateCRXSession(array[0], array[1], array[2], array[3], array[4], "");
-			bool flag2 = flag;
-			if (flag2)
+			CQConnectorInterface connector = new CQConnectorInterface();
+			bool sessionCreated = connector.CreateCRXSession(settings[0], settings[1], settings[2], settings[3], settings[4], "");
+			if (sessionCreated)
 			{
-				MyHttpClient.PutNodeContentAEM(array[0], array[5], array[6], false, "1");
+				MyHttpClient.PutNodeContentAEM(settings[0], settings[5], settings[6], false, "1");
 			}
 		}
 		catch (System.Exception ex)
