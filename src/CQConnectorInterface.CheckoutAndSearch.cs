@@ -15,7 +15,7 @@ public partial class CQConnectorInterface : Object
 {
     /// <summary>
     /// Cancels the checkout of one node and, when revertAllFile is set, recursively of its
-    /// dependents. m_nodePathMap is checked and filled before any work so a path is handled at most
+    /// dependents. m_nodePathSet is checked and filled before any work so a path is handled at most
     /// once, which also stops cycles among dependents from recursing forever. Returns false only
     /// when an exception is caught; the path then stays in the map.
     /// </summary>
@@ -25,14 +25,14 @@ public partial class CQConnectorInterface : Object
         {
             // The check and the add run under one lock so two callers cannot both miss on the same
             // path and cancel it twice.
-            lock (CQConnectorInterface.m_nodePathMap)
+            lock (CQConnectorInterface.m_nodePathSet)
             {
-                if (CQConnectorInterface.m_nodePathMap.contains(cmsNodePath))
+                if (CQConnectorInterface.m_nodePathSet.contains(cmsNodePath))
                 {
                     CQConnectorUtil.WriteStringToLog("  {allNodeCancelCheckout} Cache Hit Successful", cmsNodePath);
                     return true;
                 }
-                CQConnectorInterface.m_nodePathMap.add(cmsNodePath);
+                CQConnectorInterface.m_nodePathSet.add(cmsNodePath);
                 dumpNodeMap();
                 CQConnectorUtil.WriteStringToLog("  {allNodeCancelCheckout} Cache not hit. Adding...", cmsNodePath);
             }
@@ -89,7 +89,7 @@ public partial class CQConnectorInterface : Object
         CQConnectorInterface.m_newNodePathSet.add(objectNodePath);
         CQConnectorUtil.WriteStringToLog($"UNMARKED ENTRIES: new size is: {CQConnectorInterface.m_newNodePathSet.size()}", objectNodePath);
         bool isDamAsset = node.isDamAsset();
-        string localPath = downloadContent2(cmsSession, node, objectNodePath, isReadOnly: false, curDirIsViewOnly);
+        string localPath = downloadContent(cmsSession, node, objectNodePath, isReadOnly: false, curDirIsViewOnly);
         // The task runs after the download has finished, so it works on content already on disk.
         CQCheckoutTask task = new CQCheckoutTask(this, cmsSession, node, isDamAsset, localPath, curDirIsViewOnly, true, checkoutWithDependents, ignoreLockTokens);
         ExecuteTask(task);

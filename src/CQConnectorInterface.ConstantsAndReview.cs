@@ -58,7 +58,7 @@ public partial class CQConnectorInterface : java.lang.Object
     /// These sets are shared across worker threads, hence the concurrent types. The plain HashMap
     /// fields are not synchronized, so they must be touched only from one thread at a time.
     /// </summary>
-    private static readonly ConcurrentHashSet m_nodePathMap = new ConcurrentHashSet();
+    private static readonly ConcurrentHashSet m_nodePathSet = new ConcurrentHashSet();
     private static readonly ConcurrentHashSet m_newNodePathSet = new ConcurrentHashSet();
     private static readonly HashMap m_markNodePathMap = new HashMap();
     private static readonly ConcurrentHashMap m_propertyMap = new ConcurrentHashMap();
@@ -481,7 +481,7 @@ public partial class CQConnectorInterface : java.lang.Object
     /// <param name="dependent">the next dependency node</param>
     /// <param name="session">the session</param>
     /// <param name="node">the node</param>
-    /// <param name="ignoreLockTokens">whether or not to ignore lock tokens</param>
+    /// <param name="includeDependents">whether or not the dependents are deleted too</param>
     /// <param name="success">whether or not the delete succeeded</param>
     internal class DeleteDependentTask : CQTask
     {
@@ -491,7 +491,7 @@ public partial class CQConnectorInterface : java.lang.Object
 
         internal readonly CQNode node;
 
-        internal readonly bool ignoreLockTokens;
+        internal readonly bool includeDependents;
 
         internal readonly AtomicBoolean success;
 
@@ -501,13 +501,13 @@ public partial class CQConnectorInterface : java.lang.Object
         /// All tasks of one delete share the same AtomicBoolean, so any worker can clear the
         /// overall result without locking.
         /// </summary>
-        internal DeleteDependentTask(CQConnectorInterface owner, string dependent, string session, CQNode node, bool ignoreLockTokens, AtomicBoolean success) : base(
+        internal DeleteDependentTask(CQConnectorInterface owner, string dependent, string session, CQNode node, bool includeDependents, AtomicBoolean success) : base(
             "CQDeleteDependentTask")
         {
             this.owner = owner;
             this.session = session;
             this.node = node;
-            this.ignoreLockTokens = ignoreLockTokens;
+            this.includeDependents = includeDependents;
             this.success = success;
             this.dependent = dependent;
         }
@@ -518,7 +518,7 @@ public partial class CQConnectorInterface : java.lang.Object
             // A fresh CQNode is built for each dependent path, reusing the parent node's user ID.
             // Each dependent is then deleted recursively through removeFilesFromCQ.
             var dependentNode = new CQNode(this.session, null, this.dependent, this.node.getUserID());
-            this.owner.removeFilesFromCQ(this.session, dependentNode, this.ignoreLockTokens, this.success);
+            this.owner.removeFilesFromCQ(this.session, dependentNode, this.includeDependents, this.success);
         }
     }
 

@@ -87,7 +87,7 @@ public partial class CQConnectorInterface : java.lang.Object
 
 			CQConnectorUtil.WriteStringToLog("{NodeDownload} Download file", nodePath);
 			initExecutor();
-			downloadNodePath = downloadContent2(cmsSession, cqRootNode, nodePath, true, false);
+			downloadNodePath = downloadContent(cmsSession, cqRootNode, nodePath, true, false);
 			exitExecutor();
 
 			CQConnectorUtil.WriteStringToLog("{NodeDownload} Download file returnnode", downloadNodePath);
@@ -353,7 +353,7 @@ public partial class CQConnectorInterface : java.lang.Object
 			if (returnVal.@get()) {
 				initExecutor();
 
-				Iterator iter = m_nodePathMap.iterator();
+				Iterator iter = m_nodePathSet.iterator();
 				while (iter.hasNext()) {
 					string path = (string) iter.next();
 					ExecuteTask(new DeleteNodeTask(this, path, cmsSession, cmsNodePath, returnVal));

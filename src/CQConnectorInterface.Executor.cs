@@ -334,7 +334,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
             global::CQConnectorUtil.WriteStringToLog("{downloadNodeAndDependents}file not already processed");
             // The main node is always fetched as read-only. Its dependents inherit only the
             // view-only flag of the current directory.
-            cmsObjectPath = this.downloadContent2(cmsSession, node, objectNodePath, true, curDirIsViewOnly);
+            cmsObjectPath = this.downloadContent(cmsSession, node, objectNodePath, true, curDirIsViewOnly);
             global::CQConnectorUtil.WriteStringToLog(new global::java.lang.StringBuilder().append("{downloadNodeAndDependents}node path ").append(cmsObjectPath).toString());
             global::java.util.List fmDependents = node.getFmDependents();
             global::CQConnectorUtil.WriteStringToLog("{downloadNodeAndDependents}list of dependants ");
@@ -449,7 +449,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
         global::CQConnectorUtil.WriteStringToLog("CLEARED REENTRANT DATA");
         // Clears the shared maps that record which node paths were already processed. Without
         // this, fileAlreadyProcessed would skip nodes from an earlier operation.
-        global::CQConnectorInterface.m_nodePathMap.clear();
+        global::CQConnectorInterface.m_nodePathSet.clear();
         global::CQConnectorInterface.m_markNodePathMap.clear();
         this.ClearMissingFile();
         this.ResetErrorMessage();
@@ -548,7 +548,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
         132, 112, 164, 137, 137, 112, 163, 148, 112,
         227, 75, 108, 112, 141
     })]
-    private string downloadContent2(
+    private string downloadContent(
       string cmsSession,
       global::CQNode cmsObjectNode,
       string nodePath,

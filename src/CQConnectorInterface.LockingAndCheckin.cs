@@ -83,7 +83,7 @@ public partial class CQConnectorInterface : java.lang.Object
                         // Force download
                         cmsNode.setCheckedOutByCurrentUser(false);
                         // Force download even when Lock Menu is greyed out
-                        downloadContent2(cmsSession, cmsNode, cmsNodePath, true, false);
+                        downloadContent(cmsSession, cmsNode, cmsNodePath, true, false);
                         return;
                     }
                 }
@@ -134,7 +134,7 @@ public partial class CQConnectorInterface : java.lang.Object
                     CQConnectorUtil.WriteStringToLog("  {executeCancelCheckout} Update local file", cmsNodePath);
                     // Force download
                     cmsNode.setCheckedOutByCurrentUser(false);
-                    downloadContent2(cmsSession, cmsNode, cmsNodePath, true, false);
+                    downloadContent(cmsSession, cmsNode, cmsNodePath, true, false);
                 }
             }
         }

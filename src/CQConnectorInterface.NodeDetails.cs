@@ -21,8 +21,8 @@ public partial class CQConnectorInterface : java.lang.Object
             File outputFile = null;
             try
             {
-                String socketServer = MyHttpClient.GetUserID(cmsSession);
-                CQNode node = new CQNode(cmsSession, null, nodePath, socketServer);
+                String userId = MyHttpClient.GetUserID(cmsSession);
+                CQNode node = new CQNode(cmsSession, null, nodePath, userId);
                 /** Check If Node Exist * */
                 if (!node.exists())
                 {
@@ -92,7 +92,7 @@ public partial class CQConnectorInterface : java.lang.Object
                 }
                 if (nodeVersionHistoryPath != null)
                 {
-                    CQNode node_2_1 = new CQNode(cmsSession, null, nodeVersionHistoryPath, socketServer);
+                    CQNode node_2_1 = new CQNode(cmsSession, null, nodeVersionHistoryPath, userId);
                     // Walk up the path one segment at a time until a node of the version-history
                     // type is reached. The loop stops when the current node does not exist, so the
                     // checks below also cover the case where no history was found.
@@ -101,7 +101,7 @@ public partial class CQConnectorInterface : java.lang.Object
                         node_2_1 = new CQNode(cmsSession, null,
                                 node_2_1.getPath().Substring(0,
                                         node_2_1.getPath().LastIndexOf('/')),
-                                socketServer);
+                                userId);
                     }
 
                     if (node_2_1.exists() && !(node_2_1.getChildren().isEmpty()))
@@ -129,7 +129,7 @@ public partial class CQConnectorInterface : java.lang.Object
                             }
                             // Each remaining child name is taken as a version name and read as a
                             // node under the history path, for its creation date and UUID.
-                            CQNode versionNode = new CQNode(cmsSession, null, node_2_1.getPath() + "/" + version, socketServer);
+                            CQNode versionNode = new CQNode(cmsSession, null, node_2_1.getPath() + "/" + version, userId);
                             node_2 = doc.createElement("node");
                             node_2.setAttribute("isLatestVersion", "False");
                             node_2.setAttribute("serverpath", serverpath);
@@ -218,10 +218,10 @@ public partial class CQConnectorInterface : java.lang.Object
             File outputFile = null;
             try
             {
-                String socketServer = MyHttpClient.GetUserID(cmsSession);
+                String userId = MyHttpClient.GetUserID(cmsSession);
                 // Unlike the other listings, a missing node is not checked here. The result then
                 // depends on how getDependencyData handles a node that does not exist.
-                CQNode node = new CQNode(cmsSession, null, nodePath, socketServer);
+                CQNode node = new CQNode(cmsSession, null, nodePath, userId);
                 /** Construct XML File Root R * */
                 DocumentBuilderFactory docFactory = DocumentBuilderFactory.newInstance();
                 DocumentBuilder docBuilder = docFactory.newDocumentBuilder();
@@ -283,8 +283,8 @@ public partial class CQConnectorInterface : java.lang.Object
             File outputFile = null;
             try
             {
-                String socketServer = MyHttpClient.GetUserID(cmsSession);
-                CQNode node = new CQNode(cmsSession, null, nodePath, socketServer);
+                String userId = MyHttpClient.GetUserID(cmsSession);
+                CQNode node = new CQNode(cmsSession, null, nodePath, userId);
                 /** Check If Node Exist * */
                 if (!node.exists())
                 {
@@ -339,8 +339,8 @@ public partial class CQConnectorInterface : java.lang.Object
                 if (nodePath != null && searchString != null)
                 {
                     java.lang.StringBuilder urlBuilder = new java.lang.StringBuilder();
-                    String socketServer = MyHttpClient.GetUserID(cmsSession);
-                    CQNode node = new CQNode(cmsSession, null, nodePath, socketServer);
+                    String userId = MyHttpClient.GetUserID(cmsSession);
+                    CQNode node = new CQNode(cmsSession, null, nodePath, userId);
                     // A file-type node is searched through its folder. For example,
                     // "/content/a/b.pdf" is searched under "/content/a". If that folder does not
                     // exist, the method returns null.
@@ -351,7 +351,7 @@ public partial class CQConnectorInterface : java.lang.Object
                         CQNode parentNode = new CQNode(cmsSession,
                                 null,
                                 nodePath.Substring(0, nodePath
-                                        .LastIndexOf('/')), socketServer);
+                                        .LastIndexOf('/')), userId);
                         if (parentNode.exists())
                         {
                             node = parentNode;
@@ -434,8 +434,8 @@ public partial class CQConnectorInterface : java.lang.Object
             String retValue = null;
             try
             {
-                String socketServer = MyHttpClient.GetUserID(cmsSession);
-                CQNode node = new CQNode(cmsSession, null, nodePath, socketServer);
+                String userId = MyHttpClient.GetUserID(cmsSession);
+                CQNode node = new CQNode(cmsSession, null, nodePath, userId);
                 // Metadata is fetched only for existing asset nodes. Every other node gives null
                 // with no error message.
                 if (node.exists()
@@ -508,9 +508,9 @@ public partial class CQConnectorInterface : java.lang.Object
         {
             try
             {
-                String socketServer = MyHttpClient.GetUserID(cmsSession);
+                String userId = MyHttpClient.GetUserID(cmsSession);
                 String retValue = null;
-                CQNode node = new CQNode(cmsSession, null, nodePath, socketServer);
+                CQNode node = new CQNode(cmsSession, null, nodePath, userId);
                 String nodeType = node.getNodeType();
                 // Ordered folders, plain folders and authorizable folders count as containers. For
                 // these the node's own path is returned as the "parent".
@@ -527,7 +527,7 @@ public partial class CQConnectorInterface : java.lang.Object
                     // gives "/content/a". A parent that does not exist gives null.
                     CQNode cqNode = new CQNode(cmsSession,
                             null,
-                            nodePath.Substring(0, nodePath.LastIndexOf('/')), socketServer);
+                            nodePath.Substring(0, nodePath.LastIndexOf('/')), userId);
                     if (cqNode.exists())
                     {
                         retValue = cqNode.getPath();
@@ -568,8 +568,8 @@ public partial class CQConnectorInterface : java.lang.Object
             try
             {
                 CQConnectorUtil.WriteStringToLog("{NodeIsDAMAsset} Get Parent", nodePath);
-                String socketServer = MyHttpClient.GetUserID(cmsSession);
-                CQNode node = new CQNode(cmsSession, null, nodePath, socketServer);
+                String userId = MyHttpClient.GetUserID(cmsSession);
+                CQNode node = new CQNode(cmsSession, null, nodePath, userId);
                 CQConnectorUtil.WriteStringToLog("{NodeIsDAMAsset} Get Parent",
                             nodePath, true);
                 // False is returned both for non-assets and on failure. Only the log shows which

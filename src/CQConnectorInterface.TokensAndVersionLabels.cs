@@ -385,7 +385,7 @@ public partial class CQConnectorInterface
 		}
 	}
 
-	private static void enableLocking2(string session, string nodePath)
+	private static void queueEnableLocking(string session, string nodePath)
 	{
 		ArrayList arrayList = new ArrayList();
 		arrayList.add(MIX_VERSIONABLE);

@@ -84,9 +84,9 @@ public partial class CQConnectorInterface : global::java.lang.Object
 			string text = new global::java.lang.StringBuilder().append(node.getPath()).append("/").append(nodeName).toString();
 			// The check and the add happen under one lock, so concurrent tasks cannot both claim
 			// the same path and upload it twice.
-			lock (m_nodePathMap)
+			lock (m_nodePathSet)
 			{
-				if (m_nodePathMap.contains((object)text))
+				if (m_nodePathSet.contains((object)text))
 				{
 					CQConnectorUtil.WriteStringToLog(new global::java.lang.StringBuilder().append("  {uploadSingleNode} CACHE HIT").append(text).toString());
 					return true;
@@ -94,7 +94,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 				CQConnectorUtil.WriteStringToLog(new global::java.lang.StringBuilder().append("  {uploadSingleNode} Adding").append(text).toString());
 				// The path is claimed before its name is validated, so a rejected name stays in
 				// the set and later calls for it return true as a cache hit.
-				m_nodePathMap.add((object)text);
+				m_nodePathSet.add((object)text);
 				dumpNodeMap();
 				if (!checkIfNodeNameIsValid(nodeName, true))
 				{
@@ -287,14 +287,14 @@ public partial class CQConnectorInterface : global::java.lang.Object
 	/// </summary>
 	private bool fileAlreadyProcessed(string absDepPath)
 	{
-		lock (m_nodePathMap)
+		lock (m_nodePathSet)
 		{
-			if (m_nodePathMap.contains((object)absDepPath))
+			if (m_nodePathSet.contains((object)absDepPath))
 			{
 				CQConnectorUtil.WriteStringToLog("  {syncronizeMap} CACHE HIT ", absDepPath);
 				return true;
 			}
-			m_nodePathMap.add((object)absDepPath);
+			m_nodePathSet.add((object)absDepPath);
 			dumpNodeMap();
 		}
 		return false;
@@ -407,7 +407,7 @@ public partial class CQConnectorInterface : global::java.lang.Object
 			else
 			{
 				CQConnectorUtil.WriteStringToLog("  {executeUploadTask} Upload Content", newNodesPath, true);
-				enableLocking2(session, newNodesPath);
+				queueEnableLocking(session, newNodesPath);
 				CQNode cQNode = new CQNode(session, null, newNodesPath, node.getUserID());
 				if (!isDamAsset && !cQNode.isCheckedOut())
 				{
