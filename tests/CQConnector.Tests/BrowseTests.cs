@@ -2,7 +2,7 @@ using System.Net.Http.Headers;
 using System.Text;
 using System.Xml.Linq;
 
-// Browsing the repository tree (issue 4): the listing written under TEMP and the node facts.
+// Browsing the repository tree: the listing written under TEMP and the node facts.
 public sealed class BrowseTests(WithPackage server) : BrowseCases(server), IClassFixture<WithPackage>;
 
 // Without the extension package, the checked-out state is read from the node's JSON alone.

@@ -1,6 +1,6 @@
 using System.Xml.Linq;
 
-// Check out and cancel checkout (issue 7), run against a server with and without the extension
+// Check out and cancel checkout, run against a server with and without the extension
 // package. Without it the connector locks over WebDAV and keeps the lock token in the user's
 // preferences node (fmPreference); with it the lock is taken without a token.
 public abstract class CheckoutTests

@@ -1,4 +1,4 @@
-// Open read-only and download (issue 6), against the stand-in with the extension package.
+// Open read-only and download, against the stand-in with the extension package.
 public class DownloadTests : IClassFixture<WithPackage>
 {
     readonly WithPackage server;

@@ -1,7 +1,7 @@
 using System.Text.Json;
 using System.Xml.Linq;
 
-// Review comments (issue 12): a file of the session's working folder maps to its node.
+// Review comments: a file of the session's working folder maps to its node.
 public class ReviewTests : IClassFixture<WithPackage>
 {
     readonly WithPackage server;

@@ -2,7 +2,7 @@ using System.Net.Http.Headers;
 using System.Text;
 using System.Xml.Linq;
 
-// Show dependents, metadata and properties; search; search preferences (issue 11), with and without
+// Show dependents, metadata and properties; search; search preferences, with and without
 // the extension package.
 public abstract class SearchJobs
 {

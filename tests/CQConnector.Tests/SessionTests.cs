@@ -1,7 +1,7 @@
 using System.Reflection;
 using System.Xml.Linq;
 
-// Session, settings and error reporting (issue 3).
+// Session, settings and error reporting.
 public class SessionTests(WithPackage server) : IClassFixture<WithPackage>
 {
     static readonly string Area = Stand.Win(Path.Combine(Stand.Root, "session"));
