@@ -17,13 +17,12 @@ public partial class CQConnectorInterface : java.lang.Object
     /// false when only DAM files are shown and this node is outside the DAM folders.
     /// </summary>
     bool parseJson(string cmsSession, JSONObject jsonObject, org.w3c.dom.Element root, Document document, string parentNodePath, string userId, string nodeType, bool isFile, bool nested) {
-        int num = (isFile ? 1 : 0);
         try
         {
             org.w3c.dom.Element element = null;
-            string str = null;
-            int num3 = 0;
-            int num4 = 0;
+            string lockOwner = null;
+            bool checkedOut = false;
+            bool checkedOutByCurrentUser = false;
             if (root == null)
             {
                 return false;
@@ -39,7 +38,7 @@ public partial class CQConnectorInterface : java.lang.Object
                 {
                     // Array entries are handed to getArray with root as their parent, so
                     // JSONObjects inside an array fill root's attributes directly.
-                    getArray(cmsSession, java.lang.Object.instancehelper_toString(key), jsonObject.get(key), root, document, parentNodePath, userId, nodeType, num != 0);
+                    getArray(cmsSession, java.lang.Object.instancehelper_toString(key), jsonObject.get(key), root, document, parentNodePath, userId, nodeType, isFile);
                 }
                 else if (jsonObject.get(key) is JSONObject)
                 {
@@ -88,7 +87,7 @@ public partial class CQConnectorInterface : java.lang.Object
                     // The recursive call fills element's attributes. Because nested is passed as
                     // true, element is attached to root here only when this call is not itself
                     // nested and the child was not filtered out.
-                    if (parseJson(cmsSession, childJson, element, document, childPath, userId, nodeType, num != 0, true) && !nested)
+                    if (parseJson(cmsSession, childJson, element, document, childPath, userId, nodeType, isFile, true) && !nested)
                     {
                         // A null result appends at the end, and that happens whenever sorting is
                         // off or no existing sibling sorts after this name.
@@ -106,29 +105,29 @@ public partial class CQConnectorInterface : java.lang.Object
                 }
                 else
                 {
-                    string str6 = java.lang.Object.instancehelper_toString(key);
-                    if (java.lang.String.instancehelper_equals(str6, "jcr:primaryType"))
+                    string propertyName = java.lang.Object.instancehelper_toString(key);
+                    if (java.lang.String.instancehelper_equals(propertyName, "jcr:primaryType"))
                     {
                         // The node type read here overrides the nodeType argument for the checks
                         // further down.
                         nodeType = java.lang.Object.instancehelper_toString(jsonObject.get(key));
                     }
-                    else if (java.lang.String.instancehelper_equals(str6, "jcr:isCheckedOut"))
+                    else if (java.lang.String.instancehelper_equals(propertyName, "jcr:isCheckedOut"))
                     {
                         // Only the exact string "true" counts as checked out.
                         if (java.lang.String.instancehelper_equals(java.lang.Object.instancehelper_toString(jsonObject.get(key)), "true"))
                         {
-                            num3 = 1;
+                            checkedOut = true;
                         }
                     }
-                    else if (java.lang.String.instancehelper_equals(str6, "jcr:lockOwner"))
+                    else if (java.lang.String.instancehelper_equals(propertyName, "jcr:lockOwner"))
                     {
-                        str = java.lang.Object.instancehelper_toString(jsonObject.get(key));
+                        lockOwner = java.lang.Object.instancehelper_toString(jsonObject.get(key));
                     }
                 }
             }
-            string str7 = CQConnectorUtil.EMPTYSTRING;
-            string str8 = CQConnectorUtil.EMPTYSTRING;
+            string fileStatus = CQConnectorUtil.EMPTYSTRING;
+            string owner = CQConnectorUtil.EMPTYSTRING;
             // When the custom package is present, the server's owner and status are checked for
             // parentNodePath. A locked status overrides the lock owner found in the JSON. The
             // split result is used only when it has exactly two parts, neither is NULLSTRING, and
@@ -139,12 +138,12 @@ public partial class CQConnectorInterface : java.lang.Object
                 string[] strArray = java.lang.String.instancehelper_split(ownerAndFileStatus, CQConnectorUtil.OWNERSTATUSSEPARATOR);
                 if ((strArray != null) && (strArray.Length == 2) && (!java.lang.String.instancehelper_equals(strArray[0], CQConnectorUtil.NULLSTRING)) && (!java.lang.String.instancehelper_equals(strArray[1], CQConnectorUtil.NULLSTRING)) && (!java.lang.String.instancehelper_equals(strArray[0], CQConnectorUtil.EMPTYSTRING)) && (strArray[0] != null) && (strArray[1] != null))
                 {
-                    str8 = strArray[0];
-                    str7 = strArray[1];
-                    if (java.lang.String.instancehelper_equals(str7, CQConnectorUtil.FILELOCKEDSTRING))
+                    owner = strArray[0];
+                    fileStatus = strArray[1];
+                    if (java.lang.String.instancehelper_equals(fileStatus, CQConnectorUtil.FILELOCKEDSTRING))
                     {
-                        num3 = 1;
-                        str = str8;
+                        checkedOut = true;
+                        lockOwner = owner;
                     }
                 }
             }
@@ -153,30 +152,30 @@ public partial class CQConnectorInterface : java.lang.Object
             // out.
             if (IsNodeDamAsset(nodeType))
             {
-                if (str != null)
+                if (lockOwner != null)
                 {
-                    if (java.lang.String.instancehelper_equals(str, userId))
+                    if (java.lang.String.instancehelper_equals(lockOwner, userId))
                     {
-                        num4 = 1;
+                        checkedOutByCurrentUser = true;
                     }
-                    num3 = 1;
+                    checkedOut = true;
                 }
                 else
                 {
-                    num3 = 0;
+                    checkedOut = false;
                 }
             }
-            else if ((num3 == 1) && (str != null) && (java.lang.String.instancehelper_equals(str, userId)))
+            else if (checkedOut && (lockOwner != null) && (java.lang.String.instancehelper_equals(lockOwner, userId)))
             {
-                num4 = 1;
+                checkedOutByCurrentUser = true;
             }
             // isFile is only ever set here, never cleared. A file node therefore stays a file even
             // if its own type is not a file type.
             if (this.IsValidFileNodeType(nodeType))
             {
-                num = 1;
+                isFile = true;
             }
-            if (num3 != 0)
+            if (checkedOut)
             {
                 root.setAttribute("ischeckedout", "True");
             }
@@ -184,7 +183,7 @@ public partial class CQConnectorInterface : java.lang.Object
             {
                 root.setAttribute("ischeckedout", "False");
             }
-            if (num == 0)
+            if (!isFile)
             {
                 root.setAttribute("iscontainer", "True");
             }
@@ -192,7 +191,7 @@ public partial class CQConnectorInterface : java.lang.Object
             {
                 root.setAttribute("iscontainer", "False");
             }
-            if (num == 1)
+            if (isFile)
             {
                 root.setAttribute("type", "File");
             }
@@ -204,19 +203,19 @@ public partial class CQConnectorInterface : java.lang.Object
             {
                 root.setAttribute("type", "General");
             }
-            if (num == 1)
+            if (isFile)
             {
                 // The file type is the text after the last dot in the path. For "/a/b.txt" it is
                 // "txt". With no dot, lastIndexOf gives -1, so the whole path is used.
-                int num5 = java.lang.String.instancehelper_lastIndexOf(parentNodePath, ".");
-                string str10 = java.lang.String.instancehelper_substring(parentNodePath, num5 + 1, java.lang.String.instancehelper_length(parentNodePath));
-                root.setAttribute("filetype", str10);
+                int lastDot = java.lang.String.instancehelper_lastIndexOf(parentNodePath, ".");
+                string fileType = java.lang.String.instancehelper_substring(parentNodePath, lastDot + 1, java.lang.String.instancehelper_length(parentNodePath));
+                root.setAttribute("filetype", fileType);
             }
             else
             {
                 root.setAttribute("filetype", "General");
             }
-            if (num4 != 0)
+            if (checkedOutByCurrentUser)
             {
                 root.setAttribute("isCheckedOutByCurrentUser", "True");
             }
@@ -226,10 +225,10 @@ public partial class CQConnectorInterface : java.lang.Object
             }
             // Dependents are looked up only for files that the current user has checked out,
             // because that is the only case in which the download-dependents menu can show.
-            if (((num != 0) && (num3 != 0)) && (num4 != 0))
+            if ((isFile && checkedOut) && checkedOutByCurrentUser)
             {
-                CQNode node3 = new CQNode(cmsSession, null, parentNodePath, userId);
-                if ((node3.getFmDependents() != null) && (node3.getFmDependents().size() > 0))
+                CQNode fileNode = new CQNode(cmsSession, null, parentNodePath, userId);
+                if ((fileNode.getFmDependents() != null) && (fileNode.getFmDependents().size() > 0))
                 {
                     root.setAttribute("showDownloadDepMenu", "True");
                 }
@@ -242,12 +241,11 @@ public partial class CQConnectorInterface : java.lang.Object
             {
                 root.setAttribute("showDownloadDepMenu", "False");
             }
-            return (((!showDamFileOnly() || isDamFolder(parentNodePath, nodeType, num != 0))) ? 1 : 0) != 0;
+            return !showDamFileOnly() || isDamFolder(parentNodePath, nodeType, isFile);
         }
         catch (DOMException throwable)
         {
-            DOMException exception3 = throwable;
-            CQConnectorUtil.WriteStringToLog(java.lang.Throwable.instancehelper_getMessage(exception3));
+            CQConnectorUtil.WriteStringToLog(java.lang.Throwable.instancehelper_getMessage(throwable));
         }
         // This point is reached only after a DOMException, so such an error reports true and the
         // node is kept.
@@ -259,19 +257,17 @@ public partial class CQConnectorInterface : java.lang.Object
     /// entry marks the element with version "Latest". Any exception is logged and the rest of the
     /// array is skipped.
     /// </summary>
-    void getArray(string cmsSession, string propName, object object2, org.w3c.dom.Element element, Document document, string parentNodePath, string userId, string nodeType, bool isFile) {
-        bool flag = true;
-        int num = isFile ? 1 : 0;
+    void getArray(string cmsSession, string propName, object value, org.w3c.dom.Element element, Document document, string parentNodePath, string userId, string nodeType, bool isFile) {
         try
         {
-            JSONArray array = (JSONArray)object2;
-            for (int i = 0; i < ((java.util.ArrayList)array).size(); i++)
+            JSONArray entries = (JSONArray)value;
+            for (int i = 0; i < entries.size(); i++)
             {
-                if (((java.util.ArrayList)array).get(i) is JSONObject)
+                if (entries.get(i) is JSONObject)
                 {
-                    parseJson(cmsSession, (JSONObject)((java.util.ArrayList)array).get(i), element, document, parentNodePath, userId, nodeType, num != 0, false);
+                    parseJson(cmsSession, (JSONObject)entries.get(i), element, document, parentNodePath, userId, nodeType, isFile, false);
                 }
-                else if (java.lang.String.instancehelper_equals(propName, "jcr:mixinTypes") && java.lang.String.instancehelper_equals(java.lang.Object.instancehelper_toString(((java.util.ArrayList)array).get(i)), MIX_VERSIONABLE) == flag)
+                else if (java.lang.String.instancehelper_equals(propName, "jcr:mixinTypes") && java.lang.String.instancehelper_equals(java.lang.Object.instancehelper_toString(entries.get(i)), MIX_VERSIONABLE))
                 {
                     element.setAttribute("version", "Latest");
                 }
@@ -279,8 +275,7 @@ public partial class CQConnectorInterface : java.lang.Object
         }
         catch (java.lang.Exception throwable)
         {
-            var exception = throwable;
-            CQConnectorUtil.WriteStackToLog(exception);
+            CQConnectorUtil.WriteStackToLog(throwable);
         }
     }
 
@@ -295,10 +290,10 @@ public partial class CQConnectorInterface : java.lang.Object
             }
             org.w3c.dom.NodeList elementsByTagName = element.getElementsByTagName("node");
             for (int i = 0; i < elementsByTagName.getLength(); ++i) {
-                org.w3c.dom.Element obj = (org.w3c.dom.Element)elementsByTagName.item(i);
-                string nodeValue = obj.getAttributes().getNamedItem("name").getNodeValue();
-                if (obj.getParentNode() == element && java.lang.String.instancehelper_compareToIgnoreCase(nodeValue, str) > 0) {
-                    return obj;
+                org.w3c.dom.Element child = (org.w3c.dom.Element)elementsByTagName.item(i);
+                string nodeValue = child.getAttributes().getNamedItem("name").getNodeValue();
+                if (child.getParentNode() == element && java.lang.String.instancehelper_compareToIgnoreCase(nodeValue, str) > 0) {
+                    return child;
                 }
             }
         } catch (java.lang.Exception throwable) {
@@ -328,10 +323,9 @@ public partial class CQConnectorInterface : java.lang.Object
     /// exactly.
     /// </summary>
     public static bool IsNodeDamAsset(string nodeType) {
-        bool flag = true;
         int num;
         try {
-            if ((m_RepositoryIsCQ == flag) && ((nodeType != null) && java.lang.String.instancehelper_equals(nodeType, DAM_ASSET) == flag)) {
+            if (m_RepositoryIsCQ && ((nodeType != null) && java.lang.String.instancehelper_equals(nodeType, DAM_ASSET))) {
                 num = 1;
             } else {
                 return false;
@@ -349,14 +343,13 @@ public partial class CQConnectorInterface : java.lang.Object
     /// does. A null type is never a file.
     /// </summary>
     bool IsValidFileNodeType(string nodeType) {
-        bool flag = true;
         try
         {
-            if ((m_RepositoryIsCQ == flag) && (nodeType != null))
+            if (m_RepositoryIsCQ && (nodeType != null))
             {
-                return (java.lang.String.instancehelper_equals(nodeType, NT_FILE) == flag) || (java.lang.String.instancehelper_equals(nodeType, DAM_ASSET) == flag);
+                return java.lang.String.instancehelper_equals(nodeType, NT_FILE) || java.lang.String.instancehelper_equals(nodeType, DAM_ASSET);
             }
-            return (nodeType != null) && (java.lang.String.instancehelper_equals(nodeType, NT_FILE) == flag);
+            return (nodeType != null) && java.lang.String.instancehelper_equals(nodeType, NT_FILE);
         }
         catch (java.lang.Exception throwable)
         {
@@ -376,39 +369,38 @@ public partial class CQConnectorInterface : java.lang.Object
     /// every file or folder passes. A null type never passes.
     /// </summary>
     bool isDamFolder(string nodePath, string nodeType, bool isFile) {
-        int num = isFile ? 1 : 0;
-        int num2 = 1;
+        bool passes = true;
         try
         {
-            int num3;
+            bool matched;
             int num4;
-            if ((nodeType == null) || (!java.lang.String.instancehelper_equals(nodeType, SLING_FOLDER) && !java.lang.String.instancehelper_equals(nodeType, SLING_ORDERED_FOLDER) && !java.lang.String.instancehelper_equals(nodeType, NT_FOLDER) && (num == 0)))
+            if ((nodeType == null) || (!java.lang.String.instancehelper_equals(nodeType, SLING_FOLDER) && !java.lang.String.instancehelper_equals(nodeType, SLING_ORDERED_FOLDER) && !java.lang.String.instancehelper_equals(nodeType, NT_FOLDER) && !isFile))
             {
-                num2 = 0;
+                passes = false;
             }
-            if (((num2 == 1) && (m_DamFolders != null)) && (m_DamFolders.Length > 0))
+            if ((passes && (m_DamFolders != null)) && (m_DamFolders.Length > 0))
             {
-                num3 = 0;
+                matched = false;
                 num4 = 0;
                 while (num4 < m_DamFolders.Length)
                 {
-                    string str = java.lang.String.instancehelper_trim(m_DamFolders[num4]);
+                    string damFolder = java.lang.String.instancehelper_trim(m_DamFolders[num4]);
                     // The match is a plain substring test, not a prefix test. For example, the
                     // entry "/dam" matches "/x/dam/y", and the path "/content" matches the entry
                     // "/content/dam".
-                    if ((java.lang.String.instancehelper_length(str) <= java.lang.String.instancehelper_length(nodePath)) && (nodePath.Contains(str)))
+                    if ((java.lang.String.instancehelper_length(damFolder) <= java.lang.String.instancehelper_length(nodePath)) && (nodePath.Contains(damFolder)))
                     {
-                        num3 = 1;
+                        matched = true;
                     }
-                    else if ((java.lang.String.instancehelper_length(str) > java.lang.String.instancehelper_length(nodePath)) && (str.Contains(nodePath)))
+                    else if ((java.lang.String.instancehelper_length(damFolder) > java.lang.String.instancehelper_length(nodePath)) && (damFolder.Contains(nodePath)))
                     {
-                        num3 = 1;
+                        matched = true;
                     }
                     num4++;
                 }
-                if (num3 == 0)
+                if (!matched)
                 {
-                    num2 = 0;
+                    passes = false;
                 }
             }
         }
@@ -417,7 +409,7 @@ public partial class CQConnectorInterface : java.lang.Object
             var exception2 = throwable;
             CQConnectorUtil.WriteStackToLog(getStackTrace(exception2));
         }
-        return num2 != 0;
+        return passes;
     }
 
     /// <summary>
@@ -426,9 +418,9 @@ public partial class CQConnectorInterface : java.lang.Object
     /// clock moves on when a name is already taken.
     /// </summary>
     string generateUniqueXmlFileName(string directory) {
-        int num = 0;
+        bool unique = false;
         string path = "";
-        while (num == 0)
+        while (!unique)
         {
             long milliseconds = java.lang.System.currentTimeMillis();
             string gmtString = new java.util.Date().toGMTString();
@@ -438,7 +430,7 @@ public partial class CQConnectorInterface : java.lang.Object
             CQConnectorUtil.WriteStringToLog(path);
             if (!new java.io.File(path).exists())
             {
-                num = 1;
+                unique = true;
             }
         }
         return path;
@@ -451,38 +443,36 @@ public partial class CQConnectorInterface : java.lang.Object
     /// any other character fails.
     /// </summary>
     static bool checkIfNodeNameIsValid(string name, bool updateFileName) {
-        int num = updateFileName ? 1 : 0;
-        string str;
-        if ((num == 1) && name.Contains("."))
+        string baseName;
+        if (updateFileName && name.Contains("."))
         {
-            str = java.lang.String.instancehelper_substring(name, 0, java.lang.String.instancehelper_lastIndexOf(name, "."));
+            baseName = java.lang.String.instancehelper_substring(name, 0, java.lang.String.instancehelper_lastIndexOf(name, "."));
         }
         else
         {
-            str = name;
+            baseName = name;
         }
-        string str2 = str;
         if ((m_iAllowedChar > 1) && ((m_iAllowedChar & 1) != 1))
         {
             if ((m_iAllowedChar & 2) == 2)
             {
-                for (int i = 0; i < java.lang.String.instancehelper_length(str2); i++)
+                for (int i = 0; i < java.lang.String.instancehelper_length(baseName); i++)
                 {
-                    int num3 = java.lang.String.instancehelper_charAt(str2, i);
-                    if (((num3 < 97) || (num3 > 122)) && ((num3 < 65) || (num3 > 90)) && ((num3 < 48) || (num3 > 57)))
+                    int ch = java.lang.String.instancehelper_charAt(baseName, i);
+                    if (((ch < 97) || (ch > 122)) && ((ch < 65) || (ch > 90)) && ((ch < 48) || (ch > 57)))
                     {
                         if ((m_allowedChars != null) && !java.lang.String.instancehelper_isEmpty(m_allowedChars))
                         {
-                            int num4 = 0;
+                            bool allowed = false;
                             for (int j = 0; j < java.lang.String.instancehelper_length(m_allowedChars); j++)
                             {
-                                if (num3 == java.lang.String.instancehelper_charAt(m_allowedChars, j))
+                                if (ch == java.lang.String.instancehelper_charAt(m_allowedChars, j))
                                 {
-                                    num4 = 1;
+                                    allowed = true;
                                     break;
                                 }
                             }
-                            if (num4 == 0)
+                            if (!allowed)
                             {
                                 return false;
                             }
