@@ -200,12 +200,12 @@ public partial class CQConnectorInterface
 		try
 		{
 			JSONParser jSONParser = new JSONParser();
-			string text = readJsonFile(jsonName);
-			JSONObject jSONObject = (JSONObject)jSONParser.parse(text);
+			string jsonText = readJsonFile(jsonName);
+			JSONObject jSONObject = (JSONObject)jSONParser.parse(jsonText);
 			// The "total" field must be a JSON integer, which json-simple parses as a Long; any
 			// other type throws and returns null. The first listed hit that still exists wins.
-			long num = ((java.lang.Long)jSONObject.get("total")).longValue();
-			if (num <= 0)
+			long total = ((java.lang.Long)jSONObject.get("total")).longValue();
+			if (total <= 0)
 			{
 				return null;
 			}
@@ -215,8 +215,8 @@ public partial class CQConnectorInterface
 			while (iterator.hasNext())
 			{
 				object current = iterator.next();
-				JSONObject jSONObject2 = (JSONObject)current;
-				string path = (string)jSONObject2.get("jcr:path");
+				JSONObject hit = (JSONObject)current;
+				string path = (string)hit.get("jcr:path");
 				CQNode cQNode = new CQNode(cmsSession, null, path, userID);
 				if (cQNode.exists())
 				{
@@ -297,17 +297,17 @@ public partial class CQConnectorInterface
 			}
 			string path = node.getPath();
 			CQConnectorUtil.WriteStringToLog("  {getCheckoutFiles} Get Name", path);
-			string text = path.Substring(path.LastIndexOf('/') + 1);
+			string name = path.Substring(path.LastIndexOf('/') + 1);
 			CQConnectorUtil.WriteStringToLog("  {getCheckoutFiles} Get Name", path, true);
 			// jcr:content subtrees are skipped entirely, so their children are never walked.
-			if (text.Equals(JCR_CONTENT))
+			if (name.Equals(JCR_CONTENT))
 			{
 				return;
 			}
 			if (node.isCheckedOut() && IsValidFileNodeType(node.getNodeType()))
 			{
 				element = document.createElement("node");
-				element.setAttribute("name", text);
+				element.setAttribute("name", name);
 				element.setAttribute("serverpath", path);
 				if (node.isVersionable())
 				{
@@ -332,9 +332,9 @@ public partial class CQConnectorInterface
 				}
 				// With no dot in the name, LastIndexOf gives -1 and the whole name becomes the
 				// file type.
-				int num = text.LastIndexOf(".");
-				string text2 = text.Substring(num + 1);
-				element.setAttribute("filetype", text2);
+				int lastDot = name.LastIndexOf(".");
+				string fileType = name.Substring(lastDot + 1);
+				element.setAttribute("filetype", fileType);
 				if (node.isCheckedOutByCurrentUser())
 				{
 					element.setAttribute("isCheckedOutByCurrentUser", "True");
@@ -355,9 +355,9 @@ public partial class CQConnectorInterface
 				// Recursion descends through every child, so deep trees mean one server node
 				// lookup per descendant. An error in one subtree is logged and only stops that
 				// branch.
-				string text3 = (string)iterator.next();
-				CQNode node2 = new CQNode(cmsSession, null, node.getPath() + "/" + text3, node.getUserID());
-				getCheckoutFiles(cmsSession, node2, document, root);
+				string childName = (string)iterator.next();
+				CQNode childNode = new CQNode(cmsSession, null, node.getPath() + "/" + childName, node.getUserID());
+				getCheckoutFiles(cmsSession, childNode, document, root);
 			}
 		}
 		catch (System.Exception exception)
@@ -376,8 +376,8 @@ public partial class CQConnectorInterface
 		try
 		{
 			URI uRI = new URI(file);
-			File file2 = new File(uRI);
-			m_executor.AddToMissingFileList(file2.getCanonicalPath() + "\n", nodeLocalPath);
+			File localFile = new File(uRI);
+			m_executor.AddToMissingFileList(localFile.getCanonicalPath() + "\n", nodeLocalPath);
 		}
 		catch (System.Exception)
 		{
@@ -458,18 +458,18 @@ public partial class CQConnectorInterface
 		}
 		for (int i = 0; i < tockenInfos.size(); i++)
 		{
-			string text = (string)tockenInfos.get(i);
-			int num = text.IndexOf("::");
-			string text2 = text.Substring(0, num);
-			if (text2.Equals(nodePath))
+			string entry = (string)tockenInfos.get(i);
+			int startIndex = entry.IndexOf("::");
+			string entryPath = entry.Substring(0, startIndex);
+			if (entryPath.Equals(nodePath))
 			{
-				text = text.Substring(num + 2);
-				int num2 = text.LastIndexOf("::");
-				if (num2 != -1)
+				entry = entry.Substring(startIndex + 2);
+				int lastSeparator = entry.LastIndexOf("::");
+				if (lastSeparator != -1)
 				{
-					return text.Substring(0, num2);
+					return entry.Substring(0, lastSeparator);
 				}
-				return text;
+				return entry;
 			}
 		}
 		return null;
@@ -488,16 +488,16 @@ public partial class CQConnectorInterface
 		}
 		for (int i = 0; i < tockenInfos.size(); i++)
 		{
-			string text = (string)tockenInfos.get(i);
-			int num = text.IndexOf("::");
-			string text2 = text.Substring(0, num);
-			if (text2.Equals(nodePath))
+			string entry = (string)tockenInfos.get(i);
+			int startIndex = entry.IndexOf("::");
+			string entryPath = entry.Substring(0, startIndex);
+			if (entryPath.Equals(nodePath))
 			{
-				text = text.Substring(num + 2);
-				int num2 = text.LastIndexOf("::");
-				if (num2 != -1)
+				entry = entry.Substring(startIndex + 2);
+				int lastSeparator = entry.LastIndexOf("::");
+				if (lastSeparator != -1)
 				{
-					return java.lang.Long.parseLong(text.Substring(num2 + 2), 10);
+					return java.lang.Long.parseLong(entry.Substring(lastSeparator + 2), 10);
 				}
 				return 0L;
 			}
