@@ -92,28 +92,28 @@ public partial class CQConnectorInterface : java.lang.Object
                 }
                 if (nodeVersionHistoryPath != null)
                 {
-                    CQNode node_2_1 = new CQNode(cmsSession, null, nodeVersionHistoryPath, userId);
+                    CQNode versionHistoryNode = new CQNode(cmsSession, null, nodeVersionHistoryPath, userId);
                     // Walk up the path one segment at a time until a node of the version-history
                     // type is reached. The loop stops when the current node does not exist, so the
                     // checks below also cover the case where no history was found.
-                    while (node_2_1.exists() && !node_2_1.getNodeType().Equals(NT_VERSIONHISTORY))
+                    while (versionHistoryNode.exists() && !versionHistoryNode.getNodeType().Equals(NT_VERSIONHISTORY))
                     {
-                        node_2_1 = new CQNode(cmsSession, null,
-                                node_2_1.getPath().Substring(0,
-                                        node_2_1.getPath().LastIndexOf('/')),
+                        versionHistoryNode = new CQNode(cmsSession, null,
+                                versionHistoryNode.getPath().Substring(0,
+                                        versionHistoryNode.getPath().LastIndexOf('/')),
                                 userId);
                     }
 
-                    if (node_2_1.exists() && !(node_2_1.getChildren().isEmpty()))
+                    if (versionHistoryNode.exists() && !(versionHistoryNode.getChildren().isEmpty()))
                     {
                         /** GET VERSION LABELS * */
                         if (!CQIsCustomPackageInstalled(cmsSession))
                         {
                             versionsNodes = getAllVersionLabels(cmsSession,
-                                    node_2_1);
+                                    versionHistoryNode);
                         }
 
-                        Iterator versions = node_2_1.getChildren().iterator();
+                        Iterator versions = versionHistoryNode.getChildren().iterator();
                         while (versions.hasNext())
                         {
                             String version = (String)versions.next();
@@ -129,7 +129,7 @@ public partial class CQConnectorInterface : java.lang.Object
                             }
                             // Each remaining child name is taken as a version name and read as a
                             // node under the history path, for its creation date and UUID.
-                            CQNode versionNode = new CQNode(cmsSession, null, node_2_1.getPath() + "/" + version, userId);
+                            CQNode versionNode = new CQNode(cmsSession, null, versionHistoryNode.getPath() + "/" + version, userId);
                             node_2 = doc.createElement("node");
                             node_2.setAttribute("isLatestVersion", "False");
                             node_2.setAttribute("serverpath", serverpath);
@@ -464,12 +464,10 @@ public partial class CQConnectorInterface : java.lang.Object
         public virtual String CRXNodeShowProperties(String cmsSession, String nodePath)
         {
             ClearOperationState();
-            String jsonString = null;
             // ".0.json" requests the node's own properties at depth zero. This method has no try
             // block, so exceptions from the client reach the caller.
-            jsonString = MyHttpClient
+            return MyHttpClient
                     .GetMetaDataInfo(cmsSession, nodePath + ".0.json", "nodeProperties.json");
-            return jsonString;
         }
 
 
